@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no members of its own to SpherePanel.
+/// </summary>
+public class GameOverPanel : SpherePanel
+{
+}

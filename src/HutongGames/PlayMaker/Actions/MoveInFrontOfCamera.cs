@@ -1,0 +1,76 @@
+using UnityEngine;
+using System.Collections;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	[ActionCategory(ActionCategory.Transform)]
+	[Tooltip("Move a gameobject in front of camera")]
+	public class MoveInFrontOfCamera : FsmStateAction
+	{
+		[RequiredField]
+		[Tooltip("The GameObject to activate/deactivate the collider.")]
+		public FsmOwnerDefault gameObject;
+		
+		[RequiredField]
+		[Tooltip("Move the object to front of camera, or return it to the original position")]
+		public FsmBool moveInFrontOfCamera;
+		
+		[Tooltip("The Distance to the camera to place the object")]
+		public FsmFloat distance;
+		[Tooltip("The rotation the object will have 'toward' the camera")]
+		public FsmVector3 rotateTo;
+		
+		public override void OnEnter()
+		{
+			if(moveInFrontOfCamera.Value)
+			{
+				DoMoveInFrontOfCamera();
+			}
+			else
+			{
+				ReturnToOriginalPosition();
+			}
+			Finish();
+		}
+		
+		void DoMoveInFrontOfCamera()
+		{
+			GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
+			if (go == null)
+			{
+				return;
+			}
+			
+			//calculate target position
+			Vector3 camPos = Camera.main.transform.forward;
+			// Zeroing y before normalizing keeps the object level with the camera whatever its
+			// pitch. A forward of (0, -0.6, 0.8) becomes (0, 0, 1), so a distance of 2 lands 2
+			// units straight ahead.
+			camPos.y = 0.0f;
+			camPos.Normalize();
+			Vector3 targetPosition = Camera.main.transform.position + camPos * distance.Value;
+			
+			//move
+			Hashtable args = new Hashtable();
+			args.Add("time", .5);
+			args.Add("position", targetPosition);
+			args.Add("islocal", false);
+			iTween.MoveTo(go, args);
+			
+			//rotate
+			Quaternion lookRotation = Quaternion.LookRotation(-camPos, Vector3.up);
+			lookRotation = lookRotation * Quaternion.Euler(rotateTo.Value);
+			// The rotation snaps at once while the position tweens over half a second.
+			go.transform.rotation = lookRotation;
+		}
+		
+		void ReturnToOriginalPosition()
+		{
+			GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
+			if (go == null)
+			{
+				return;
+			}
+		}
+	}
+}

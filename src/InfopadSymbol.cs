@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class InfopadSymbol : MonoBehaviour {
+
+    public Image Image;
+    public bool canRotate = true;
+}

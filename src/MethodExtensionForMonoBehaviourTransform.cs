@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public static class MethodExtensionForMonoBehaviourTransform
+{
+	/// <summary>
+	/// Returns the existing component of type T on the same GameObject, or adds one if none is
+	/// present.
+	/// </summary>
+	public static T GetOrAddComponent<T>(this Component child) where T : Component
+	{
+		T result = child.GetComponent<T>();
+		if (result == null)
+		{
+			result = child.gameObject.AddComponent<T>();
+		}
+		return result;
+	}
+}
