@@ -7,6 +7,22 @@ using HutongGames.PlayMaker;
 /// reports completion to analytics.
 /// </summary>
 public class Puzzle : MonoBehaviour {
+    /// <summary>
+    /// Which side of a puzzle this client plays. GenerateResult only assigns Singleplayer,
+    /// LocalIsMaster or OpponentIsMaster; the other names are the master's side.
+    /// </summary>
+    public enum PuzzleControls
+    {
+        Singleplayer,
+        LocalIsMaster,
+        OpponentIsMaster,
+        Master = LocalIsMaster,
+        golo = LocalIsMaster,
+        Team_0_and_1 = LocalIsMaster,
+        Control_A = LocalIsMaster,
+        Player1 = LocalIsMaster
+    }
+
 	public delegate void PuzzleCompleted(Puzzle pCompleted);
 	public PuzzleCompleted OnPuzzleCompleted;
 

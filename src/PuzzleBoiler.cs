@@ -118,7 +118,7 @@ public class PuzzleBoiler : Puzzle{
 
         //never start puzzle while its crossover with keypad
         if (selectedDifficultySettings &&
-            selectedDifficultySettings.Difficulty != DifficultyManager.DifficultyLevel.Easy
+            selectedDifficultySettings.Difficulty != DifficultyType.Easy
             && !enableCrossPuzzleWithKeypad)
         {
             //reset "time-bomb" logic
@@ -131,7 +131,7 @@ public class PuzzleBoiler : Puzzle{
         EnableBoilerLights(true);
 
         if (selectedDifficultySettings &&
-            selectedDifficultySettings.Difficulty != DifficultyManager.DifficultyLevel.Easy
+            selectedDifficultySettings.Difficulty != DifficultyType.Easy
             && !enableCrossPuzzleWithKeypad)
         {
             //reset "time-bomb" logic
@@ -168,8 +168,8 @@ public class PuzzleBoiler : Puzzle{
 
     protected void PuzzleKeypadSolutionFound(int[]pSolution)
     {
-        valvesSolutionValues = pSolution;
-        if(valvesSolutionValues.Length > 4)
+        valvesSolutionValues = pSolution.Length > 4 ? new int[4] : (int[])pSolution.Clone();
+        if(pSolution.Length > 4)
         {
             Logger.Log("PuzzleBoiler:: enableCrossPuzzleWithKeypad turned off since PuzzleKeypad solution is bigger than boiler solution!");
             enableCrossPuzzleWithKeypad = false;
@@ -265,7 +265,7 @@ public class PuzzleBoiler : Puzzle{
         else
         {
             if (selectedDifficultySettings &&
-                selectedDifficultySettings.Difficulty == DifficultyManager.DifficultyLevel.Easy
+                selectedDifficultySettings.Difficulty == DifficultyType.Easy
                 || enableCrossPuzzleWithKeypad)
             {
                 //disable sand glass since there is no reason to show it
@@ -327,8 +327,9 @@ public class PuzzleBoiler : Puzzle{
             {
                 if (pKeypadScr.solutionFound)
                 {
-                    valvesSolutionValues = pKeypadScr.GetCurrentSolution();
-                    if (valvesSolutionValues.Length > 4)
+                    int[] keypadSolution = pKeypadScr.GetCurrentSolution();
+                    valvesSolutionValues = keypadSolution.Length > 4 ? new int[4] : (int[])keypadSolution.Clone();
+                    if (keypadSolution.Length > 4)
                     {
                         Logger.Log("PuzzleBoiler:: enableCrossPuzzleWithKeypad turned off since PuzzleKeypad solution is bigger than boiler solution!", Logger.LogMessageType.Error);
                         enableCrossPuzzleWithKeypad = false;

@@ -82,7 +82,7 @@ public class PuzzleFlowPanels : Puzzle
         // buttons give 4 pairs.
         for(int i=0;i< buttons.Length / 2; i++)
         {
-            if(counter%2 == 0)
+            if(i%2 == 0)
             {
                 buttons[counter].SetActive((puzzleControls == PuzzleControls.LocalIsMaster || puzzleControls == PuzzleControls.Singleplayer)); buttons[counter + 1].SetActive((puzzleControls == PuzzleControls.LocalIsMaster) || puzzleControls == PuzzleControls.Singleplayer);
             } else

@@ -376,7 +376,7 @@ public class PuzzleInstructionRelay : Puzzle {
 		
 		// Player 1 reads first. Each player hides the partner's panel and only sees their own
 		// controls.
-		if(puzzleControls == PuzzlePlayerControls.Player1)
+		if(puzzleControls == PuzzleControls.Player1)
 		{
 			isMyTurnToShowAnIntruction = true;
 			
@@ -514,7 +514,7 @@ public class PuzzleInstructionRelay : Puzzle {
 		PlayMakerFSM puzzlePlayFSM = base.gameObject.GetComponent<PlayMakerFSM>();
 			
 		bool correctMatch = false;
-		List<PuzzleInteractableController> localList = (puzzleControls == PuzzlePlayerControls.Player1 ? controllerResultList1 : controllerResultList2);
+		List<PuzzleInteractableController> localList = (puzzleControls == PuzzleControls.Player1 ? controllerResultList1 : controllerResultList2);
 		
 		// Only the controller at the current instruction index counts. Touching any other control
 		// is ignored and not penalised.
@@ -589,7 +589,7 @@ public class PuzzleInstructionRelay : Puzzle {
 		}
 		
 		List<PuzzleInteractableController> instructionList = 
-			(puzzleControls == PuzzlePlayerControls.Player1 ? controllerResultList2 : controllerResultList1);
+			(puzzleControls == PuzzleControls.Player1 ? controllerResultList2 : controllerResultList1);
 		
 		if(IntructionPanelText != null && instructionList.Count > 0)
 		{

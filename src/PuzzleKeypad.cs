@@ -484,7 +484,7 @@ public class PuzzleKeypad : Puzzle
             }
 
             int nbPositions = nbPlayers*selectedDifficultySettings.nbInfopadsPerPlayer;
-            positionNodes.RemoveRange(positionNodes.Count - nbPositions, nbPositions);
+            positionNodes.RemoveRange(nbPositions, positionNodes.Count - nbPositions);
 
             // Claimed nodes are marked unavailable.
             positionNodes.ForEach ( pn => { pn.isAvailable = false; } );
@@ -498,7 +498,7 @@ public class PuzzleKeypad : Puzzle
                     continue;
                 for ( int infoPadIndex = 0; infoPadIndex < selectedDifficultySettings.nbInfopadsPerPlayer; infoPadIndex++ )
                 {
-                    Transform t = positionNodes[(playerIndex * nbPlayers) + infoPadIndex].transform;
+                    Transform t = positionNodes[(playerIndex * selectedDifficultySettings.nbInfopadsPerPlayer) + infoPadIndex].transform;
 
                     // The pad is flipped 180 degrees around up relative to its node.
                     var rot = t.rotation * Quaternion.AngleAxis ( 180f, Vector3.up );
@@ -527,7 +527,7 @@ public class PuzzleKeypad : Puzzle
                     continue;
                 for ( int infoPadIndex = 0; infoPadIndex < selectedDifficultySettings.nbInfopadsPerPlayer; infoPadIndex++ )
                 {
-                    PuzzleKeypadInfopadHelper helper = spawnedInfopads[(playerIndex * nbPlayers) + infoPadIndex];
+                    PuzzleKeypadInfopadHelper helper = spawnedInfopads[(playerIndex * selectedDifficultySettings.nbInfopadsPerPlayer) + infoPadIndex];
 
                     ConfigureInfopadText(helper, currentSymbolSet, nbDigitsTotal, nbDigitsPerInfoPads, playerIndex, nbPlayers, infoPadIndex, digitsIndexPerInfopadsPerPlayer, infoPadContent);
 

@@ -58,7 +58,7 @@ public class PuzzleOfficeXmasDifficultySettings : PuzzleDifficultySettings
 
         if(minFractionElementInclusive >= maxFractionElementExclusive)
         {
-            Logger.LogWarningFormat("Invalid range {2}-{3} for fraction elements in {0}", this.name, minFractionElementInclusive, maxFractionElementExclusive);
+            Logger.LogWarningFormat("Invalid range {1}-{2} for fraction elements in {0}", this.name, minFractionElementInclusive, maxFractionElementExclusive);
         }
     }
 }

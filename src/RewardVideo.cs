@@ -160,7 +160,7 @@ public class RewardVideo : SpherePanel
     string GenerateLocalURL(string videoName)
     {
 #if (!UNITY_EDITOR)
-		return "jar:file://${Application.dataPath}!/assets/Videos/" + videoName;
+		return "jar:file://" + Application.dataPath + "!/assets/Videos/" + videoName;
 #else
         return Application.streamingAssetsPath + "/Videos/" + videoName;
 #endif

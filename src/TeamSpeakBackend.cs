@@ -125,7 +125,7 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
         TeamSpeakCallbacks.onClientMoveMovedEvent += TeamSpeakCallbacks_onClientMoveMovedEvent;
         TeamSpeakCallbacks.onServerErrorEvent += TeamSpeakCallbacks_onServerErrorEvent;
 
-        TeamSpeakClient.logErrors = true;
+        TeamSpeakClientLifeline.logErrors = true;
     }
 
     /**

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using TeamSpeakClient;
+using static TeamSpeakClient;
 using UnityEngine;
 
 /// <summary>

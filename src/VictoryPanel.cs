@@ -19,7 +19,7 @@ public class VictoryPanel : SpherePanel
 
 		if(CurrentTime)
         {
-            CurrentTime.text = BuildTimerText(Singleton<GameManager>.Instance.timer.GetElapsedTime());
+            CurrentTime.text = BuildTimerText((float)Singleton<GameManager>.Instance.timer.GetElapsedTime());
 		}
 
 		if(BestTime)

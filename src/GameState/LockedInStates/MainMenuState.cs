@@ -35,10 +35,11 @@ namespace GameState.LockedInStates
 
         public void GoToMatchList()
         {
-
+            MachineContainer.SwapToState(new MatchListState());
         }
         public void GoToHostMatchState()
         {
+            MachineContainer.SwapToState(new HostMatchState());
         }
 
         /// <summary>
@@ -51,6 +52,7 @@ namespace GameState.LockedInStates
                 Singleton<GameFlowManager>.Instance.ShowPopUp("The game requires the permission to function correctly, Multiplayer will not be available", 2.0f);
                 return;
             }
+            MachineContainer.SwapToState(new FindingMatchState());
         }
     }
 }

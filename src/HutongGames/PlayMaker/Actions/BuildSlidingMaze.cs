@@ -1,7 +1,6 @@
 using System;
 using HutongGames.PlayMaker;
 using UnityEngine;
-using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace HutongGames.PlayMaker.Actions
 {

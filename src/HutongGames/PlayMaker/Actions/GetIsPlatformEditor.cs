@@ -1,5 +1,4 @@
 using HutongGames.PlayMaker;
-using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace HutongGames.PlayMaker.Actions
 {

@@ -28,14 +28,14 @@ namespace HutongGames.PlayMaker.Actions
 				if (split [0].Equals ("true")) {
 					// The master flag is false only for LocalIsMaster on the password branch, but
 					// only for OpponentIsMaster on the username branch.
-					bool isMaster = (pup.puzzleControls == PuzzleControls.LocalIsMaster) ? false : true;
+					bool isMaster = (pup.puzzleControls == Puzzle.PuzzleControls.LocalIsMaster) ? false : true;
 					// int.Parse throws if the index part is not an integer, and Finish is then
 					// never reached.
 					int index = int.Parse (split [1]);
 					
 					pup.SetCurrentPasswordIndex (index, isMaster);
 				} else {
-					bool isMaster = (pup.puzzleControls == PuzzleControls.OpponentIsMaster) ? false : true;
+					bool isMaster = (pup.puzzleControls == Puzzle.PuzzleControls.OpponentIsMaster) ? false : true;
 					int index = int.Parse (split [1]);
 					
 					pup.SetCurrentUsernameIndex(index, isMaster);

@@ -1,0 +1,8 @@
+/// <summary>
+/// The kinds of surface a puzzle position node offers.
+/// </summary>
+public enum PuzzleSurfaces
+{
+    Floor,
+    Wall
+}

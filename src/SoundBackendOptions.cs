@@ -1,0 +1,7 @@
+/// <summary>
+/// Voice chat backends SoundManager can route through.
+/// </summary>
+public enum SoundBackendOptions
+{
+    TeamSpeak
+}
