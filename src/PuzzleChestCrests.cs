@@ -117,7 +117,8 @@ public class PuzzleChestCrests : Puzzle
         base.GenerateResult();
         if (selectedDifficultySettings == null)
         {
-            OnConfigure(null);
+            // No settings were configured: the asset's defaults.
+            selectedDifficultySettings = ScriptableObject.CreateInstance<PuzzleChestCrestsDifficultySettings>();
         }
         puzzleCompleted = false;
         int nbPlayers = puzzleControls == PuzzleControls.Singleplayer ? 1 : 2;

@@ -101,6 +101,7 @@ namespace GameState.LockedInStates
         {
             if (finished)
             {
+                Preferences.SetHasFinishedTutorial(true);
                 // Ignored unless the tutorial really finished and the machine is still onboarding,
                 // so finishing a replay from elsewhere changes nothing.
                 if ((Singleton<GameFlowManager>.Instance != null) && Singleton<GameFlowManager>.Instance.IsInState<OnboardingState>())
