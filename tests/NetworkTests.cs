@@ -47,6 +47,7 @@ public class NetworkTests : IDisposable
             {
                 Net.LeaveGame();
                 Until(() => !PhotonNetwork.inRoom);
+                EngineHost.Frames(2); // the voice disconnect that leaving made arrives
             }
             PhotonServer.Reset();
             TeamSpeakServer.Reset();

@@ -15,7 +15,17 @@ namespace GameState.LockedInStates
 
         public override void Start()
         {
+            // Solo puzzles still instantiate their network views and send RPCs: PUN's offline
+            // mode runs them locally, once a connection left from a match is closed.
+            PhotonNetwork.Disconnect();
+            PhotonNetwork.offlineMode = true;
             Singleton<GameManager>.Instance.StartGameSession(_levelInfo, false);
+        }
+
+        public override void Exit()
+        {
+            base.Exit();
+            PhotonNetwork.offlineMode = false;
         }
 
         public override void GameSceneLoaded()

@@ -1,0 +1,997 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameState.LockedInStates;
+using GVR.Entity;
+using HutongGames.PlayMaker;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The player's input path: GvrController state → ControllerLogic (ray from the controller, clicks,
+/// touchpad) → InteractableObject → its properties; the player rig, teleport points and the
+/// controller's modes. Objects are built in front of the booted rig's controller.
+/// </summary>
+[Collection("World")]
+public class InteractionTests : IDisposable
+{
+    private readonly ControllerLogic ctrl = ControllerLogic.Instance;
+    private readonly ControllerView view;
+    private readonly LifelinePlayer player = Singleton<LifelinePlayer>.Instance;
+    private readonly List<GameObject> made = new List<GameObject>();
+    private readonly Vector3 playerPosition;
+    private readonly Quaternion playerRotation;
+
+    public InteractionTests()
+    {
+        view = ctrl.GetComponent<ControllerView>();
+        playerPosition = player.transform.position;
+        playerRotation = player.transform.rotation;
+        player.transform.rotation = Quaternion.identity;
+        FreeController();
+    }
+
+    public void Dispose()
+    {
+        foreach (GameObject go in made.Where(go => go))
+        {
+            Object.Destroy(go);
+        }
+        GvrController.IsTouching = false;
+        GvrController.Orientation = Quaternion.identity;
+        ctrl.transform.localRotation = Quaternion.identity;
+        FreeController();
+        player.transform.position = playerPosition;
+        player.transform.rotation = playerRotation;
+        EngineHost.Frames(2);
+    }
+
+    private void FreeController()
+    {
+        ctrl.InteractedObject = null;
+        ctrl.TargetedObject = null;
+        ctrl.FocusedObject = null;
+        ctrl.ResetInteractionType();
+        ctrl.SetControllerVisible(true, true);
+        view.DisableIcons();
+    }
+
+    private Vector3 Ahead(float distance)
+    {
+        return ctrl.transform.position + ctrl.transform.forward * distance;
+    }
+
+    private GameObject New(string name, Vector3 position)
+    {
+        GameObject go = new GameObject(name);
+        made.Add(go);
+        go.transform.position = position;
+        return go;
+    }
+
+    /// <summary>An interactable 0.2 m box on the controller's ray, its properties added before the InteractableObject collects them.</summary>
+    private GameObject Make(string name, float distance, params Type[] components)
+    {
+        GameObject go = New(name, Ahead(distance));
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        foreach (Type type in components)
+        {
+            go.AddComponent(type);
+        }
+        go.AddComponent<InteractableObject>();
+        return go;
+    }
+
+    /// <summary>A few frames, so the physics step's ray has found what is in front.</summary>
+    private static void Aim()
+    {
+        EngineHost.Frames(3);
+    }
+
+    /// <summary>A click: the finger on the touchpad (centre by default) and the button released.</summary>
+    private static void Click(float x = 0.5f)
+    {
+        GvrController.IsTouching = true;
+        GvrController.TouchPos = new Vector2(x, 0.5f);
+        GvrController.ClickButtonUp = true;
+        EngineHost.Frame();
+        GvrController.IsTouching = false;
+    }
+
+    private void Turn(float x, float y, float z)
+    {
+        ctrl.transform.localRotation = Quaternion.Euler(x, y, z);
+        EngineHost.Frames(3);
+    }
+
+    /// <summary>Signed difference b - a in -180..180 degrees.</summary>
+    private static float DeltaAngle(float a, float b)
+    {
+        return ((b - a) % 360f + 540f) % 360f - 180f;
+    }
+
+    private static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
+    {
+        Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + " got " + actual);
+    }
+
+    private PlayMakerFSM Listener(GameObject go, string eventName, List<string> log)
+    {
+        PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Idle");
+        fsm.Fsm.AddState("Got", new CaptureEventData { Log = log });
+        fsm.Fsm.AddTransition("Idle", eventName, "Got");
+        fsm.Fsm.AddTransition("Got", FsmEvent.Finished.Name, "Idle");
+        fsm.Fsm.Start();
+        return fsm;
+    }
+
+    private NavigationPointProperty NavPoint(string name, Vector3 position, float yaw, params LevelStateTag[] stages)
+    {
+        GameObject go = New(name, position);
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        NavigationPointProperty nav = go.AddComponent<NavigationPointProperty>();
+        go.AddComponent<InteractableObject>();
+        nav.NavigationPointId = name;
+        nav.teleportPosition = new GameObject("TeleportPosition").transform;
+        nav.teleportPosition.SetParent(go.transform, false);
+        nav.teleportPosition.localRotation = Quaternion.Euler(0f, yaw, 0f);
+        nav.footStepIcon = new GameObject("FootStepIcon");
+        nav.footStepIcon.transform.SetParent(go.transform, false);
+        nav.levelStateSupported.AddRange(stages);
+        return nav;
+    }
+
+    private static NavigationPointProperty CurrentNavPoint()
+    {
+        return Object.FindObjectsOfType<NavigationPointProperty>().First(n => n.isOccupied);
+    }
+
+    // ------------------------------------------------------------------ pointing, click, touch
+
+    [Fact]
+    public void Pointing_TargetsObjectOnRay_OutlinesIt_LaserEndsOnIt_ExitWhenItLeaves()
+    {
+        GameObject box = Make("Box", 1f, typeof(MeshRenderer), typeof(TargetableProperty));
+        Material outline = new Material((Shader)null);
+        box.GetComponent<TargetableProperty>().outlineMaterial = outline;
+        LineRenderer line = view.laser.GetComponent<LineRenderer>();
+        Aim();
+
+        Assert.Same(box, ctrl.TargetedObject);
+        Assert.True(view.laser.LaserHasTarget);
+        Assert.Equal(view.laser.targetColorStart, line.startColor);
+        Assert.Contains(outline, box.GetComponent<MeshRenderer>().sharedMaterials);
+        Vector3 hit = Ahead(0.9f);
+        Near(hit, view.reticle.transform.position);
+        Near(hit, line.GetPosition(1));
+        Near(view.laser.transform.position, line.GetPosition(0));
+        float distance = Vector3.Distance(hit, Camera.main.transform.position);
+        Assert.Equal(0.01f * distance, view.reticle.transform.localScale.x, 4);
+
+        box.transform.position += Vector3.right;
+        EngineHost.Frames(3);
+        Assert.Null(ctrl.TargetedObject);
+        Assert.False(view.laser.LaserHasTarget);
+        Assert.Equal(view.laser.colorStart, line.startColor);
+        Assert.DoesNotContain(outline, box.GetComponent<MeshRenderer>().sharedMaterials);
+        // Nothing interactable: the laser reaches out to the focus sphere around the player.
+        Assert.True(Vector3.Distance(ctrl.transform.position, view.reticle.transform.position) > 5f);
+    }
+
+    [Theory]
+    [InlineData("snap")]
+    [InlineData("home")]
+    [InlineData("zone")]
+    public void Click_GrabsPickup_CarriedOnRay_ReleaseSnapsToNearPoint_ElseReturnsHome_OrStaysInZone(string drop)
+    {
+        GameObject piece = Make("Piece", 1f, typeof(PickupProperty), typeof(SnapListener), typeof(PhotonView));
+        GameObject master = New("Jigsaw", Vector3.zero);
+        InteractionRecorder calls = master.AddComponent<InteractionRecorder>();
+        piece.GetComponent<SnapListener>().masterPuzzle = master;
+        piece.GetComponent<PhotonView>().viewID = 7001;
+        PickupProperty pickup = piece.GetComponent<PickupProperty>();
+        Vector3 home = piece.transform.position;
+        Aim();
+        Click();
+        Assert.Same(piece, ctrl.InteractedObject);
+
+        Turn(0f, 30f, 0f);
+        Vector3 carried = Ahead(1f);
+        Near(carried, piece.transform.position);
+        Vector3 snapPoint = carried + Vector3.up * 0.05f;
+        pickup.snapList.Add(carried + Vector3.up * 0.5f);
+        if (drop == "snap")
+        {
+            pickup.snapList.Add(snapPoint);
+        }
+        pickup.isInTriggerZone = drop == "zone";
+        Click();
+
+        Assert.Null(ctrl.InteractedObject);
+        Near(drop == "snap" ? snapPoint : drop == "home" ? home : carried, piece.transform.position);
+        Assert.Equal(drop == "snap" ? new[] { "OnSnapObject 7001=true" } : new string[0], calls.Calls);
+        if (drop == "snap")
+        {
+            // Taking a snapped piece off its point unsnaps it.
+            Aim();
+            Click();
+            Assert.Same(piece, ctrl.InteractedObject);
+            Assert.Equal("OnSnapObject 7001=false", calls.Calls.Last());
+        }
+    }
+
+    [Fact]
+    public void Touch_HeldObjectGetsTouchDownDeltasUp_CircularSwipeGivesSignedSteps()
+    {
+        GameObject knob = Make("Knob", 1f, typeof(TouchSwipeInCircleProperty));
+        TouchSwipeInCircleProperty swipe = knob.GetComponent<TouchSwipeInCircleProperty>();
+        List<string> log = new List<string>();
+        swipe.OnTouchEnter = () => log.Add("enter");
+        swipe.OnRotationChanged = step => log.Add(step.ToString());
+        swipe.OnTouchExitOwner += owner => log.Add("exit");
+        Aim();
+        Click();
+        Assert.Same(knob, ctrl.InteractedObject);
+        log.Clear();
+
+        Func<float, Vector2> onRim = degrees => new Vector2(0.5f + 0.3f * Mathf.Cos(degrees * Mathf.Deg2Rad), 0.5f - 0.3f * Mathf.Sin(degrees * Mathf.Deg2Rad));
+        GvrController.IsTouching = true;
+        GvrController.TouchPos = onRim(0f);
+        GvrController.TouchDown = true;
+        EngineHost.Frame();
+        for (float angle = 0f; angle <= 100f; angle += 20f)
+        {
+            GvrController.TouchPos = onRim(angle);
+            EngineHost.Frame();
+        }
+        for (float angle = 80f; angle >= -40f; angle -= 20f)
+        {
+            GvrController.TouchPos = onRim(angle);
+            EngineHost.Frame();
+        }
+        GvrController.TouchUp = true;
+        EngineHost.Frame();
+
+        // 100° anticlockwise: three 30° steps (10° left over); then 140° back: -30 four times.
+        Assert.Equal(new[] { "enter", "30", "30", "30", "-30", "-30", "-30", "-30", "exit" }, log);
+        Click();
+        Assert.Null(ctrl.InteractedObject);
+    }
+
+    // ------------------------------------------------------------------ snap turning, modes
+
+    [Theory]
+    [InlineData(0.05f, InteractionType.Default_Interaction, -45f)]
+    [InlineData(0.95f, InteractionType.Default_Interaction, 45f)]
+    [InlineData(0.05f, InteractionType.World_Interaction, 0f)]
+    public void SnapTurn_EdgeClickTurnsPlayer45InPlace_OnlyInDefaultMode_AndIsNoPress(float x, InteractionType mode, float turn)
+    {
+        GameObject button = Make("Button", 1f, typeof(ClickableButton));
+        int presses = 0;
+        button.GetComponent<ClickableButton>().OnButtonPressed += b => presses++;
+        Aim();
+        ctrl.SetInteractionType(mode);
+        Vector3 position = player.transform.position;
+
+        GvrController.IsTouching = true;
+        GvrController.TouchPos = new Vector2(x, 0.5f);
+        EngineHost.Frames(3);
+        if (turn != 0f)
+        {
+            // The edge zone shows its arrow instead of the laser, and a hidden laser targets nothing.
+            Assert.True((x < 0.5f ? view.LeftIcon : view.RightIcon).activeSelf);
+            Assert.False(view.isLaserVisible);
+            Assert.Null(ctrl.TargetedObject);
+        }
+        GvrController.ClickButtonUp = true;
+        EngineHost.Frame();
+
+        Assert.Equal(turn, DeltaAngle(0f, player.transform.eulerAngles.y), 3);
+        Near(position, player.transform.position);
+        Assert.Equal(turn == 0f ? 1 : 0, presses);
+    }
+
+    [Fact]
+    public void Mode_FirstChangeToPuzzleSetsFocusedObject_ResetGoesDefault_VisibilityAndGameControls()
+    {
+        GameObject a = New("A", Vector3.zero), b = New("B", Vector3.zero);
+        ctrl.SetInteractionType(InteractionType.Puzzle_Interaction, a);
+        ctrl.SetInteractionType(InteractionType.Puzzle_Interaction, b);
+        Assert.Same(a, ctrl.FocusedObject);
+        ctrl.SetInteractionType(InteractionType.World_Interaction, b);
+        Assert.Equal(InteractionType.World_Interaction, ControllerLogic.InteractionType);
+        Assert.Same(a, ctrl.FocusedObject);
+        ctrl.ResetInteractionType();
+        Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
+
+        ctrl.SetControllerVisible(false, true);
+        Assert.False(view.laser.gameObject.activeSelf);
+        Assert.False(view.reticle.activeSelf);
+        Assert.True(view.ControllerModel.activeSelf);
+        ctrl.SetControllerVisible(true, false);
+        Assert.True(view.laser.gameObject.activeSelf);
+        Assert.False(view.ControllerModel.activeSelf);
+
+        // Session controls: the timer, and in multiplayer the voice gauges whose bars follow the voice.
+        SoundManager sound = Singleton<SoundManager>.Instance;
+        sound.Initialize();
+        sound.CurrentSoundBackend.ConnectTo("InteractionTester", "InteractionRoom", "127.0.0.1");
+        try
+        {
+            EngineHost.Frames(5);
+            ctrl.EnableGameControls(true);
+            Assert.True(view.gameTimer.gameObject.activeSelf);
+            Assert.True(view.localPlayerGauge.activeSelf && view.remotePlayerGauge.activeSelf);
+            TeamSpeakServer.LocalClientTalks(true);
+            EngineHost.RunSeconds(1.1f);
+            Assert.True(view.localPlayerBar.activeSelf);
+            Assert.False(view.remotePlayerBar.activeSelf);
+            TeamSpeakServer.LocalClientTalks(false);
+            EngineHost.RunSeconds(1.1f);
+            Assert.False(view.localPlayerBar.activeSelf);
+
+            ctrl.DisableGameControls();
+            Assert.False(view.gameTimer.gameObject.activeSelf);
+            Assert.False(view.localPlayerGauge.activeSelf);
+            TeamSpeakServer.LocalClientTalks(true);
+            EngineHost.RunSeconds(1.1f);
+            Assert.False(view.localPlayerBar.activeSelf);
+
+            ctrl.EnableGameControls(false);
+            Assert.True(view.gameTimer.gameObject.activeSelf);
+            Assert.False(view.localPlayerGauge.activeSelf);
+        }
+        finally
+        {
+            TeamSpeakServer.LocalClientTalks(false);
+            ctrl.DisableGameControls();
+            sound.Disconnect();
+            EngineHost.Frames(2);
+        }
+    }
+
+    [Fact]
+    public void SessionFail_ResetsController_HeldItemPutBack_FocusedItemSentBack()
+    {
+        GameObject cup = Make("Cup", 1f, typeof(PickupInstantProperty));
+        Vector3 home = cup.transform.position;
+        GameObject book = New("Book", new Vector3(3f, 1f, 3f));
+        FocusableProperty focusable = book.AddComponent<FocusableProperty>();
+        int exits = 0;
+        focusable.OnFocusExitStart += () => exits++;
+        Aim();
+        Click();
+        EngineHost.Frames(3);
+        Near(Ahead(0.5f), cup.transform.position);
+        focusable.Focus();
+        EngineHost.RunSeconds(0.7f);
+        Assert.True(focusable.isFocused);
+        ctrl.SetControllerVisible(false, false);
+
+        Singleton<GameManager>.Instance.FailGameSession();
+
+        Near(home, cup.transform.position);
+        Assert.Null(ctrl.InteractedObject);
+        Assert.Null(ctrl.FocusedObject);
+        Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
+        Assert.True(view.laser.gameObject.activeSelf && view.ControllerModel.activeSelf);
+        Assert.Equal(1, exits);
+        EngineHost.RunSeconds(0.7f);
+        Near(new Vector3(3f, 1f, 3f), book.transform.position);
+    }
+
+    [Fact]
+    public void Session_StartShowsTimer_AppButtonPauseResetsControllerAndMovesToUI_ContinueComesBack()
+    {
+        GameFlowManager flow = Singleton<GameFlowManager>.Instance;
+        UIManager ui = Singleton<UIManager>.Instance;
+        flow.SwapToState(new SinglePlayerSessionState(new LevelParams(LevelSelection.Sandbox, 0)));
+        try
+        {
+            EngineHost.RunSeconds(2f);
+            Assert.True(flow.IsInState<SinglePlayerSessionState>());
+            Assert.True(view.gameTimer.gameObject.activeSelf);
+            Assert.False(view.localPlayerGauge.activeSelf);
+            NavigationPointProperty spawn = GameObject.Find("SpawnPoint").GetComponent<NavigationPointProperty>();
+            Vector3 spawned = player.transform.position;
+            Near(spawn.teleportPosition.position, spawned);
+
+            GameObject cup = Make("Cup", 1f, typeof(PickupInstantProperty));
+            Vector3 home = cup.transform.position;
+            Aim();
+            Click();
+            EngineHost.Frames(3);
+            ctrl.SetControllerVisible(false, false);
+            GvrController.AppButtonDown = true;
+            EngineHost.Frame();
+
+            Assert.True(flow.IsInState<PlayerPauseState>());
+            Near(home, cup.transform.position);
+            Assert.Null(ctrl.InteractedObject);
+            Assert.True(view.laser.gameObject.activeSelf && view.ControllerModel.activeSelf);
+            PausePanel pause = (PausePanel)ui.GetPanelForState(UIManager.UIState.Pause);
+            Near(pause.transform.position, player.transform.position);
+
+            pause.continueButton.onClick.Invoke();
+            Assert.True(flow.IsInState<SinglePlayerSessionState>());
+            Near(spawned, player.transform.position);
+        }
+        finally
+        {
+            Singleton<GameManager>.Instance.QuitGameSession();
+            EngineHost.RunSeconds(2f);
+        }
+        Assert.False(view.gameTimer.gameObject.activeSelf);
+        Assert.True(flow.IsInState<StoryCampaignState>());
+    }
+
+    // ------------------------------------------------------------------ teleport, player rig
+
+    [Fact]
+    public void Teleport_ClickMovesPlayer_ShowsNeighboursOfThisStage_BroadcastsPointReached()
+    {
+        NavigationPointProperty home = CurrentNavPoint();
+        LevelStateTag stage = Singleton<GameManager>.Instance.currentLevelStage;
+        LevelStateTag other = ((LevelStateTag[])Enum.GetValues(typeof(LevelStateTag))).First(s => s != stage);
+        GameObject managerObject = New("PuzzleManager", Vector3.zero);
+        managerObject.SetActive(false);
+        PuzzleManager manager = managerObject.AddComponent<PuzzleManager>();
+        NavigationPointProperty target = NavPoint("Target", Ahead(1f), 0f, stage);
+        target.teleportPosition.localPosition = new Vector3(0f, -1f, 2f);
+        NavigationPointProperty shown = NavPoint("Shown", new Vector3(5f, 0f, 5f), 0f, stage, other);
+        NavigationPointProperty hidden = NavPoint("Hidden", new Vector3(-5f, 0f, 5f), 0f, other);
+        foreach (NavigationPointProperty nav in new[] { target, shown, hidden })
+        {
+            nav.pManager = manager;
+        }
+        target.adjacentNavigationPoints.AddRange(new[] { shown, hidden });
+        List<string> reached = new List<string>();
+        Listener(New("Level", Vector3.zero), "OnNavigationPointReached", reached);
+        ctrl.SetInteractionType(InteractionType.World_Interaction);
+        Aim();
+        try
+        {
+            Click();
+            EngineHost.RunSeconds(0.3f);
+
+            Near(target.teleportPosition.position, player.transform.position);
+            Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
+            Assert.False(home.gameObject.activeSelf);
+            Assert.True(target.isOccupied && target.gameObject.activeSelf);
+            Assert.False(target.footStepIcon.activeSelf);
+            Assert.True(shown.gameObject.activeSelf && shown.footStepIcon.activeSelf);
+            Assert.False(hidden.gameObject.activeSelf);
+            Assert.Equal(new[] { "Target:0" }, reached);
+        }
+        finally
+        {
+            home.MoveToNavigationPoint(false, true);
+        }
+        Assert.True(home.gameObject.activeSelf);
+        Assert.False(target.gameObject.activeSelf);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Rig_SpawnsAtTutorialPointUntilTutorialDone_ThenAtNormalPoint_FacingIt(bool finishedTutorial)
+    {
+        NavigationPointProperty home = CurrentNavPoint();
+        NavigationPointProperty tutorial = NavPoint("TutorialSpawn", new Vector3(3f, 0f, 3f), 90f);
+        NavigationPointProperty normal = NavPoint("Spawn", new Vector3(-3f, 0f, 3f), 200f);
+        tutorial.isTutorialSpawnPoint = true;
+        normal.isSpawnPoint = true;
+        // The player leaves its point for one that then goes away, so it has none, as after a scene load.
+        NavigationPointProperty gone = NavPoint("Gone", new Vector3(0f, 0f, 9f), 0f);
+        gone.MoveToNavigationPoint(false, true);
+        Object.Destroy(gone.gameObject);
+        EngineHost.Frame();
+        bool wasFinished = Preferences.GetHasFinishedTutorial();
+        Preferences.SetHasFinishedTutorial(finishedTutorial);
+        try
+        {
+            player.SpawnPlayer();
+
+            NavigationPointProperty chosen = finishedTutorial ? normal : tutorial;
+            NavigationPointProperty skipped = finishedTutorial ? tutorial : normal;
+            Near(chosen.teleportPosition.position, player.transform.position);
+            Assert.Equal(0f, DeltaAngle(chosen.teleportPosition.eulerAngles.y, player.transform.eulerAngles.y), 2);
+            Assert.True(chosen.isOccupied && chosen.gameObject.activeSelf);
+            Assert.False(skipped.gameObject.activeSelf);
+        }
+        finally
+        {
+            Preferences.SetHasFinishedTutorial(wasFinished);
+            home.MoveToNavigationPoint(false, true);
+        }
+    }
+
+    [Fact]
+    public void Rig_MoveToUIAndBack_FadesBlackAndWhite_FocusSphereGrowsAndShrinks()
+    {
+        Vector3 start = player.transform.position;
+        player.MoveToUI(new Vector3(4f, 0f, 4f));
+        Near(new Vector3(4f, 0f, 4f), player.transform.position);
+        player.ResetPlayerPosition();
+        Near(start, player.transform.position);
+
+        Image fade = player.GetComponentInChildren<UI_Fade>().fadeImage;
+        player.FadeToBlack();
+        EngineHost.RunSeconds(0.5f);
+        Assert.True(fade.enabled);
+        Assert.InRange(fade.color.a, 0.3f, 0.7f);
+        EngineHost.RunSeconds(0.6f);
+        Assert.Equal(Color.black, fade.color);
+        player.FadeBlackOut();
+        EngineHost.RunSeconds(1.1f);
+        Assert.False(fade.enabled);
+        player.FadeToWhite();
+        EngineHost.RunSeconds(1.1f);
+        Assert.Equal(Color.white, fade.color);
+        player.FadeWhiteOut();
+        EngineHost.RunSeconds(1.1f);
+        Assert.False(fade.enabled);
+        Assert.Equal(0f, fade.color.a);
+
+        Transform sphere = player.transform.Find("FocusCollisionSphere");
+        player.ToggleFocusCollision(true, 1.5f);
+        EngineHost.RunSeconds(0.1f);
+        Assert.InRange(sphere.localScale.x, -2f * ctrl.PointerDistance + 0.1f, -3.3f);
+        EngineHost.RunSeconds(0.2f);
+        Assert.Equal(-3.25f, sphere.localScale.x, 4);
+        player.ToggleFocusCollision(false, 0f);
+        EngineHost.RunSeconds(0.3f);
+        Assert.Equal(-2f * ctrl.PointerDistance, sphere.localScale.x, 4);
+    }
+
+    // ------------------------------------------------------------------ held controls
+
+    [Fact]
+    public void Dial_RollWhileHeldSendsSegmentIndex_ReleaseAsksControllerForVictoryCheck()
+    {
+        GameObject dial = Make("Dial", 1f, typeof(HoldRotationProperty), typeof(PuzzleInteractableDialController), typeof(InteractionRecorder));
+        HoldRotationProperty hold = dial.GetComponent<HoldRotationProperty>();
+        hold.minAngle = 0f;
+        hold.maxAngle = 90f;
+        hold.numberOfDivisions = 9;
+        hold.rotationSensitivity = 1f;
+        PuzzleInteractableDialController puzzleControl = dial.GetComponent<PuzzleInteractableDialController>();
+        puzzleControl.InitializeController();
+        List<int> checkedValues = new List<int>();
+        puzzleControl.OnControllerValueChanged = id => checkedValues.Add(puzzleControl.currentValue);
+        List<string> calls = dial.GetComponent<InteractionRecorder>().Calls;
+        Aim();
+        Click();
+        EngineHost.Frames(3);
+        Assert.Equal(InteractionType.World_Interaction, ControllerLogic.InteractionType);
+
+        // 10° segments; a roll under minDeltaRot is a jitter; beyond maxAngle counts as maxAngle.
+        Turn(0f, 0f, 35f);
+        Turn(0f, 0f, 35.5f);
+        Turn(0f, 0f, 62f);
+        Assert.Equal(60f, dial.transform.localEulerAngles.z, 3);
+        Turn(0f, 0f, 120f);
+        Assert.Equal(80f, dial.transform.localEulerAngles.z, 3);
+        Assert.Equal(new[] { "OnClick", "UpdateValue 3", "UpdateValue 6", "UpdateValue 8" }, calls);
+
+        Click();
+        Assert.Equal(new[] { 8 }, checkedValues);
+        Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
+    }
+
+    [Fact]
+    public void Slider_SmallYawStepsMoveHandleBetweenEnds_JumpsIgnored_ReleaseReportsIndex()
+    {
+        Vector3 start = Ahead(1f);
+        GameObject handle = Make("Handle", 1f, typeof(SliderProperty), typeof(PuzzleInteractableSliderController));
+        SliderProperty slider = handle.GetComponent<SliderProperty>();
+        PuzzleInteractableSliderController puzzleControl = handle.GetComponent<PuzzleInteractableSliderController>();
+        puzzleControl.startPos = New("Start", start).transform;
+        puzzleControl.endPos = New("End", start + Vector3.right * 0.5f).transform;
+        puzzleControl.InitializeController();
+        List<int> checkedValues = new List<int>();
+        puzzleControl.OnControllerValueChanged = id => checkedValues.Add(puzzleControl.currentValue);
+        Aim();
+        Click();
+        EngineHost.Frames(3);
+
+        // 45° of motion over 5 divisions: 9° a step; 21° in 1.5° steps is two steps.
+        for (int i = 1; i <= 14; i++)
+        {
+            Turn(0f, 1.5f * i, 0f);
+        }
+        Assert.Equal(2, slider.currentIndex);
+        Near(start + Vector3.right * 0.2f, handle.transform.position);
+        Turn(0f, 40f, 0f);
+        Assert.Equal(2, slider.currentIndex);
+        for (int i = 1; i <= 40; i++)
+        {
+            Turn(0f, 40f + 1.5f * i, 0f);
+        }
+        Assert.Equal(5, slider.currentIndex);
+        Near(start + Vector3.right * 0.5f, handle.transform.position);
+
+        Click();
+        Assert.Equal(new[] { 5 }, checkedValues);
+        Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
+    }
+
+    [Fact]
+    public void Inspect_ClickBringsItBeforeCamera_HidesController_YawSpinsIt_ClickPutsItBack()
+    {
+        GameObject pad = Make("Infopad", 1f, typeof(InspectableProperty));
+        InspectableProperty inspect = pad.GetComponent<InspectableProperty>();
+        inspect.localAxisOfRotation = InspectableProperty.AxisOfRotation.Up;
+        Vector3 home = pad.transform.position;
+        Transform head = Camera.main.transform;
+        Aim();
+        Click();
+        Assert.False(view.ControllerModel.activeSelf);
+        EngineHost.RunSeconds(0.7f);
+
+        Assert.True(inspect.isFocused);
+        Assert.Equal(InteractionType.Inspect_Interaction, ControllerLogic.InteractionType);
+        Assert.Same(pad, ctrl.InteractedObject);
+        Vector3 flatForward = new Vector3(head.forward.x, 0f, head.forward.z).normalized;
+        Near(head.position + flatForward * inspect.focusDistance, pad.transform.position);
+        float facing = pad.transform.eulerAngles.y;
+        GvrController.Orientation = Quaternion.Euler(0f, 10f, 0f);
+        EngineHost.Frames(3);
+        Assert.Equal(-50f, DeltaAngle(facing, pad.transform.eulerAngles.y), 2);
+
+        Click();
+        EngineHost.RunSeconds(0.7f);
+        Assert.False(inspect.isFocused);
+        Near(home, pad.transform.position);
+        Assert.True(view.ControllerModel.activeSelf);
+        Assert.Null(ctrl.InteractedObject);
+        Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
+    }
+
+    [Fact]
+    public void Focus_ClickFocusesBeforePlayer_FocusedItemIsNoTarget_ClickOnFocusSphereSendsItBack()
+    {
+        GameObject chest = Make("Chest", 1f, typeof(FocusableProperty));
+        FocusableProperty focusable = chest.GetComponent<FocusableProperty>();
+        Vector3 home = chest.transform.position;
+        Aim();
+        Click();
+        Assert.Equal(InteractionType.Puzzle_Interaction, ControllerLogic.InteractionType);
+        Assert.Same(chest, ctrl.FocusedObject);
+        EngineHost.RunSeconds(0.7f);
+        Assert.True(focusable.isFocused);
+        // Arrived: the pointer is free again, and the focused item itself is never a target.
+        Assert.Null(ctrl.InteractedObject);
+        ctrl.transform.rotation = Quaternion.LookRotation(chest.transform.position - ctrl.transform.position);
+        EngineHost.Frames(3);
+        Assert.Null(ctrl.TargetedObject);
+        Assert.True(Vector3.Distance(chest.transform.position, view.reticle.transform.position) < 0.2f);
+
+        ctrl.transform.localRotation = Quaternion.identity;
+        EngineHost.Frames(3);
+        Click();
+        Assert.Null(ctrl.FocusedObject);
+        Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
+        EngineHost.RunSeconds(0.7f);
+        Assert.False(focusable.isTranstitioning);
+        Near(home, chest.transform.position);
+    }
+
+    [Fact]
+    public void SlideRotation_ClickFocuses_RollStepsObjectAndZone_ReleaseReportsFinalZone()
+    {
+        GameObject wheel = Make("Wheel", 1f, typeof(MeshRenderer), typeof(TargetableProperty), typeof(SlideRotationProperty));
+        Material outline = new Material((Shader)null);
+        wheel.GetComponent<TargetableProperty>().outlineMaterial = outline;
+        SlideRotationProperty slide = wheel.GetComponent<SlideRotationProperty>();
+        slide.snapDivisionSizes = 1f;
+        slide.rotateOnAxis = RotationAxis.Z;
+        List<string> zones = new List<string>();
+        slide.OnRotationZoneChanged = (zone, unfocus) => zones.Add(zone + (unfocus ? " unfocus" : ""));
+        Aim();
+        Click();
+        Assert.Equal(InteractionType.Puzzle_Interaction, ControllerLogic.InteractionType);
+
+        Turn(0f, 0f, 10f);
+        Turn(0f, 0f, 12f);
+        Turn(0f, 0f, 20f);
+        Turn(0f, 0f, 12f);
+        Assert.Equal(new[] { "1", "2", "1" }, zones);
+        Assert.Equal(2f, wheel.transform.localEulerAngles.z, 2);
+        Assert.False(view.laser.gameObject.activeSelf);
+        Assert.Contains(outline, wheel.GetComponent<MeshRenderer>().sharedMaterials);
+
+        Click();
+        Assert.Equal("1 unfocus", zones.Last());
+        Assert.Null(ctrl.InteractedObject);
+        Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
+        Assert.True(view.laser.gameObject.activeSelf);
+        Assert.DoesNotContain(outline, wheel.GetComponent<MeshRenderer>().sharedMaterials);
+    }
+
+    [Fact]
+    public void PickupRotation_CarriedObjectKeepsItsFixedWorldRotation()
+    {
+        GameObject key = Make("Key", 1f, typeof(PickupProperty), typeof(PickupRotationProperty));
+        key.GetComponent<PickupRotationProperty>().pickupRotation = new Vector3(0f, 90f, 0f);
+        key.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
+        Aim();
+        Click();
+        Assert.True(Quaternion.Angle(Quaternion.Euler(0f, 90f, 0f), key.transform.rotation) < 0.01f);
+
+        key.transform.rotation = Quaternion.Euler(0f, 0f, 45f);
+        Turn(0f, 20f, 0f);
+        Assert.True(Quaternion.Angle(Quaternion.Euler(0f, 90f, 0f), key.transform.rotation) < 0.01f);
+        Near(Ahead(1f), key.transform.position);
+    }
+
+    [Fact]
+    public void SwipeFling_TurnsOnlyAfterFingerLifts_SlowingToAStop()
+    {
+        GameObject globe = Make("Globe", 1f, typeof(TouchFixedRotatableProperty));
+        Aim();
+        Click();
+        GvrController.IsTouching = true;
+        GvrController.TouchPos = new Vector2(0.55f, 0.5f);
+        EngineHost.Frames(3);
+        Assert.Equal(Quaternion.identity, globe.transform.rotation);
+
+        GvrController.TouchPos = new Vector2(0.6f, 0.5f);
+        GvrController.TouchUp = true;
+        EngineHost.Frame();
+        GvrController.IsTouching = false;
+        EngineHost.RunSeconds(0.5f);
+        float firstHalf = DeltaAngle(0f, globe.transform.eulerAngles.y);
+        EngineHost.RunSeconds(1f);
+        float whole = DeltaAngle(0f, globe.transform.eulerAngles.y);
+        EngineHost.RunSeconds(0.5f);
+
+        // A rightward swipe spins it about the controller's up, against the swipe, fading out.
+        Assert.True(firstHalf < -20f, "first half " + firstHalf);
+        Assert.True(Mathf.Abs(whole - firstHalf) < Mathf.Abs(firstHalf) / 2f, "whole " + whole);
+        Assert.Equal(whole, DeltaAngle(0f, globe.transform.eulerAngles.y), 3);
+    }
+
+    // ------------------------------------------------------------------ click relays
+
+    [Fact]
+    public void ClickRelays_Button_PlayMakerClick_Event_SnapRotate_UIButtonAfterPunch()
+    {
+        uint clickSound = AK.EVENTS.PLAY_GENERAL_UI_BUTTON;
+        Func<GameObject, int> sounds = go => AkSoundEngine.PostedEvents.Count(e => Equals(e.Event, clickSound) && e.GameObject == go);
+
+        GameObject button = Make("Projector", 1f, typeof(ClickableButton));
+        List<ClickableButton> pressed = new List<ClickableButton>();
+        button.GetComponent<ClickableButton>().OnButtonPressed += pressed.Add;
+        Aim();
+        Click();
+        Assert.Equal(new[] { button.GetComponent<ClickableButton>() }, pressed);
+        Assert.Equal(1, sounds(button));
+        button.SetActive(false);
+
+        // PlayMaker click: the FSM gets OnClick, no default sound, nothing held.
+        List<string> fsmLog = new List<string>();
+        GameObject lever = Make("Lever", 1f, typeof(PMClickableProperty));
+        Listener(lever, "OnClick", fsmLog);
+        Aim();
+        Click();
+        Assert.Single(fsmLog);
+        Assert.Equal(0, sounds(lever));
+        Assert.Null(ctrl.InteractedObject);
+        lever.SetActive(false);
+
+        // Without an FSM the click is an OnClick message: a snapped jigsaw piece asks to be rotated.
+        GameObject piece = Make("Piece", 1f, typeof(PMClickableProperty), typeof(SnapListener), typeof(PhotonView));
+        GameObject master = New("Jigsaw", Vector3.zero);
+        List<string> masterCalls = master.AddComponent<InteractionRecorder>().Calls;
+        SnapListener snap = piece.GetComponent<SnapListener>();
+        snap.masterPuzzle = master;
+        piece.GetComponent<PhotonView>().viewID = 7002;
+        Aim();
+        Click();
+        snap.snapedPiece = true;
+        Click();
+        Assert.Equal(new[] { "OnRotatePiece 7002" }, masterCalls);
+        piece.SetActive(false);
+
+        // PMEventProperty: the configured event with the FSM's object name and the parameter.
+        List<string> eventLog = new List<string>();
+        GameObject panel = New("ValvePanel", Vector3.zero);
+        GameObject valve = Make("Valve", 1f, typeof(PMEventProperty));
+        PMEventProperty relay = valve.GetComponent<PMEventProperty>();
+        relay.fsmToInvoke = Listener(panel, "Turn", eventLog);
+        relay.eventToSend = "Turn";
+        relay.parameter = 3;
+        Aim();
+        Click();
+        Assert.Equal(new[] { "ValvePanel:3" }, eventLog);
+        relay.enabled = false;
+        Aim();
+        Click();
+        Assert.Single(eventLog);
+        valve.SetActive(false);
+
+        // UIButtonProperty: the Button's onClick fires once the punch is over, once, while interactable.
+        GameObject uiButton = New("UIButton", Ahead(1f));
+        uiButton.AddComponent<RectTransform>();
+        uiButton.transform.position = Ahead(1f);
+        uiButton.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        Button ui = uiButton.AddComponent<Button>();
+        uiButton.AddComponent<UIButtonProperty>();
+        uiButton.AddComponent<InteractableObject>();
+        int clicks = 0;
+        ui.onClick.AddListener(() => clicks++);
+        EngineHost.RunSeconds(0.3f);
+        Assert.Equal(1.1f, uiButton.transform.localScale.x, 3);
+        Click();
+        EngineHost.RunSeconds(0.2f);
+        Click();
+        Assert.Equal(0, clicks);
+        EngineHost.RunSeconds(0.4f);
+        Assert.Equal(1, clicks);
+        ui.interactable = false;
+        Click();
+        EngineHost.RunSeconds(0.6f);
+        Assert.Equal(1, clicks);
+        Assert.Null(ctrl.InteractedObject);
+    }
+
+    [Fact]
+    public void SelectionLetGo_TweensBackThenCallsBack_ResetsModeAndFocusSphere()
+    {
+        GameObject tool = New("Tool", new Vector3(1f, 1f, 1f));
+        SelectionProperties selection = tool.AddComponent<SelectionProperties>();
+        List<string> calls = tool.AddComponent<InteractionRecorder>().Calls;
+        ctrl.SetInteractionType(InteractionType.World_Interaction);
+        selection.LetGoOfObject(new Vector3(2f, 1f, 1f), Quaternion.Euler(0f, 90f, 0f), "OnClick");
+        Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
+        EngineHost.RunSeconds(0.5f);
+        Assert.Empty(calls);
+        EngineHost.RunSeconds(0.6f);
+        Near(new Vector3(2f, 1f, 1f), tool.transform.position);
+        Assert.Equal(90f, tool.transform.eulerAngles.y, 2);
+        Assert.Equal(new[] { "OnClick" }, calls);
+        Assert.Equal(-2f * ctrl.PointerDistance, player.transform.Find("FocusCollisionSphere").localScale.x, 4);
+    }
+
+    [Fact]
+    public void LightSwitch_ClickFlipsSwitchOnPuzzle_DisablerLocksSwitchesOncePuzzleIsOver()
+    {
+        PuzzleLights lights = New("PuzzleLights", Vector3.zero).AddComponent<PuzzleLights>();
+        lights.Switches = New("Switches", Vector3.zero);
+        GameObject lever = Make("Switch0", 1f, typeof(PMClickableProperty), typeof(SwitchInteraction), typeof(SwitchContainer));
+        SwitchContainer state = lever.GetComponent<SwitchContainer>();
+        state.onLight = New("On", Vector3.zero);
+        state.offLight = New("Off", Vector3.zero);
+        lights.switches = new[] { lever };
+        lever.GetComponent<SwitchInteraction>().SwitchPanel = lights;
+        SwitchDisabler disabler = New("Disabler", Vector3.zero).AddComponent<SwitchDisabler>();
+        disabler.Switches.Add(lever);
+        Aim();
+        Click();
+        Assert.Equal(SwitchContainer.SwitchStates.on, state.switchState);
+        Assert.True(state.onLight.activeSelf);
+        Assert.False(state.offLight.activeSelf);
+        Click();
+        Assert.Equal(SwitchContainer.SwitchStates.off, state.switchState);
+        Assert.True(state.offLight.activeSelf);
+
+        SwitchDisabler.isPuzzle2Over = true;
+        try
+        {
+            EngineHost.Frames(3);
+            Assert.False(lever.GetComponent<Collider>().enabled);
+            Assert.Null(ctrl.TargetedObject);
+            Click();
+            Assert.Equal(SwitchContainer.SwitchStates.off, state.switchState);
+        }
+        finally
+        {
+            SwitchDisabler.isPuzzle2Over = false;
+        }
+    }
+
+    // ------------------------------------------------------------------ hint, sandboxes
+
+    [Fact]
+    public void ControllerDetection_ShowsConnectionStateUntilConnected()
+    {
+        GameObject hint = New("ControllerHint", Vector3.zero);
+        Text text = hint.AddComponent<Text>();
+        hint.AddComponent<ControllerDetection>();
+        GvrController.State = GvrConnectionState.Connecting;
+        try
+        {
+            EngineHost.Frames(2);
+            Assert.Equal("Connecting", text.text);
+            Assert.True(hint.activeSelf);
+            GvrController.State = GvrConnectionState.Connected;
+            EngineHost.Frame();
+            Assert.False(hint.activeSelf);
+        }
+        finally
+        {
+            GvrController.State = GvrConnectionState.Connected;
+        }
+    }
+
+    [Fact]
+    public void Sandboxes_TouchFliesForward_AppButtonPlacesObjectAhead_ClicksOpenTheRoomStepByStep()
+    {
+        GameObject flyer = New("MoveCamera", Vector3.zero);
+        flyer.AddComponent<MoveCamera>();
+        Vector3 start = player.transform.position;
+        Vector3 forward = Camera.main.transform.forward;
+        GvrController.IsTouching = true;
+        GvrController.TouchPos = new Vector2(0.5f, 0.5f);
+        EngineHost.RunSeconds(0.5f);
+        GvrController.IsTouching = false;
+        EngineHost.Frames(3);
+        Near(start + forward * 0.5f, player.transform.position, 0.05f);
+        flyer.SetActive(false);
+
+        GameObject toMove = New("Placed", new Vector3(5f, 0f, 5f));
+        SandboxTest placer = New("SandboxTest", Vector3.zero).AddComponent<SandboxTest>();
+        placer.toMove = toMove;
+        placer.rotateTo = new Vector3(0f, 30f, 0f);
+        EngineHost.Frame();
+        GvrController.AppButtonDown = true;
+        EngineHost.Frame();
+        EngineHost.RunSeconds(0.6f);
+        Transform head = Camera.main.transform;
+        Vector3 flat = new Vector3(head.forward.x, 0f, head.forward.z).normalized;
+        Near(head.position + flat, toMove.transform.position);
+        Assert.Equal(0f, DeltaAngle(Mathf.Atan2(-flat.x, -flat.z) * Mathf.Rad2Deg + 30f, toMove.transform.eulerAngles.y), 2);
+
+        WwiseGvrAudioRoom room = New("AudioRoom", Vector3.zero).AddComponent<WwiseGvrAudioRoom>();
+        room.size = new Vector3(10f, 4f, 10f);
+        GameObject clicker = Make("RoomButton", 1f, typeof(PMClickableProperty), typeof(RoomTransitionsSandbox));
+        RoomTransitionsSandbox sandbox = clicker.GetComponent<RoomTransitionsSandbox>();
+        sandbox.WWaudioRoom = room;
+        sandbox.floor = New("Floor", Vector3.zero);
+        sandbox.rightWall = New("RightWall", new Vector3(5f, 0f, 0f));
+        sandbox.backWall = New("BackWall", new Vector3(0f, 0f, -5f));
+        Aim();
+        for (int i = 0; i < 5; i++)
+        {
+            Click();
+        }
+        EngineHost.RunSeconds(4.1f);
+
+        Assert.Equal(5, sandbox.interactionIndex);
+        Near(new Vector3(17f, 11f, 17f), room.size);
+        Near(new Vector3(3.5f, -3.5f, 3.5f), room.transform.position);
+        Assert.Equal(WwiseGvrAudioRoom.SurfaceMaterial.Transparent, room.floor);
+        Assert.Equal(WwiseGvrAudioRoom.SurfaceMaterial.Transparent, room.rightWall);
+        Assert.Equal(WwiseGvrAudioRoom.SurfaceMaterial.Transparent, room.backWall);
+        Assert.False(sandbox.rightWall.activeSelf);
+        Near(new Vector3(0f, -7f, 0f), sandbox.floor.transform.position);
+        Near(new Vector3(0f, 0f, 2f), sandbox.backWall.transform.position);
+    }
+}
+
+/// <summary>Receives the messages the properties and listeners send to an object.</summary>
+public class InteractionRecorder : MonoBehaviour
+{
+    public readonly List<string> Calls = new List<string>();
+
+    public void OnClick() { Calls.Add("OnClick"); }
+    public void UpdateValue(int index) { Calls.Add("UpdateValue " + index); }
+    public void OnSnapObject(string state) { Calls.Add("OnSnapObject " + state); }
+    public void OnRotatePiece(int viewId) { Calls.Add("OnRotatePiece " + viewId); }
+}
+
+/// <summary>FSM action that notes the event data the FSM was entered with.</summary>
+public class CaptureEventData : FsmStateAction
+{
+    public List<string> Log;
+
+    public override void OnEnter()
+    {
+        Log.Add(HutongGames.PlayMaker.Fsm.EventData.StringData + ":" + HutongGames.PlayMaker.Fsm.EventData.IntData);
+        Finish();
+    }
+}
