@@ -109,7 +109,7 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
             // Out-of-range input is clamped first, so 1.5 is stored as 1 and -0.2 as 0.
             opponentVolume = UnityEngine.Mathf.Clamp (value, 0f, 1f);//input should be 0..1 but in TS is defined from -8 to 8
             // Maps the clamped 0..1 value linearly onto -8..8: 0 gives -8, 0.5 gives 0, 1 gives 8.
-            var targetLinearVal = -8f + 8f * opponentVolume;
+            var targetLinearVal = -8f + 16f * opponentVolume;
             ts3_client.SetClientVolumeModifier(opClientId, targetLinearVal);
         }
     }

@@ -299,7 +299,7 @@ public class FoundationTests : System.IDisposable
         LookAtCamera idle = Make("Idle").AddComponent<LookAtCamera>();
         idle.isLacActive = false;
 
-        EngineHost.Frame();
+        EngineHost.Frames(2); // at least one physics step
 
         Near(Vector3.right, plain.transform.forward);
         Near(Vector3.back, turned.transform.forward);

@@ -43,6 +43,12 @@ public class InteractionTests : IDisposable
         GvrController.Orientation = Quaternion.identity;
         ctrl.transform.localRotation = Quaternion.identity;
         FreeController();
+        Transform sphere = player.transform.Find("FocusCollisionSphere");
+        if (sphere.localScale.x != -2f * ctrl.PointerDistance)
+        {
+            player.ToggleFocusCollision(false, 0f);
+            EngineHost.RunSeconds(0.3f);
+        }
         player.transform.position = playerPosition;
         player.transform.rotation = playerRotation;
         EngineHost.Frames(2);
@@ -242,12 +248,12 @@ public class InteractionTests : IDisposable
         GvrController.TouchPos = onRim(0f);
         GvrController.TouchDown = true;
         EngineHost.Frame();
-        for (float angle = 0f; angle <= 100f; angle += 20f)
+        for (float angle = 0f; angle <= 200f; angle += 20f)
         {
             GvrController.TouchPos = onRim(angle);
             EngineHost.Frame();
         }
-        for (float angle = 80f; angle >= -40f; angle -= 20f)
+        for (float angle = 180f; angle >= 20f; angle -= 20f)
         {
             GvrController.TouchPos = onRim(angle);
             EngineHost.Frame();
@@ -255,8 +261,9 @@ public class InteractionTests : IDisposable
         GvrController.TouchUp = true;
         EngineHost.Frame();
 
-        // 100° anticlockwise: three 30° steps (10° left over); then 140° back: -30 four times.
-        Assert.Equal(new[] { "enter", "30", "30", "30", "-30", "-30", "-30", "-30", "exit" }, log);
+        // 200° anticlockwise, across the pad's left side: six 30° steps (20° left over); then
+        // 180° back: -30 five times.
+        Assert.Equal(new[] { "enter", "30", "30", "30", "30", "30", "30", "-30", "-30", "-30", "-30", "-30", "exit" }, log);
         Click();
         Assert.Null(ctrl.InteractedObject);
     }

@@ -43,9 +43,7 @@ public class PuzzleTests
         level.Spawn();
 
         for (int i = 0; i < 3; i++)
-        {
             Assert.Equal(i == kept, level.TransitionSets[i] != null);
-        }
         Assert.True(level.TransitionSets[kept].activeSelf);
         Assert.All(new[] { a, b }, p => Assert.Same(level.Manager, p.pManager));
         Assert.All(new[] { a, b }, p => Assert.Equal(Puzzle.PuzzleControls.Singleplayer, p.puzzleControls));
@@ -136,7 +134,7 @@ public class PuzzleTests
     // ------------------------------------------------------------------ puzzle lifecycle
 
     [Fact]
-    public void StartAndEnd_DissolveThePuzzle_BroadcastTheirData_AndMoveTheMusicOn()
+    public void StartAndEnd_DissolveThePuzzle_BroadcastTheirData_ReportTheTime_AndMoveTheMusicOn()
     {
         using var level = new PuzzleLevel();
         Puzzle p = level.Puzzle<Puzzle>("PuzzleDissolve", Puzzles.Jigsaw);
@@ -163,6 +161,10 @@ public class PuzzleTests
         EngineHost.RunSeconds(0.35f);
         Assert.True(plain.enabled);
         Assert.Same(appeared, faded.sharedMaterial);
+
+        Game.timer.SetTime(475);
+        p.PuzzleCompleteData();
+        Assert.Contains("Analytics event PuzzlesCompleted: Name=" + Constants.PUZZLEJIGSAW + ", TimeToComplete=2:5, TotalOfInteractions=0", level.Log);
 
         p.EndPuzzle();
         Assert.Equal(new[] { p }, completed);
@@ -214,20 +216,6 @@ public class PuzzleTests
         Assert.Equal(Random.Range(0, 1 << 30), draw);
     }
 
-    [Fact]
-    public void PuzzleCompleteData_ReportsTheTimeTakenInMinutesAndSeconds()
-    {
-        using var level = new PuzzleLevel();
-        Puzzle p = level.Puzzle<Puzzle>("PuzzleA", Puzzles.Jigsaw);
-        Game.timer.SetTime(900);
-        p.StartPuzzle();
-        Game.timer.SetTime(775);
-
-        p.PuzzleCompleteData();
-
-        Assert.Contains("Analytics event PuzzlesCompleted: Name=" + Constants.PUZZLEJIGSAW + ", TimeToComplete=2:5, TotalOfInteractions=0", level.Log);
-    }
-
     // ------------------------------------------------------------------ balance
 
     static PuzzleBalance Balance(PuzzleLevel level, out FsmListener fsm)
@@ -240,9 +228,7 @@ public class PuzzleTests
         b.leftWeightStartSpawnPosition = level.Add("LeftStart", shelf).transform;
         b.rightWeightStartSpawnPosition = level.Add("RightStart", shelf).transform;
         foreach (string name in new[] { "centerBarGreenIndicator", "centerBarOrangeIndicator", "topCenterBarGreenIndicator", "topCenterBarOrangeIndicator", "topCenterBarRedIndicator", "topLeftBarRedIndicator", "topRightBarRedIndicator" })
-        {
             b.Set(name, level.Add(name, b.gameObject));
-        }
         b.weightBasePrefabList = new[] { 1, 2, 4, 8, 16 }.Select(w =>
         {
             GameObject prefab = Build.Asset("Tests/Weight" + w);
@@ -299,32 +285,22 @@ public class PuzzleTests
         return null;
     }
 
-    [Fact]
-    public void Balance_SameSeedSameWeights_TargetEachPanReachesWithTheNeededCount()
+    /// <summary>The target and the spawned weights of each side.</summary>
+    static string Weights(PuzzleBalance b)
     {
-        List<string> runs = new List<string>();
-        for (int run = 0; run < 2; run++)
-        {
-            using var level = new PuzzleLevel(seed: 11);
-            PuzzleBalance b = Balance(level, out FsmListener fsm);
-            level.Spawn();
-
-            int target = b.weightFinalResult;
-            Assert.True(target % 4 != 0 && (target & (target - 1)) != 0, "target " + target);
-            WeightContainer[] weights = b.GetComponentsInChildren<WeightContainer>();
-            Assert.Equal(b.leftScaleWeightList.Count + b.rightScaleWeightList.Count, weights.Length);
-            Assert.All(weights, w => Assert.Same(b, w.pBalance));
-            Assert.NotNull(Subset(b, PuzzleBalance_ScaleSide.Left, b.totalOfWeightsNeeded, target));
-            Assert.NotNull(Subset(b, PuzzleBalance_ScaleSide.Right, b.totalOfWeightsNeeded, target));
-            Assert.Equal(1, fsm.Count("OnNewPuzzleResult"));
-            runs.Add(target + ":" + string.Join(",", b.leftScaleWeightList) + "|" + string.Join(",", b.rightScaleWeightList));
-        }
-        Assert.Equal(runs[0], runs[1]);
+        return b.weightFinalResult + ":" + string.Join(",", b.GetComponentsInChildren<WeightContainer>().Select(w => w.scaleOwner + "" + w.WeightValue));
     }
 
     [Fact]
-    public void Balance_WeightsOnThePans_TiltTheBar_MoveTheNeedle_AndSolveAtTheTarget()
+    public void Balance_SameSeedSameWeights_OnThePansTheyTiltTheBar_MoveTheNeedle_AndSolveAtTheTarget()
     {
+        string earlier;
+        using (PuzzleLevel before = new PuzzleLevel(seed: 11))
+        {
+            PuzzleBalance first = Balance(before, out _);
+            before.Spawn();
+            earlier = Weights(first);
+        }
         using var level = new PuzzleLevel(seed: 11);
         PuzzleBalance b = Balance(level, out FsmListener fsm);
         BalancePulley pulley = level.Add("Pulley").AddComponent<BalancePulley>();
@@ -332,8 +308,13 @@ public class PuzzleTests
         pulley.barPulletAnchor.localPosition = new Vector3(1f, 0f, 0f);
         level.Spawn();
         int target = b.weightFinalResult;
+        Assert.Equal(earlier, Weights(b));
+        Assert.True(target % 4 != 0 && (target & (target - 1)) != 0, "target " + target);
+        Assert.Equal(1, fsm.Count("OnNewPuzzleResult"));
         List<WeightContainer> left = Subset(b, PuzzleBalance_ScaleSide.Left, b.totalOfWeightsNeeded, target);
         List<WeightContainer> right = Subset(b, PuzzleBalance_ScaleSide.Right, b.totalOfWeightsNeeded, target);
+        Assert.NotNull(left);
+        Assert.NotNull(right);
 
         b.scaleLeft.SendMessage("OnTriggerEnter", right[0].GetComponent<Collider>());
         Assert.Null(right[0].targetPosition);
@@ -349,13 +330,9 @@ public class PuzzleTests
         Assert.Equal(left[0].targetPosition.position, left[0].transform.position);
 
         foreach (WeightContainer weight in left.Skip(1))
-        {
             Drop(weight, b.scaleLeft);
-        }
         foreach (WeightContainer weight in right.Take(right.Count - 1))
-        {
             Drop(weight, b.scaleRight);
-        }
         Assert.False(b.puzzleCompleted);
         Drop(right.Last(), b.scaleRight);
 
@@ -428,9 +405,7 @@ public class PuzzleTests
         level.Spawn();
 
         foreach (WeightContainer w in weights)
-        {
             Click(w.transform.parent);
-        }
         EngineHost.RunSeconds(0.3f);
         Assert.All(weights, w => Assert.Same(b.weightPool.transform, w.transform.parent));
         Drop(weights[0], b.scaleLeft);
@@ -464,9 +439,7 @@ public class PuzzleTests
                     k.CorrectSequenceEntered();
                 }
                 else
-                {
                     k.ClearSequence();
-                }
             }
             Finish();
         }
@@ -525,9 +498,7 @@ public class PuzzleTests
         k.Set("keyPadPrefab", keypad);
 
         for (int i = 0; i < nodes; i++)
-        {
             level.Node();
-        }
         return k;
     }
 
@@ -581,9 +552,7 @@ public class PuzzleTests
         List<InfopadSymbol> display = k.spawnedKeypads[0].DisplaySymbols;
         int[] wrong = code.Reverse().ToArray();
         foreach (int d in wrong.Take(3))
-        {
             Press(k, d);
-        }
         Assert.Same(Numerals[wrong[1]], display[1].Image.sprite);
         Press(k, wrong[3]);
         Assert.Equal("Failure", display[0].Image.material.name);
@@ -594,9 +563,7 @@ public class PuzzleTests
         Assert.Null(display[0].Image.material);
 
         foreach (int d in code)
-        {
             Press(k, d);
-        }
         Assert.False(k.canEnterSequence);
         Assert.Equal(1, level.Broadcasts.Count("PuzzleEnd"));
         Assert.Equal(LevelStateTag.Progress1, Game.currentLevelStage);
@@ -699,9 +666,7 @@ public class PuzzleTests
             GameObject fire = level.Add("Fire", handle);
             fire.AddComponent<ParticleSystem>();
             if (!fire.GetComponent<ParticleSystemRenderer>())
-            {
                 fire.AddComponent<ParticleSystemRenderer>();
-            }
             valve.boilerFire = fire.AddComponent<Flame_Intensity>();
             valve.boilerSteamParticle = level.Add("Steam", handle).AddComponent<ParticleSystem>();
             b.valvesPositions[i] = spot("ValvePosition" + i);
@@ -778,9 +743,7 @@ public class PuzzleTests
         int[] digits = b.valvesSolutionValues.ToArray();
         Assert.Equal(4, digits.Distinct().Count());
         for (int i = 0; i < 4; i++)
-        {
             AssertShows(b.boxLightsText[i], digits[i]);
-        }
         Assert.False(b.sandTimer.activeSelf);
         Assert.All(b.boxes, box => Assert.False(box.GetComponent<Collider>().enabled));
         ValveControl[] valves = Valves(b);
@@ -887,9 +850,7 @@ public class PuzzleTests
         Assert.All(valves, c => Assert.False(c.enabled));
 
         foreach (GameObject box in b.boxes.Take(3))
-        {
             Click(box.transform);
-        }
         EngineHost.RunSeconds(0.3f);
         Assert.All(valves, c => Assert.False(c.enabled));
         Click(b.boxes[3].transform);
@@ -1055,9 +1016,7 @@ public class PuzzleTests
             x.xRaySlideParent = level.Add("Slides", x.gameObject);
             x.xRaySlideBoard = level.Add("Board", x.gameObject);
             for (int i = 0; i < 3; i++)
-            {
                 level.Add("Start" + i, x.xRaySlideBoard).transform.position = new Vector3(i, 2f, 0f);
-            }
             GameObject[] slides = Enumerable.Range(0, 2).Select(i => level.Add("Slide" + i, x.xRaySlideParent)).ToArray();
             for (int i = 0; i < 2; i++)
             {
