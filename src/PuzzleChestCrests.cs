@@ -10,6 +10,7 @@ using System.Collections.Generic;
 /// </summary>
 public class PuzzleChestCrests : Puzzle
 {
+    /// <summary>The mottos a ring and a crest can carry.</summary>
     public enum Mottos
     {
         Fortitudo,
@@ -22,6 +23,7 @@ public class PuzzleChestCrests : Puzzle
         Sapientia
     }
 
+    /// <summary>The icons on a ring's slots and on the crests.</summary>
     public enum Icons
     {
         Lion,

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class PuzzleSlidingBlocks : Puzzle
 {
+    /// <summary>The ways the block can slide.</summary>
     public enum Directions
     {
         idle,

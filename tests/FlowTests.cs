@@ -52,8 +52,9 @@ public class FlowTests : IDisposable
 
         GameFlowManager.TutorialFinished(false);
         Assert.True(Flow.IsInState<OnboardingState>());
-        Preferences.SetHasFinishedTutorial(true);
+        Assert.False(Preferences.GetHasFinishedTutorial());
         GameFlowManager.TutorialFinished(true);
+        Assert.True(Preferences.GetHasFinishedTutorial());
         Assert.True(Flow.IsInState<MainMenuState>());
         Assert.Equal(State.MainMenu, UI.GetCurrentState());
         NoExceptions();
@@ -191,7 +192,7 @@ public class FlowTests : IDisposable
             Assert.True(Flow.IsInState<VideoState>());
             RewardVideo video = Panel<RewardVideo>(State.Video);
             Assert.True(video.isStory);
-            Assert.EndsWith("/MEM_Class_Bullies_Girl.mp4", video.VPT_sphere.videoURL);
+            Assert.Equal("jar:file://" + Application.dataPath + "!/assets/Videos/MEM_Class_Bullies_Girl.mp4", video.VPT_sphere.videoURL);
             EngineHost.RunSeconds(7.5f);
 
             Assert.True(Flow.IsInState<QuestionsState>());

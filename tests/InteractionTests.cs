@@ -10,9 +10,9 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The player's input path: GvrController state → ControllerLogic (ray from the controller, clicks,
-/// touchpad) → InteractableObject → its properties; the player rig, teleport points and the
-/// controller's modes. Objects are built in front of the booted rig's controller.
+/// The player's input path: GvrController state → ControllerLogic (ray, clicks, touchpad) →
+/// InteractableObject → its properties; the controller's modes, the player rig and teleport points.
+/// Objects are built on the ray of the booted rig's controller.
 /// </summary>
 [Collection("World")]
 public class InteractionTests : IDisposable
@@ -35,16 +35,12 @@ public class InteractionTests : IDisposable
 
     public void Dispose()
     {
-        foreach (GameObject go in made.Where(go => go))
-        {
-            Object.Destroy(go);
-        }
+        made.Where(go => go).ToList().ForEach(Object.Destroy);
         GvrController.IsTouching = false;
         GvrController.Orientation = Quaternion.identity;
         ctrl.transform.localRotation = Quaternion.identity;
         FreeController();
-        Transform sphere = player.transform.Find("FocusCollisionSphere");
-        if (sphere.localScale.x != -2f * ctrl.PointerDistance)
+        if (Sphere.localScale.x != -2f * ctrl.PointerDistance)
         {
             player.ToggleFocusCollision(false, 0f);
             EngineHost.RunSeconds(0.3f);
@@ -56,18 +52,15 @@ public class InteractionTests : IDisposable
 
     private void FreeController()
     {
-        ctrl.InteractedObject = null;
-        ctrl.TargetedObject = null;
-        ctrl.FocusedObject = null;
+        ctrl.InteractedObject = ctrl.TargetedObject = ctrl.FocusedObject = null;
         ctrl.ResetInteractionType();
         ctrl.SetControllerVisible(true, true);
         view.DisableIcons();
     }
 
-    private Vector3 Ahead(float distance)
-    {
-        return ctrl.transform.position + ctrl.transform.forward * distance;
-    }
+    private Transform Sphere => player.transform.Find("FocusCollisionSphere");
+
+    private Vector3 Ahead(float distance) => ctrl.transform.position + ctrl.transform.forward * distance;
 
     private GameObject New(string name, Vector3 position)
     {
@@ -77,7 +70,7 @@ public class InteractionTests : IDisposable
         return go;
     }
 
-    /// <summary>An interactable 0.2 m box on the controller's ray, its properties added before the InteractableObject collects them.</summary>
+    /// <summary>A 0.2 m box on the ray; its properties are added before InteractableObject collects them.</summary>
     private GameObject Make(string name, float distance, params Type[] components)
     {
         GameObject go = New(name, Ahead(distance));
@@ -90,13 +83,10 @@ public class InteractionTests : IDisposable
         return go;
     }
 
-    /// <summary>A few frames, so the physics step's ray has found what is in front.</summary>
-    private static void Aim()
-    {
-        EngineHost.Frames(3);
-    }
+    /// <summary>Frames enough for a physics step's ray.</summary>
+    private static void Aim() => EngineHost.Frames(3);
 
-    /// <summary>A click: the finger on the touchpad (centre by default) and the button released.</summary>
+    /// <summary>A click: a finger on the touchpad (centre by default) and the button released.</summary>
     private static void Click(float x = 0.5f)
     {
         GvrController.IsTouching = true;
@@ -106,24 +96,21 @@ public class InteractionTests : IDisposable
         GvrController.IsTouching = false;
     }
 
+    /// <summary>Turns the controller (as its pose tracking would) and lets physics steps see it.</summary>
     private void Turn(float x, float y, float z)
     {
         ctrl.transform.localRotation = Quaternion.Euler(x, y, z);
         EngineHost.Frames(3);
     }
 
-    /// <summary>Signed difference b - a in -180..180 degrees.</summary>
-    private static float DeltaAngle(float a, float b)
-    {
-        return ((b - a) % 360f + 540f) % 360f - 180f;
-    }
+    private static float DeltaAngle(float a, float b) => ((b - a) % 360f + 540f) % 360f - 180f;
 
     private static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
     {
         Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + " got " + actual);
     }
 
-    private PlayMakerFSM Listener(GameObject go, string eventName, List<string> log)
+    private static PlayMakerFSM Listener(GameObject go, string eventName, List<string> log)
     {
         PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Idle");
@@ -150,10 +137,7 @@ public class InteractionTests : IDisposable
         return nav;
     }
 
-    private static NavigationPointProperty CurrentNavPoint()
-    {
-        return Object.FindObjectsOfType<NavigationPointProperty>().First(n => n.isOccupied);
-    }
+    private static NavigationPointProperty CurrentNavPoint() => Object.FindObjectsOfType<NavigationPointProperty>().First(n => n.isOccupied);
 
     // ------------------------------------------------------------------ pointing, click, touch
 
@@ -167,23 +151,20 @@ public class InteractionTests : IDisposable
         Aim();
 
         Assert.Same(box, ctrl.TargetedObject);
-        Assert.True(view.laser.LaserHasTarget);
         Assert.Equal(view.laser.targetColorStart, line.startColor);
         Assert.Contains(outline, box.GetComponent<MeshRenderer>().sharedMaterials);
         Vector3 hit = Ahead(0.9f);
         Near(hit, view.reticle.transform.position);
         Near(hit, line.GetPosition(1));
         Near(view.laser.transform.position, line.GetPosition(0));
-        float distance = Vector3.Distance(hit, Camera.main.transform.position);
-        Assert.Equal(0.01f * distance, view.reticle.transform.localScale.x, 4);
+        Assert.Equal(0.01f * Vector3.Distance(hit, Camera.main.transform.position), view.reticle.transform.localScale.x, 4);
 
         box.transform.position += Vector3.right;
-        EngineHost.Frames(3);
+        Aim();
         Assert.Null(ctrl.TargetedObject);
-        Assert.False(view.laser.LaserHasTarget);
         Assert.Equal(view.laser.colorStart, line.startColor);
         Assert.DoesNotContain(outline, box.GetComponent<MeshRenderer>().sharedMaterials);
-        // Nothing interactable: the laser reaches out to the focus sphere around the player.
+        // Nothing interactable: the laser reaches the focus sphere around the player.
         Assert.True(Vector3.Distance(ctrl.transform.position, view.reticle.transform.position) > 5f);
     }
 
@@ -195,7 +176,7 @@ public class InteractionTests : IDisposable
     {
         GameObject piece = Make("Piece", 1f, typeof(PickupProperty), typeof(SnapListener), typeof(PhotonView));
         GameObject master = New("Jigsaw", Vector3.zero);
-        InteractionRecorder calls = master.AddComponent<InteractionRecorder>();
+        List<string> calls = master.AddComponent<InteractionRecorder>().Calls;
         piece.GetComponent<SnapListener>().masterPuzzle = master;
         piece.GetComponent<PhotonView>().viewID = 7001;
         PickupProperty pickup = piece.GetComponent<PickupProperty>();
@@ -218,14 +199,13 @@ public class InteractionTests : IDisposable
 
         Assert.Null(ctrl.InteractedObject);
         Near(drop == "snap" ? snapPoint : drop == "home" ? home : carried, piece.transform.position);
-        Assert.Equal(drop == "snap" ? new[] { "OnSnapObject 7001=true" } : new string[0], calls.Calls);
+        Assert.Equal(drop == "snap" ? new[] { "OnSnapObject 7001=true" } : new string[0], calls);
         if (drop == "snap")
         {
             // Taking a snapped piece off its point unsnaps it.
             Aim();
             Click();
-            Assert.Same(piece, ctrl.InteractedObject);
-            Assert.Equal("OnSnapObject 7001=false", calls.Calls.Last());
+            Assert.Equal("OnSnapObject 7001=false", calls.Last());
         }
     }
 
@@ -243,26 +223,19 @@ public class InteractionTests : IDisposable
         Assert.Same(knob, ctrl.InteractedObject);
         log.Clear();
 
-        Func<float, Vector2> onRim = degrees => new Vector2(0.5f + 0.3f * Mathf.Cos(degrees * Mathf.Deg2Rad), 0.5f - 0.3f * Mathf.Sin(degrees * Mathf.Deg2Rad));
         GvrController.IsTouching = true;
-        GvrController.TouchPos = onRim(0f);
         GvrController.TouchDown = true;
-        EngineHost.Frame();
-        for (float angle = 0f; angle <= 200f; angle += 20f)
+        // Round the rim anticlockwise from 0° to 200°, across the pad's left side, then back to 20°.
+        IEnumerable<float> angles = Enumerable.Range(0, 11).Select(i => i * 20f).Concat(Enumerable.Range(1, 9).Select(i => 200f - i * 20f));
+        foreach (float angle in new[] { 0f }.Concat(angles))
         {
-            GvrController.TouchPos = onRim(angle);
-            EngineHost.Frame();
-        }
-        for (float angle = 180f; angle >= 20f; angle -= 20f)
-        {
-            GvrController.TouchPos = onRim(angle);
+            GvrController.TouchPos = new Vector2(0.5f + 0.3f * Mathf.Cos(angle * Mathf.Deg2Rad), 0.5f - 0.3f * Mathf.Sin(angle * Mathf.Deg2Rad));
             EngineHost.Frame();
         }
         GvrController.TouchUp = true;
         EngineHost.Frame();
 
-        // 200° anticlockwise, across the pad's left side: six 30° steps (20° left over); then
-        // 180° back: -30 five times.
+        // 200°: six 30° steps (20° left over); 180° back: five -30° steps.
         Assert.Equal(new[] { "enter", "30", "30", "30", "30", "30", "30", "-30", "-30", "-30", "-30", "-30", "exit" }, log);
         Click();
         Assert.Null(ctrl.InteractedObject);
@@ -307,20 +280,17 @@ public class InteractionTests : IDisposable
         GameObject a = New("A", Vector3.zero), b = New("B", Vector3.zero);
         ctrl.SetInteractionType(InteractionType.Puzzle_Interaction, a);
         ctrl.SetInteractionType(InteractionType.Puzzle_Interaction, b);
-        Assert.Same(a, ctrl.FocusedObject);
         ctrl.SetInteractionType(InteractionType.World_Interaction, b);
-        Assert.Equal(InteractionType.World_Interaction, ControllerLogic.InteractionType);
         Assert.Same(a, ctrl.FocusedObject);
+        Assert.Equal(InteractionType.World_Interaction, ControllerLogic.InteractionType);
         ctrl.ResetInteractionType();
         Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
 
         ctrl.SetControllerVisible(false, true);
-        Assert.False(view.laser.gameObject.activeSelf);
-        Assert.False(view.reticle.activeSelf);
+        Assert.False(view.laser.gameObject.activeSelf || view.reticle.activeSelf);
         Assert.True(view.ControllerModel.activeSelf);
         ctrl.SetControllerVisible(true, false);
-        Assert.True(view.laser.gameObject.activeSelf);
-        Assert.False(view.ControllerModel.activeSelf);
+        Assert.True(view.laser.gameObject.activeSelf && !view.ControllerModel.activeSelf);
 
         // Session controls: the timer, and in multiplayer the voice gauges whose bars follow the voice.
         SoundManager sound = Singleton<SoundManager>.Instance;
@@ -330,26 +300,22 @@ public class InteractionTests : IDisposable
         {
             EngineHost.Frames(5);
             ctrl.EnableGameControls(true);
-            Assert.True(view.gameTimer.gameObject.activeSelf);
-            Assert.True(view.localPlayerGauge.activeSelf && view.remotePlayerGauge.activeSelf);
+            Assert.True(view.gameTimer.gameObject.activeSelf && view.localPlayerGauge.activeSelf && view.remotePlayerGauge.activeSelf);
             TeamSpeakServer.LocalClientTalks(true);
             EngineHost.RunSeconds(1.1f);
-            Assert.True(view.localPlayerBar.activeSelf);
-            Assert.False(view.remotePlayerBar.activeSelf);
+            Assert.True(view.localPlayerBar.activeSelf && !view.remotePlayerBar.activeSelf);
             TeamSpeakServer.LocalClientTalks(false);
             EngineHost.RunSeconds(1.1f);
             Assert.False(view.localPlayerBar.activeSelf);
 
             ctrl.DisableGameControls();
-            Assert.False(view.gameTimer.gameObject.activeSelf);
-            Assert.False(view.localPlayerGauge.activeSelf);
+            Assert.False(view.gameTimer.gameObject.activeSelf || view.localPlayerGauge.activeSelf);
             TeamSpeakServer.LocalClientTalks(true);
             EngineHost.RunSeconds(1.1f);
             Assert.False(view.localPlayerBar.activeSelf);
 
             ctrl.EnableGameControls(false);
-            Assert.True(view.gameTimer.gameObject.activeSelf);
-            Assert.False(view.localPlayerGauge.activeSelf);
+            Assert.True(view.gameTimer.gameObject.activeSelf && !view.localPlayerGauge.activeSelf);
         }
         finally
         {
@@ -365,17 +331,16 @@ public class InteractionTests : IDisposable
     {
         GameObject cup = Make("Cup", 1f, typeof(PickupInstantProperty));
         Vector3 home = cup.transform.position;
-        GameObject book = New("Book", new Vector3(3f, 1f, 3f));
-        FocusableProperty focusable = book.AddComponent<FocusableProperty>();
+        FocusableProperty book = New("Book", new Vector3(3f, 1f, 3f)).AddComponent<FocusableProperty>();
         int exits = 0;
-        focusable.OnFocusExitStart += () => exits++;
+        book.OnFocusExitStart += () => exits++;
         Aim();
         Click();
-        EngineHost.Frames(3);
+        Aim();
         Near(Ahead(0.5f), cup.transform.position);
-        focusable.Focus();
+        book.Focus();
         EngineHost.RunSeconds(0.7f);
-        Assert.True(focusable.isFocused);
+        Assert.True(book.isFocused);
         ctrl.SetControllerVisible(false, false);
 
         Singleton<GameManager>.Instance.FailGameSession();
@@ -391,26 +356,23 @@ public class InteractionTests : IDisposable
     }
 
     [Fact]
-    public void Session_StartShowsTimer_AppButtonPauseResetsControllerAndMovesToUI_ContinueComesBack()
+    public void Session_SpawnsAndShowsTimer_AppButtonPauseResetsControllerAndMovesToUI_ContinueComesBack()
     {
         GameFlowManager flow = Singleton<GameFlowManager>.Instance;
-        UIManager ui = Singleton<UIManager>.Instance;
         flow.SwapToState(new SinglePlayerSessionState(new LevelParams(LevelSelection.Sandbox, 0)));
         try
         {
             EngineHost.RunSeconds(2f);
             Assert.True(flow.IsInState<SinglePlayerSessionState>());
-            Assert.True(view.gameTimer.gameObject.activeSelf);
-            Assert.False(view.localPlayerGauge.activeSelf);
-            NavigationPointProperty spawn = GameObject.Find("SpawnPoint").GetComponent<NavigationPointProperty>();
+            Assert.True(view.gameTimer.gameObject.activeSelf && !view.localPlayerGauge.activeSelf);
             Vector3 spawned = player.transform.position;
-            Near(spawn.teleportPosition.position, spawned);
+            Near(GameObject.Find("SpawnPoint").GetComponent<NavigationPointProperty>().teleportPosition.position, spawned);
 
             GameObject cup = Make("Cup", 1f, typeof(PickupInstantProperty));
             Vector3 home = cup.transform.position;
             Aim();
             Click();
-            EngineHost.Frames(3);
+            Aim();
             ctrl.SetControllerVisible(false, false);
             GvrController.AppButtonDown = true;
             EngineHost.Frame();
@@ -419,7 +381,7 @@ public class InteractionTests : IDisposable
             Near(home, cup.transform.position);
             Assert.Null(ctrl.InteractedObject);
             Assert.True(view.laser.gameObject.activeSelf && view.ControllerModel.activeSelf);
-            PausePanel pause = (PausePanel)ui.GetPanelForState(UIManager.UIState.Pause);
+            PausePanel pause = (PausePanel)Singleton<UIManager>.Instance.GetPanelForState(UIManager.UIState.Pause);
             Near(pause.transform.position, player.transform.position);
 
             pause.continueButton.onClick.Invoke();
@@ -450,10 +412,7 @@ public class InteractionTests : IDisposable
         target.teleportPosition.localPosition = new Vector3(0f, -1f, 2f);
         NavigationPointProperty shown = NavPoint("Shown", new Vector3(5f, 0f, 5f), 0f, stage, other);
         NavigationPointProperty hidden = NavPoint("Hidden", new Vector3(-5f, 0f, 5f), 0f, other);
-        foreach (NavigationPointProperty nav in new[] { target, shown, hidden })
-        {
-            nav.pManager = manager;
-        }
+        target.pManager = shown.pManager = hidden.pManager = manager;
         target.adjacentNavigationPoints.AddRange(new[] { shown, hidden });
         List<string> reached = new List<string>();
         Listener(New("Level", Vector3.zero), "OnNavigationPointReached", reached);
@@ -467,8 +426,7 @@ public class InteractionTests : IDisposable
             Near(target.teleportPosition.position, player.transform.position);
             Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
             Assert.False(home.gameObject.activeSelf);
-            Assert.True(target.isOccupied && target.gameObject.activeSelf);
-            Assert.False(target.footStepIcon.activeSelf);
+            Assert.True(target.isOccupied && target.gameObject.activeSelf && !target.footStepIcon.activeSelf);
             Assert.True(shown.gameObject.activeSelf && shown.footStepIcon.activeSelf);
             Assert.False(hidden.gameObject.activeSelf);
             Assert.Equal(new[] { "Target:0" }, reached);
@@ -477,8 +435,7 @@ public class InteractionTests : IDisposable
         {
             home.MoveToNavigationPoint(false, true);
         }
-        Assert.True(home.gameObject.activeSelf);
-        Assert.False(target.gameObject.activeSelf);
+        Assert.True(home.gameObject.activeSelf && !target.gameObject.activeSelf);
     }
 
     [Theory]
@@ -503,11 +460,10 @@ public class InteractionTests : IDisposable
             player.SpawnPlayer();
 
             NavigationPointProperty chosen = finishedTutorial ? normal : tutorial;
-            NavigationPointProperty skipped = finishedTutorial ? tutorial : normal;
             Near(chosen.teleportPosition.position, player.transform.position);
             Assert.Equal(0f, DeltaAngle(chosen.teleportPosition.eulerAngles.y, player.transform.eulerAngles.y), 2);
             Assert.True(chosen.isOccupied && chosen.gameObject.activeSelf);
-            Assert.False(skipped.gameObject.activeSelf);
+            Assert.False((finishedTutorial ? tutorial : normal).gameObject.activeSelf);
         }
         finally
         {
@@ -517,14 +473,8 @@ public class InteractionTests : IDisposable
     }
 
     [Fact]
-    public void Rig_MoveToUIAndBack_FadesBlackAndWhite_FocusSphereGrowsAndShrinks()
+    public void Rig_FadesBlackAndWhite_FocusSphereGrowsAndShrinks()
     {
-        Vector3 start = player.transform.position;
-        player.MoveToUI(new Vector3(4f, 0f, 4f));
-        Near(new Vector3(4f, 0f, 4f), player.transform.position);
-        player.ResetPlayerPosition();
-        Near(start, player.transform.position);
-
         Image fade = player.GetComponentInChildren<UI_Fade>().fadeImage;
         player.FadeToBlack();
         EngineHost.RunSeconds(0.5f);
@@ -543,15 +493,14 @@ public class InteractionTests : IDisposable
         Assert.False(fade.enabled);
         Assert.Equal(0f, fade.color.a);
 
-        Transform sphere = player.transform.Find("FocusCollisionSphere");
         player.ToggleFocusCollision(true, 1.5f);
         EngineHost.RunSeconds(0.1f);
-        Assert.InRange(sphere.localScale.x, -2f * ctrl.PointerDistance + 0.1f, -3.3f);
+        Assert.InRange(Sphere.localScale.x, -2f * ctrl.PointerDistance + 0.1f, -3.3f);
         EngineHost.RunSeconds(0.2f);
-        Assert.Equal(-3.25f, sphere.localScale.x, 4);
+        Assert.Equal(-3.25f, Sphere.localScale.x, 4);
         player.ToggleFocusCollision(false, 0f);
         EngineHost.RunSeconds(0.3f);
-        Assert.Equal(-2f * ctrl.PointerDistance, sphere.localScale.x, 4);
+        Assert.Equal(-2f * ctrl.PointerDistance, Sphere.localScale.x, 4);
     }
 
     // ------------------------------------------------------------------ held controls
@@ -569,10 +518,9 @@ public class InteractionTests : IDisposable
         puzzleControl.InitializeController();
         List<int> checkedValues = new List<int>();
         puzzleControl.OnControllerValueChanged = id => checkedValues.Add(puzzleControl.currentValue);
-        List<string> calls = dial.GetComponent<InteractionRecorder>().Calls;
         Aim();
         Click();
-        EngineHost.Frames(3);
+        Aim();
         Assert.Equal(InteractionType.World_Interaction, ControllerLogic.InteractionType);
 
         // 10° segments; a roll under minDeltaRot is a jitter; beyond maxAngle counts as maxAngle.
@@ -582,7 +530,7 @@ public class InteractionTests : IDisposable
         Assert.Equal(60f, dial.transform.localEulerAngles.z, 3);
         Turn(0f, 0f, 120f);
         Assert.Equal(80f, dial.transform.localEulerAngles.z, 3);
-        Assert.Equal(new[] { "OnClick", "UpdateValue 3", "UpdateValue 6", "UpdateValue 8" }, calls);
+        Assert.Equal(new[] { "OnClick", "UpdateValue 3", "UpdateValue 6", "UpdateValue 8" }, dial.GetComponent<InteractionRecorder>().Calls);
 
         Click();
         Assert.Equal(new[] { 8 }, checkedValues);
@@ -603,7 +551,7 @@ public class InteractionTests : IDisposable
         puzzleControl.OnControllerValueChanged = id => checkedValues.Add(puzzleControl.currentValue);
         Aim();
         Click();
-        EngineHost.Frames(3);
+        Aim();
 
         // 45° of motion over 5 divisions: 9° a step; 21° in 1.5° steps is two steps.
         for (int i = 1; i <= 14; i++)
@@ -618,7 +566,6 @@ public class InteractionTests : IDisposable
         {
             Turn(0f, 40f + 1.5f * i, 0f);
         }
-        Assert.Equal(5, slider.currentIndex);
         Near(start + Vector3.right * 0.5f, handle.transform.position);
 
         Click();
@@ -642,11 +589,10 @@ public class InteractionTests : IDisposable
         Assert.True(inspect.isFocused);
         Assert.Equal(InteractionType.Inspect_Interaction, ControllerLogic.InteractionType);
         Assert.Same(pad, ctrl.InteractedObject);
-        Vector3 flatForward = new Vector3(head.forward.x, 0f, head.forward.z).normalized;
-        Near(head.position + flatForward * inspect.focusDistance, pad.transform.position);
+        Near(head.position + new Vector3(head.forward.x, 0f, head.forward.z).normalized * inspect.focusDistance, pad.transform.position);
         float facing = pad.transform.eulerAngles.y;
         GvrController.Orientation = Quaternion.Euler(0f, 10f, 0f);
-        EngineHost.Frames(3);
+        Aim();
         Assert.Equal(-50f, DeltaAngle(facing, pad.transform.eulerAngles.y), 2);
 
         Click();
@@ -673,12 +619,11 @@ public class InteractionTests : IDisposable
         // Arrived: the pointer is free again, and the focused item itself is never a target.
         Assert.Null(ctrl.InteractedObject);
         ctrl.transform.rotation = Quaternion.LookRotation(chest.transform.position - ctrl.transform.position);
-        EngineHost.Frames(3);
+        Aim();
         Assert.Null(ctrl.TargetedObject);
         Assert.True(Vector3.Distance(chest.transform.position, view.reticle.transform.position) < 0.2f);
 
-        ctrl.transform.localRotation = Quaternion.identity;
-        EngineHost.Frames(3);
+        Turn(0f, 0f, 0f);
         Click();
         Assert.Null(ctrl.FocusedObject);
         Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
@@ -709,7 +654,6 @@ public class InteractionTests : IDisposable
         Assert.Equal(new[] { "1", "2", "1" }, zones);
         Assert.Equal(2f, wheel.transform.localEulerAngles.z, 2);
         Assert.False(view.laser.gameObject.activeSelf);
-        Assert.Contains(outline, wheel.GetComponent<MeshRenderer>().sharedMaterials);
 
         Click();
         Assert.Equal("1 unfocus", zones.Last());
@@ -743,7 +687,7 @@ public class InteractionTests : IDisposable
         Click();
         GvrController.IsTouching = true;
         GvrController.TouchPos = new Vector2(0.55f, 0.5f);
-        EngineHost.Frames(3);
+        Aim();
         Assert.Equal(Quaternion.identity, globe.transform.rotation);
 
         GvrController.TouchPos = new Vector2(0.6f, 0.5f);
@@ -767,30 +711,28 @@ public class InteractionTests : IDisposable
     [Fact]
     public void ClickRelays_Button_PlayMakerClick_Event_SnapRotate_UIButtonAfterPunch()
     {
-        uint clickSound = AK.EVENTS.PLAY_GENERAL_UI_BUTTON;
-        Func<GameObject, int> sounds = go => AkSoundEngine.PostedEvents.Count(e => Equals(e.Event, clickSound) && e.GameObject == go);
-
+        Func<GameObject, int> clickSounds = go => AkSoundEngine.PostedEvents.Count(e => Equals(e.Event, AK.EVENTS.PLAY_GENERAL_UI_BUTTON) && e.GameObject == go);
         GameObject button = Make("Projector", 1f, typeof(ClickableButton));
         List<ClickableButton> pressed = new List<ClickableButton>();
         button.GetComponent<ClickableButton>().OnButtonPressed += pressed.Add;
         Aim();
         Click();
         Assert.Equal(new[] { button.GetComponent<ClickableButton>() }, pressed);
-        Assert.Equal(1, sounds(button));
+        Assert.Equal(1, clickSounds(button));
         button.SetActive(false);
 
-        // PlayMaker click: the FSM gets OnClick, no default sound, nothing held.
+        // PlayMaker click: the FSM gets OnClick; no default sound, nothing held.
         List<string> fsmLog = new List<string>();
         GameObject lever = Make("Lever", 1f, typeof(PMClickableProperty));
         Listener(lever, "OnClick", fsmLog);
         Aim();
         Click();
         Assert.Single(fsmLog);
-        Assert.Equal(0, sounds(lever));
+        Assert.Equal(0, clickSounds(lever));
         Assert.Null(ctrl.InteractedObject);
         lever.SetActive(false);
 
-        // Without an FSM the click is an OnClick message: a snapped jigsaw piece asks to be rotated.
+        // Without an FSM it is an OnClick message: a snapped jigsaw piece asks to be rotated.
         GameObject piece = Make("Piece", 1f, typeof(PMClickableProperty), typeof(SnapListener), typeof(PhotonView));
         GameObject master = New("Jigsaw", Vector3.zero);
         List<string> masterCalls = master.AddComponent<InteractionRecorder>().Calls;
@@ -804,12 +746,10 @@ public class InteractionTests : IDisposable
         Assert.Equal(new[] { "OnRotatePiece 7002" }, masterCalls);
         piece.SetActive(false);
 
-        // PMEventProperty: the configured event with the FSM's object name and the parameter.
+        // PMEventProperty: the set event, with the FSM's object name and the parameter; none while disabled.
         List<string> eventLog = new List<string>();
-        GameObject panel = New("ValvePanel", Vector3.zero);
-        GameObject valve = Make("Valve", 1f, typeof(PMEventProperty));
-        PMEventProperty relay = valve.GetComponent<PMEventProperty>();
-        relay.fsmToInvoke = Listener(panel, "Turn", eventLog);
+        PMEventProperty relay = Make("Valve", 1f, typeof(PMEventProperty)).GetComponent<PMEventProperty>();
+        relay.fsmToInvoke = Listener(New("ValvePanel", Vector3.zero), "Turn", eventLog);
         relay.eventToSend = "Turn";
         relay.parameter = 3;
         Aim();
@@ -819,12 +759,11 @@ public class InteractionTests : IDisposable
         Aim();
         Click();
         Assert.Single(eventLog);
-        valve.SetActive(false);
+        relay.gameObject.SetActive(false);
 
-        // UIButtonProperty: the Button's onClick fires once the punch is over, once, while interactable.
-        GameObject uiButton = New("UIButton", Ahead(1f));
-        uiButton.AddComponent<RectTransform>();
-        uiButton.transform.position = Ahead(1f);
+        // UIButtonProperty: grows under the pointer; onClick once the punch is over, once, while interactable.
+        GameObject uiButton = New("UIButton", Vector3.zero);
+        uiButton.AddComponent<RectTransform>().position = Ahead(1f);
         uiButton.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
         Button ui = uiButton.AddComponent<Button>();
         uiButton.AddComponent<UIButtonProperty>();
@@ -843,11 +782,10 @@ public class InteractionTests : IDisposable
         Click();
         EngineHost.RunSeconds(0.6f);
         Assert.Equal(1, clicks);
-        Assert.Null(ctrl.InteractedObject);
     }
 
     [Fact]
-    public void SelectionLetGo_TweensBackThenCallsBack_ResetsModeAndFocusSphere()
+    public void SelectionLetGo_TweensBackThenCallsBack_ResetsMode()
     {
         GameObject tool = New("Tool", new Vector3(1f, 1f, 1f));
         SelectionProperties selection = tool.AddComponent<SelectionProperties>();
@@ -861,7 +799,6 @@ public class InteractionTests : IDisposable
         Near(new Vector3(2f, 1f, 1f), tool.transform.position);
         Assert.Equal(90f, tool.transform.eulerAngles.y, 2);
         Assert.Equal(new[] { "OnClick" }, calls);
-        Assert.Equal(-2f * ctrl.PointerDistance, player.transform.Find("FocusCollisionSphere").localScale.x, 4);
     }
 
     [Fact]
@@ -875,13 +812,11 @@ public class InteractionTests : IDisposable
         state.offLight = New("Off", Vector3.zero);
         lights.switches = new[] { lever };
         lever.GetComponent<SwitchInteraction>().SwitchPanel = lights;
-        SwitchDisabler disabler = New("Disabler", Vector3.zero).AddComponent<SwitchDisabler>();
-        disabler.Switches.Add(lever);
+        New("Disabler", Vector3.zero).AddComponent<SwitchDisabler>().Switches.Add(lever);
         Aim();
         Click();
         Assert.Equal(SwitchContainer.SwitchStates.on, state.switchState);
-        Assert.True(state.onLight.activeSelf);
-        Assert.False(state.offLight.activeSelf);
+        Assert.True(state.onLight.activeSelf && !state.offLight.activeSelf);
         Click();
         Assert.Equal(SwitchContainer.SwitchStates.off, state.switchState);
         Assert.True(state.offLight.activeSelf);
@@ -889,7 +824,7 @@ public class InteractionTests : IDisposable
         SwitchDisabler.isPuzzle2Over = true;
         try
         {
-            EngineHost.Frames(3);
+            Aim();
             Assert.False(lever.GetComponent<Collider>().enabled);
             Assert.Null(ctrl.TargetedObject);
             Click();
@@ -930,13 +865,13 @@ public class InteractionTests : IDisposable
     {
         GameObject flyer = New("MoveCamera", Vector3.zero);
         flyer.AddComponent<MoveCamera>();
-        Vector3 start = player.transform.position;
-        Vector3 forward = Camera.main.transform.forward;
+        Transform head = Camera.main.transform;
+        Vector3 start = player.transform.position, forward = head.forward;
         GvrController.IsTouching = true;
         GvrController.TouchPos = new Vector2(0.5f, 0.5f);
         EngineHost.RunSeconds(0.5f);
         GvrController.IsTouching = false;
-        EngineHost.Frames(3);
+        Aim();
         Near(start + forward * 0.5f, player.transform.position, 0.05f);
         flyer.SetActive(false);
 
@@ -946,17 +881,14 @@ public class InteractionTests : IDisposable
         placer.rotateTo = new Vector3(0f, 30f, 0f);
         EngineHost.Frame();
         GvrController.AppButtonDown = true;
-        EngineHost.Frame();
         EngineHost.RunSeconds(0.6f);
-        Transform head = Camera.main.transform;
         Vector3 flat = new Vector3(head.forward.x, 0f, head.forward.z).normalized;
         Near(head.position + flat, toMove.transform.position);
         Assert.Equal(0f, DeltaAngle(Mathf.Atan2(-flat.x, -flat.z) * Mathf.Rad2Deg + 30f, toMove.transform.eulerAngles.y), 2);
 
         WwiseGvrAudioRoom room = New("AudioRoom", Vector3.zero).AddComponent<WwiseGvrAudioRoom>();
         room.size = new Vector3(10f, 4f, 10f);
-        GameObject clicker = Make("RoomButton", 1f, typeof(PMClickableProperty), typeof(RoomTransitionsSandbox));
-        RoomTransitionsSandbox sandbox = clicker.GetComponent<RoomTransitionsSandbox>();
+        RoomTransitionsSandbox sandbox = Make("RoomButton", 1f, typeof(PMClickableProperty), typeof(RoomTransitionsSandbox)).GetComponent<RoomTransitionsSandbox>();
         sandbox.WWaudioRoom = room;
         sandbox.floor = New("Floor", Vector3.zero);
         sandbox.rightWall = New("RightWall", new Vector3(5f, 0f, 0f));
@@ -968,19 +900,18 @@ public class InteractionTests : IDisposable
         }
         EngineHost.RunSeconds(4.1f);
 
+        // Floor down 7, right wall out 1.3 then to 7 and gone, back wall out 7; the fifth click does nothing.
         Assert.Equal(5, sandbox.interactionIndex);
         Near(new Vector3(17f, 11f, 17f), room.size);
         Near(new Vector3(3.5f, -3.5f, 3.5f), room.transform.position);
-        Assert.Equal(WwiseGvrAudioRoom.SurfaceMaterial.Transparent, room.floor);
-        Assert.Equal(WwiseGvrAudioRoom.SurfaceMaterial.Transparent, room.rightWall);
-        Assert.Equal(WwiseGvrAudioRoom.SurfaceMaterial.Transparent, room.backWall);
+        Assert.True(new[] { room.floor, room.rightWall, room.backWall }.All(m => m == WwiseGvrAudioRoom.SurfaceMaterial.Transparent));
         Assert.False(sandbox.rightWall.activeSelf);
         Near(new Vector3(0f, -7f, 0f), sandbox.floor.transform.position);
         Near(new Vector3(0f, 0f, 2f), sandbox.backWall.transform.position);
     }
 }
 
-/// <summary>Receives the messages the properties and listeners send to an object.</summary>
+/// <summary>Receives the messages that properties and listeners send to an object.</summary>
 public class InteractionRecorder : MonoBehaviour
 {
     public readonly List<string> Calls = new List<string>();

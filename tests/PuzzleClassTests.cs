@@ -174,12 +174,20 @@ public class PuzzleClassTests : IDisposable
         fsm.Fsm.AddTransition("Ready", "Slide", "Slide");
         fsm.Fsm.AddTransition("Slide", FsmEvent.Finished.Name, "Ready");
         EngineHost.Frame();
-        StartLevel(99);
+        StartLevel(3);
 
         Assert.Equal("Ready", fsm.Fsm.ActiveStateName);
         Assert.Equal(puzzle.walls.Length + 2, maze.transform.childCount);
         Assert.True(Vector3.Distance(CellPosition(puzzle.currentPosition), block.Value.transform.localPosition) < 1e-5f);
         Vector2 start = puzzle.currentPosition;
+
+        // A slide that crosses the exit stops on it.
+        Vector2 exit = puzzle.targetPosition;
+        PuzzleSlidingBlocks.Directions across = Enum.GetValues(typeof(PuzzleSlidingBlocks.Directions)).Cast<PuzzleSlidingBlocks.Directions>()
+            .Skip(1).First(d => Free(puzzle, exit - Step(d)) && Free(puzzle, exit + Step(d)));
+        puzzle.currentPosition = exit - Step(across);
+        Assert.Equal(1, Slides(puzzle)[(int)across - 1]);
+        puzzle.currentPosition = start;
 
         List<PuzzleSlidingBlocks.Directions> path = ShortestPath(puzzle);
         Assert.Equal(start, puzzle.currentPosition);
@@ -198,7 +206,8 @@ public class PuzzleClassTests : IDisposable
         Assert.True(puzzle.puzzleCompleted);
         Assert.Equal(1, allCompleted);
 
-        direction.Value = PuzzleSlidingBlocks.Directions.Left;
+        // Solved: the block no longer slides, even back the way it came.
+        direction.Value = (PuzzleSlidingBlocks.Directions)(((int)path.Last() + 1) % 4 + 1);
         fsm.SendEvent("Slide");
         Assert.Equal(0, positions.Value);
         Assert.Equal(puzzle.targetPosition, puzzle.currentPosition);
@@ -215,13 +224,16 @@ public class PuzzleClassTests : IDisposable
         int user = Array.IndexOf(puzzle.usernames, clue[0]);
         int pass = Array.IndexOf(puzzle.passwords, clue[1]);
 
-        Send(fsm, eventData, "false," + user);
-        Send(fsm, eventData, "true," + (pass + 1));
-        Assert.Equal(clue[0], puzzle.usernameDisplays[0].text);
+        // Indices past the end of a list wrap round.
+        Send(fsm, eventData, "true," + (pass + 5));
         Assert.Equal(puzzle.passwords[(pass + 1) % 4], puzzle.passwordDisplays[0].text);
+        Send(fsm, eventData, "true," + pass);
+        Send(fsm, eventData, "false," + (user + 1) % 4);
+        Assert.Equal(puzzle.usernames[(user + 1) % 4], puzzle.usernameDisplays[0].text);
+        Assert.Equal(clue[1], puzzle.passwordDisplays[0].text);
         Assert.False(puzzle.puzzleCompleted);
 
-        Send(fsm, eventData, "true," + pass);
+        Send(fsm, eventData, "false," + user);
         Assert.True(puzzle.puzzleCompleted);
         Assert.Equal(1, allCompleted);
         Assert.Equal("Idle", fsm.Fsm.ActiveStateName);
@@ -469,6 +481,16 @@ public class PuzzleClassTests : IDisposable
         return new Vector3(-0.225f + 0.05f * cell.y, 0.225f - 0.05f * cell.x, 0f);
     }
 
+    private static int[] Slides(PuzzleSlidingBlocks puzzle)
+    {
+        return new[] { puzzle.AvailablePositionsUp(), puzzle.AvailablePositionsRight(), puzzle.AvailablePositionsDown(), puzzle.AvailablePositionsLeft() };
+    }
+
+    private static bool Free(PuzzleSlidingBlocks puzzle, Vector2 cell)
+    {
+        return cell.x >= 0 && cell.x < 10 && cell.y >= 0 && cell.y < 10 && !puzzle.walls.Contains(cell);
+    }
+
     /// <summary>
     /// Breadth-first search over the stops, asking the puzzle how far the block slides from each;
     /// the block is put back at its start.
@@ -483,7 +505,7 @@ public class PuzzleClassTests : IDisposable
         {
             Vector2 cell = open.Dequeue();
             puzzle.currentPosition = cell;
-            var slides = new[] { puzzle.AvailablePositionsUp(), puzzle.AvailablePositionsRight(), puzzle.AvailablePositionsDown(), puzzle.AvailablePositionsLeft() };
+            int[] slides = Slides(puzzle);
             for (int d = 0; d < 4; d++)
             {
                 var direction = (PuzzleSlidingBlocks.Directions)(d + 1);

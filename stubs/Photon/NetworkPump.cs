@@ -1,4 +1,4 @@
-// Stand-in helper (not a library type): delivers what the in-process network stand-ins (Photon
+// Stand-in for the Photon and TeamSpeak servers' network (plain stand-in, in process): delivers what the in-process network stand-ins (Photon
 // server, TeamSpeak server) send back to the game, on the engine's frame loop. A message posted
 // during frame N (or between frames N and N+1) is delivered in the Update of frame N+1, like an
 // answer from the network; what a delivery posts waits for the following frame. A hidden

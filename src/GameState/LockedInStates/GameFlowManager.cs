@@ -101,11 +101,11 @@ namespace GameState.LockedInStates
         {
             if (finished)
             {
-                Preferences.SetHasFinishedTutorial(true);
                 // Ignored unless the tutorial really finished and the machine is still onboarding,
                 // so finishing a replay from elsewhere changes nothing.
                 if ((Singleton<GameFlowManager>.Instance != null) && Singleton<GameFlowManager>.Instance.IsInState<OnboardingState>())
                 {
+                    Preferences.SetHasFinishedTutorial(true);
                     Singleton<GameFlowManager>.Instance.SwapToState(new MainMenuState());
                 }                
             }
