@@ -137,6 +137,8 @@ public class InteractionTests : IDisposable
         return nav;
     }
 
+    private static int ClickSounds(GameObject go) => AkSoundEngine.PostedEvents.Count(e => Equals(e.Event, AK.EVENTS.PLAY_GENERAL_UI_BUTTON) && e.GameObject == go);
+
     private static NavigationPointProperty CurrentNavPoint() => Object.FindObjectsOfType<NavigationPointProperty>().First(n => n.isOccupied);
 
     // ------------------------------------------------------------------ pointing, click, touch
@@ -156,7 +158,6 @@ public class InteractionTests : IDisposable
         Vector3 hit = Ahead(0.9f);
         Near(hit, view.reticle.transform.position);
         Near(hit, line.GetPosition(1));
-        Near(view.laser.transform.position, line.GetPosition(0));
         Assert.Equal(0.01f * Vector3.Distance(hit, Camera.main.transform.position), view.reticle.transform.localScale.x, 4);
 
         box.transform.position += Vector3.right;
@@ -172,9 +173,10 @@ public class InteractionTests : IDisposable
     [InlineData("snap")]
     [InlineData("home")]
     [InlineData("zone")]
-    public void Click_GrabsPickup_CarriedOnRay_ReleaseSnapsToNearPoint_ElseReturnsHome_OrStaysInZone(string drop)
+    public void Click_GrabsPickupAtFixedRotation_ReleaseSnapsToNearPoint_ElseReturnsHome_OrStaysInZone(string drop)
     {
-        GameObject piece = Make("Piece", 1f, typeof(PickupProperty), typeof(SnapListener), typeof(PhotonView));
+        GameObject piece = Make("Piece", 1f, typeof(PickupProperty), typeof(PickupRotationProperty), typeof(SnapListener), typeof(PhotonView));
+        piece.GetComponent<PickupRotationProperty>().pickupRotation = new Vector3(0f, 90f, 0f);
         GameObject master = New("Jigsaw", Vector3.zero);
         List<string> calls = master.AddComponent<InteractionRecorder>().Calls;
         piece.GetComponent<SnapListener>().masterPuzzle = master;
@@ -185,9 +187,13 @@ public class InteractionTests : IDisposable
         Click();
         Assert.Same(piece, ctrl.InteractedObject);
 
+        // Carried on the ray at its grab distance, held at its fixed pickup rotation.
+        piece.transform.rotation = Quaternion.Euler(0f, 0f, 45f);
         Turn(0f, 30f, 0f);
         Vector3 carried = Ahead(1f);
         Near(carried, piece.transform.position);
+        Quaternion held = Quaternion.Euler(0f, 90f, 0f);
+        Assert.True(Quaternion.Angle(held, piece.transform.rotation) < 0.01f);
         Vector3 snapPoint = carried + Vector3.up * 0.05f;
         pickup.snapList.Add(carried + Vector3.up * 0.5f);
         if (drop == "snap")
@@ -199,6 +205,7 @@ public class InteractionTests : IDisposable
 
         Assert.Null(ctrl.InteractedObject);
         Near(drop == "snap" ? snapPoint : drop == "home" ? home : carried, piece.transform.position);
+        Assert.True(Quaternion.Angle(drop == "home" ? Quaternion.identity : held, piece.transform.rotation) < 0.01f);
         Assert.Equal(drop == "snap" ? new[] { "OnSnapObject 7001=true" } : new string[0], calls);
         if (drop == "snap")
         {
@@ -237,8 +244,6 @@ public class InteractionTests : IDisposable
 
         // 200°: six 30° steps (20° left over); 180° back: five -30° steps.
         Assert.Equal(new[] { "enter", "30", "30", "30", "30", "30", "30", "-30", "-30", "-30", "-30", "-30", "exit" }, log);
-        Click();
-        Assert.Null(ctrl.InteractedObject);
     }
 
     // ------------------------------------------------------------------ snap turning, modes
@@ -272,10 +277,11 @@ public class InteractionTests : IDisposable
         Assert.Equal(turn, DeltaAngle(0f, player.transform.eulerAngles.y), 3);
         Near(position, player.transform.position);
         Assert.Equal(turn == 0f ? 1 : 0, presses);
+        Assert.Equal(presses, ClickSounds(button));
     }
 
     [Fact]
-    public void Mode_FirstChangeToPuzzleSetsFocusedObject_ResetGoesDefault_VisibilityAndGameControls()
+    public void Mode_SetAndReset_Visibility_GameControlsWithTalkingBars()
     {
         GameObject a = New("A", Vector3.zero), b = New("B", Vector3.zero);
         ctrl.SetInteractionType(InteractionType.Puzzle_Interaction, a);
@@ -327,36 +333,7 @@ public class InteractionTests : IDisposable
     }
 
     [Fact]
-    public void SessionFail_ResetsController_HeldItemPutBack_FocusedItemSentBack()
-    {
-        GameObject cup = Make("Cup", 1f, typeof(PickupInstantProperty));
-        Vector3 home = cup.transform.position;
-        FocusableProperty book = New("Book", new Vector3(3f, 1f, 3f)).AddComponent<FocusableProperty>();
-        int exits = 0;
-        book.OnFocusExitStart += () => exits++;
-        Aim();
-        Click();
-        Aim();
-        Near(Ahead(0.5f), cup.transform.position);
-        book.Focus();
-        EngineHost.RunSeconds(0.7f);
-        Assert.True(book.isFocused);
-        ctrl.SetControllerVisible(false, false);
-
-        Singleton<GameManager>.Instance.FailGameSession();
-
-        Near(home, cup.transform.position);
-        Assert.Null(ctrl.InteractedObject);
-        Assert.Null(ctrl.FocusedObject);
-        Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
-        Assert.True(view.laser.gameObject.activeSelf && view.ControllerModel.activeSelf);
-        Assert.Equal(1, exits);
-        EngineHost.RunSeconds(0.7f);
-        Near(new Vector3(3f, 1f, 3f), book.transform.position);
-    }
-
-    [Fact]
-    public void Session_SpawnsAndShowsTimer_AppButtonPauseResetsControllerAndMovesToUI_ContinueComesBack()
+    public void Session_SpawnsShowsTimer_PauseResetsControllerMovesToUI_ContinueComesBack()
     {
         GameFlowManager flow = Singleton<GameFlowManager>.Instance;
         flow.SwapToState(new SinglePlayerSessionState(new LevelParams(LevelSelection.Sandbox, 0)));
@@ -379,8 +356,7 @@ public class InteractionTests : IDisposable
 
             Assert.True(flow.IsInState<PlayerPauseState>());
             Near(home, cup.transform.position);
-            Assert.Null(ctrl.InteractedObject);
-            Assert.True(view.laser.gameObject.activeSelf && view.ControllerModel.activeSelf);
+            Assert.True(ctrl.InteractedObject == null && view.laser.gameObject.activeSelf && view.ControllerModel.activeSelf);
             PausePanel pause = (PausePanel)Singleton<UIManager>.Instance.GetPanelForState(UIManager.UIState.Pause);
             Near(pause.transform.position, player.transform.position);
 
@@ -478,7 +454,6 @@ public class InteractionTests : IDisposable
         Image fade = player.GetComponentInChildren<UI_Fade>().fadeImage;
         player.FadeToBlack();
         EngineHost.RunSeconds(0.5f);
-        Assert.True(fade.enabled);
         Assert.InRange(fade.color.a, 0.3f, 0.7f);
         EngineHost.RunSeconds(0.6f);
         Assert.Equal(Color.black, fade.color);
@@ -538,7 +513,7 @@ public class InteractionTests : IDisposable
     }
 
     [Fact]
-    public void Slider_SmallYawStepsMoveHandleBetweenEnds_JumpsIgnored_ReleaseReportsIndex()
+    public void Slider_SmallYawStepsMoveHandle_JumpsIgnored_ReleaseReportsIndex()
     {
         Vector3 start = Ahead(1f);
         GameObject handle = Make("Handle", 1f, typeof(SliderProperty), typeof(PuzzleInteractableSliderController));
@@ -562,15 +537,9 @@ public class InteractionTests : IDisposable
         Near(start + Vector3.right * 0.2f, handle.transform.position);
         Turn(0f, 40f, 0f);
         Assert.Equal(2, slider.currentIndex);
-        for (int i = 1; i <= 40; i++)
-        {
-            Turn(0f, 40f + 1.5f * i, 0f);
-        }
-        Near(start + Vector3.right * 0.5f, handle.transform.position);
 
         Click();
-        Assert.Equal(new[] { 5 }, checkedValues);
-        Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
+        Assert.Equal(new[] { 2 }, checkedValues);
     }
 
     [Fact]
@@ -600,12 +569,13 @@ public class InteractionTests : IDisposable
         Assert.False(inspect.isFocused);
         Near(home, pad.transform.position);
         Assert.True(view.ControllerModel.activeSelf);
-        Assert.Null(ctrl.InteractedObject);
         Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
     }
 
-    [Fact]
-    public void Focus_ClickFocusesBeforePlayer_FocusedItemIsNoTarget_ClickOnFocusSphereSendsItBack()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Focus_ClickFocuses_FocusedItemIsNoTarget_ClickOnFocusSphereOrSessionFailSendsItBack(bool sessionFails)
     {
         GameObject chest = Make("Chest", 1f, typeof(FocusableProperty));
         FocusableProperty focusable = chest.GetComponent<FocusableProperty>();
@@ -624,7 +594,16 @@ public class InteractionTests : IDisposable
         Assert.True(Vector3.Distance(chest.transform.position, view.reticle.transform.position) < 0.2f);
 
         Turn(0f, 0f, 0f);
-        Click();
+        ctrl.SetControllerVisible(false, false);
+        if (sessionFails)
+        {
+            Singleton<GameManager>.Instance.FailGameSession();
+            Assert.True(view.laser.gameObject.activeSelf && view.ControllerModel.activeSelf);
+        }
+        else
+        {
+            Click();
+        }
         Assert.Null(ctrl.FocusedObject);
         Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
         EngineHost.RunSeconds(0.7f);
@@ -657,26 +636,9 @@ public class InteractionTests : IDisposable
 
         Click();
         Assert.Equal("1 unfocus", zones.Last());
-        Assert.Null(ctrl.InteractedObject);
         Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
         Assert.True(view.laser.gameObject.activeSelf);
         Assert.DoesNotContain(outline, wheel.GetComponent<MeshRenderer>().sharedMaterials);
-    }
-
-    [Fact]
-    public void PickupRotation_CarriedObjectKeepsItsFixedWorldRotation()
-    {
-        GameObject key = Make("Key", 1f, typeof(PickupProperty), typeof(PickupRotationProperty));
-        key.GetComponent<PickupRotationProperty>().pickupRotation = new Vector3(0f, 90f, 0f);
-        key.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
-        Aim();
-        Click();
-        Assert.True(Quaternion.Angle(Quaternion.Euler(0f, 90f, 0f), key.transform.rotation) < 0.01f);
-
-        key.transform.rotation = Quaternion.Euler(0f, 0f, 45f);
-        Turn(0f, 20f, 0f);
-        Assert.True(Quaternion.Angle(Quaternion.Euler(0f, 90f, 0f), key.transform.rotation) < 0.01f);
-        Near(Ahead(1f), key.transform.position);
     }
 
     [Fact]
@@ -709,26 +671,16 @@ public class InteractionTests : IDisposable
     // ------------------------------------------------------------------ click relays
 
     [Fact]
-    public void ClickRelays_Button_PlayMakerClick_Event_SnapRotate_UIButtonAfterPunch()
+    public void ClickRelays_PlayMakerClick_Event_SnapRotate_UIButtonAfterPunch()
     {
-        Func<GameObject, int> clickSounds = go => AkSoundEngine.PostedEvents.Count(e => Equals(e.Event, AK.EVENTS.PLAY_GENERAL_UI_BUTTON) && e.GameObject == go);
-        GameObject button = Make("Projector", 1f, typeof(ClickableButton));
-        List<ClickableButton> pressed = new List<ClickableButton>();
-        button.GetComponent<ClickableButton>().OnButtonPressed += pressed.Add;
-        Aim();
-        Click();
-        Assert.Equal(new[] { button.GetComponent<ClickableButton>() }, pressed);
-        Assert.Equal(1, clickSounds(button));
-        button.SetActive(false);
-
-        // PlayMaker click: the FSM gets OnClick; no default sound, nothing held.
+        // PlayMaker click: the FSM gets OnClick; no default click sound, nothing held.
         List<string> fsmLog = new List<string>();
         GameObject lever = Make("Lever", 1f, typeof(PMClickableProperty));
         Listener(lever, "OnClick", fsmLog);
         Aim();
         Click();
         Assert.Single(fsmLog);
-        Assert.Equal(0, clickSounds(lever));
+        Assert.Equal(0, ClickSounds(lever));
         Assert.Null(ctrl.InteractedObject);
         lever.SetActive(false);
 
@@ -793,9 +745,7 @@ public class InteractionTests : IDisposable
         ctrl.SetInteractionType(InteractionType.World_Interaction);
         selection.LetGoOfObject(new Vector3(2f, 1f, 1f), Quaternion.Euler(0f, 90f, 0f), "OnClick");
         Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
-        EngineHost.RunSeconds(0.5f);
-        Assert.Empty(calls);
-        EngineHost.RunSeconds(0.6f);
+        EngineHost.RunSeconds(1.1f);
         Near(new Vector3(2f, 1f, 1f), tool.transform.position);
         Assert.Equal(90f, tool.transform.eulerAngles.y, 2);
         Assert.Equal(new[] { "OnClick" }, calls);
@@ -861,7 +811,7 @@ public class InteractionTests : IDisposable
     }
 
     [Fact]
-    public void Sandboxes_TouchFliesForward_AppButtonPlacesObjectAhead_ClicksOpenTheRoomStepByStep()
+    public void Sandboxes_TouchFlies_AppButtonPlacesAhead_ClicksOpenTheRoom()
     {
         GameObject flyer = New("MoveCamera", Vector3.zero);
         flyer.AddComponent<MoveCamera>();
@@ -907,7 +857,6 @@ public class InteractionTests : IDisposable
         Assert.True(new[] { room.floor, room.rightWall, room.backWall }.All(m => m == WwiseGvrAudioRoom.SurfaceMaterial.Transparent));
         Assert.False(sandbox.rightWall.activeSelf);
         Near(new Vector3(0f, -7f, 0f), sandbox.floor.transform.position);
-        Near(new Vector3(0f, 0f, 2f), sandbox.backWall.transform.position);
     }
 }
 

@@ -704,6 +704,54 @@ public class PuzzleRoomTests : IDisposable
         Assert.Contains("[Warning] Invalid range 6-3 for fraction elements in Broken", level.Log);
     }
 
+    [Fact]
+    public void XmasDecor_StandaloneProjectorCyclesItsSlidesOnTheScreen_TreeLightFlickersThenSettles()
+    {
+        XmasProjectorHelper projector = Add<XmasProjectorHelper>("Projector", null);
+        projector.previousButton = Add<ClickableButton>("Previous", projector.gameObject);
+        projector.nextButton = Add<ClickableButton>("Next", projector.gameObject);
+        XmasProjectorScreen screen = Add<XmasProjectorScreen>("Screen", null);
+        Material display = Mat("Screen");
+        screen.easySlides = Enumerable.Range(0, 3).Select(i =>
+        {
+            XmasSlide slide = Add<XmasSlide>("Slide" + i, screen.gameObject);
+            slide.isFiller = false;
+            slide.projectorScreenMaterial = display;
+            slide.slideIndexForTexture = i + 3;
+            slide.gameObject.SetActive(false);
+            return slide;
+        }).ToList();
+        StandaloneProjector standalone = projector.gameObject.AddComponent<StandaloneProjector>();
+        standalone.Set("projectorHelper", projector);
+        standalone.Set("projectorScreenHelper", screen);
+        MeshRenderer bulb = Add<MeshRenderer>("Bulb", null);
+        bulb.sharedMaterial = Mat("Bulb");
+        ChrismasTreeLights lights = bulb.gameObject.AddComponent<ChrismasTreeLights>();
+        bulb.sharedMaterial.SetFloat("_EmissiveIntensity", 1.5f);
+        EngineHost.Frame();
+
+        // Start shows the first slide; the buttons step and wrap, the screen showing the slide's tile.
+        foreach ((ClickableButton press, int shown) in new[] { (null, 0), (projector.nextButton, 1), (projector.previousButton, 0), (projector.previousButton, 2), (projector.nextButton, 0) })
+        {
+            press?.OnRemotePressDown();
+            Assert.Same(screen.easySlides[shown], Assert.Single(screen.easySlides, s => s.gameObject.activeSelf));
+            Assert.Equal(new Vector2((shown + 3) % 2 * 0.5f, (shown + 3) / 2 * 0.25f), display.mainTextureOffset);
+        }
+
+        // Off at start; the FSM's try flashes it, then it settles to its on or off glow.
+        Assert.Equal(0f, bulb.sharedMaterial.GetFloat("_EmissiveIntensity"));
+        foreach (bool on in new[] { true, false })
+        {
+            lights.lightOn = lights.Trying = true;
+            EngineHost.Frame();
+            Assert.Equal(1f, bulb.sharedMaterial.GetFloat("_EmissiveIntensity"));
+            lights.lightOn = on;
+            EngineHost.RunSeconds(1.2f);
+            Assert.Equal(on ? 1.5f : 0f, bulb.sharedMaterial.GetFloat("_EmissiveIntensity"));
+            Assert.False(lights.Trying);
+        }
+    }
+
     // ------------------------------------------------------------------ pipes
 
     [Fact]

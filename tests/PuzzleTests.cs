@@ -356,6 +356,58 @@ public class PuzzleTests
         Assert.False(weights[4].gameObject.activeSelf);
     }
 
+    [Fact]
+    public void Balance_SolvedWithTheCrestCrossover_HangsTheChestCrestIconsOnTheFarthestWeights_AndTheMottoOnEachPan()
+    {
+        using var level = new PuzzleLevel(seed: 3);
+        PuzzleBalance b = Balance(level, out _);
+        b.useScavengerObjects = b.enableCrossPuzzle = true;
+        b.crossPuzzle = PuzzleBalance.PuzzleBalanceCrossPuzzle.ChestAndCrest;
+        b.leftScaleCrossPuzzleTag = level.Add("LeftTag", b.gameObject);
+        b.rightScaleCrossPuzzleTag = level.Add("RightTag", b.gameObject);
+        b.fixedSolutionWeight = 4;
+        b.weightPool = level.Add("Pool", b.gameObject);
+        var weights = Enumerable.Range(0, 8).Select(i =>
+        {
+            WeightContainer w = level.Add("PoolWeight" + i, b.weightPool).With(typeof(BoxCollider), typeof(PickupProperty), typeof(WeightContainer)).GetComponent<WeightContainer>();
+            w.WeightValue = 1;
+            w.pBalance = b;
+            w.crossOverCrestIconPosition = level.Add("Icon", w.gameObject).transform;
+            return w;
+        }).ToList();
+        GameObject[] pans = { b.scaleLeft, b.scaleRight };
+        foreach (GameObject pan in pans)
+            pan.GetComponent<ScaleTriggerZone>().singlePlayerCrestCrossoverLabelPosition = level.Add("Label", pan).transform;
+        level.Spawn();
+        // The chest puzzle's solved crests: one per pan, two icons and a hidden motto label each.
+        PuzzleChestCrests chest = level.Add("PuzzleChestCrests").AddComponent<PuzzleChestCrests>();
+        CrestHelper[] crests = pans.Select(p =>
+        {
+            CrestHelper c = level.Add("Crest", chest.gameObject).AddComponent<CrestHelper>();
+            foreach (string part in new[] { "IconA", "IconB" })
+                c.IconsMeshFilters.Add(level.Add(part, c.gameObject).AddComponent<MeshFilter>());
+            foreach (string part in new[] { "Motto", "MottoLabel" })
+                c.MottosMeshFilter.Add(level.Add(part, c.gameObject).AddComponent<MeshFilter>());
+            c.MottosMeshFilter[1].gameObject.SetActive(false);
+            chest.SinglePlayerSolutionCrests.Add(c.gameObject);
+            return c;
+        }).ToArray();
+        chest.resultsWereGenerated = true;
+
+        for (int i = 0; i < 8; i++)
+            Drop(weights[i], pans[i / 4]);
+
+        Assert.True(b.puzzleCompleted);
+        for (int p = 0; p < 2; p++)
+        {
+            // Slots further out sort first: the pan's last two weights carry its crest's icons.
+            Assert.Equal(new[] { weights[4 * p + 3].transform, weights[4 * p + 2].transform }, crests[p].IconsMeshFilters.Select(f => f.transform.parent));
+            Transform motto = crests[p].MottosMeshFilter[1].transform;
+            Assert.True(motto.parent == pans[p].transform && motto.gameObject.activeSelf);
+            Assert.False(crests[p].gameObject.activeSelf);
+        }
+    }
+
     // ------------------------------------------------------------------ keypad
 
     static readonly Sprite[] Numerals = Enumerable.Range(0, 11).Select(i => new Sprite { name = "Numeral" + i }).ToArray();
