@@ -76,18 +76,16 @@ public static class Preferences
     }
 
     /// <summary>
-    /// When set (the default), Startup draws a new seed on each launch.
+    /// On by default: Startup draws a new seed on each launch.
     /// </summary>
     public static bool RandomizeSeed
     {
         get { return PlayerPrefs.GetInt(RANDOMIZE_SEED, 1) != 0; }
-        set { PlayerPrefs.SetInt(RANDOMIZE_SEED, value ? 1 : 0); }
     }
 
     public static int KarmaPoints
     {
         get { return PlayerPrefs.GetInt(KARMA_POINTS, 0); }
-        set { PlayerPrefs.SetInt(KARMA_POINTS, value); }
     }
 
     /// <summary>
@@ -181,18 +179,15 @@ public static class Preferences
     public static float SFXVolume
     {
         get { return PlayerPrefs.GetFloat(SFX_VOLUME, 1f); }
-        set { PlayerPrefs.SetFloat(SFX_VOLUME, Mathf.Clamp01(value)); }
     }
 
     public static float MusicVolume
     {
         get { return PlayerPrefs.GetFloat(MUSIC_VOLUME, 1f); }
-        set { PlayerPrefs.SetFloat(MUSIC_VOLUME, Mathf.Clamp01(value)); }
     }
 
     public static float VOVolume
     {
         get { return PlayerPrefs.GetFloat(VO_VOLUME, 1f); }
-        set { PlayerPrefs.SetFloat(VO_VOLUME, Mathf.Clamp01(value)); }
     }
 }
