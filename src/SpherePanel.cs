@@ -4,8 +4,4 @@
 /// </summary>
 public class SpherePanel : BasePanel
 {
-    public override void Show()
-    {
-        base.Show();
-    }
 }

@@ -90,14 +90,6 @@ public sealed class GameServicesServer : IDisposable
         Stop();
     }
 
-    public void AddUser(string userId, string userName)
-    {
-        lock (gate)
-        {
-            Find(userId).UserName = userName;
-        }
-    }
-
     /// <summary>The user's name, the users they banned and the users who banned them; null for an unknown user.</summary>
     public Tuple<string, string[], string[]> GetUser(string userId)
     {

@@ -62,23 +62,6 @@ public static class PhotonNetwork
 
     public static bool isMasterClient { get { return localPlayer.isMasterClient; } }
 
-    public static PhotonPlayer masterClient
-    {
-        get
-        {
-            if (currentRoom != null)
-            {
-                return currentRoom.Live.Master;
-            }
-            return offline ? localPlayer : null;
-        }
-    }
-
-    public static PhotonPlayer[] playerList
-    {
-        get { return currentRoom != null ? currentRoom.Live.Players.ToArray() : new[] { localPlayer }; }
-    }
-
     public static PhotonPlayer[] otherPlayers
     {
         get { return currentRoom != null ? currentRoom.Live.Players.FindAll(p => !p.isLocal).ToArray() : new PhotonPlayer[0]; }

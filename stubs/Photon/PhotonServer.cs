@@ -131,14 +131,6 @@ public static class PhotonServer
         PhotonNetwork.localPlayer.room = null;
     }
 
-    public static void DropConnection()
-    {
-        if (PhotonNetwork.state != PhotonNetwork.ClientState.Disconnected)
-        {
-            DropLocal(DisconnectCause.DisconnectByServerTimeout);
-        }
-    }
-
     public static PhotonPlayer AddRemoteRoom(string roomName, int maxPlayers, Hashtable customProperties, string hostName, string[] propertiesListedInLobby = null)
     {
         if (rooms.Exists(r => r.Name == roomName))
@@ -183,28 +175,6 @@ public static class PhotonServer
         });
         LobbyChanged();
         return player;
-    }
-
-    public static void RemoteLeave(PhotonPlayer player)
-    {
-        ServerRoom room = player.room;
-        if (room == null || player.isLocal)
-        {
-            return;
-        }
-        bool switched = RemovePlayer(room, player);
-        Post(() =>
-        {
-            if (IsLocalRoom(room))
-            {
-                if (switched)
-                {
-                    Broadcast("OnMasterClientSwitched", room.Master);
-                }
-                Broadcast("OnPhotonPlayerDisconnected", player);
-            }
-        });
-        LobbyChanged();
     }
 
     public static void RemoteSetRoomProperties(PhotonPlayer player, Hashtable properties)

@@ -38,8 +38,6 @@ public class PhotonPlayer
         set { NickName = value; }
     }
 
-    public Hashtable customProperties { get; internal set; } = new Hashtable();
-
     public bool isMasterClient
     {
         get
@@ -50,16 +48,6 @@ public class PhotonPlayer
             }
             return isLocal && PhotonNetwork.offlineMode;
         }
-    }
-
-    public static PhotonPlayer Find(int id)
-    {
-        Room current = PhotonNetwork.room;
-        if (current == null)
-        {
-            return null;
-        }
-        return current.Live.Players.Find(p => p.ID == id);
     }
 
     public override string ToString()
@@ -74,7 +62,6 @@ public class RoomInfo
     protected int maxPlayersField;
     protected int playerCountField;
     protected bool openField = true;
-    protected bool visibleField = true;
     protected Hashtable customPropertiesField = new Hashtable();
 
     /// <summary>Set for the room the local player is in: counts and flags are read from the server.</summary>
@@ -102,7 +89,6 @@ public class RoomInfo
         maxPlayersField = room.MaxPlayers;
         playerCountField = room.Players.Count;
         openField = room.Open;
-        visibleField = room.Visible;
     }
 
     public string name { get { return Live != null ? Live.Name : nameField; } }
@@ -112,8 +98,6 @@ public class RoomInfo
     public int maxPlayers { get { return Live != null ? Live.MaxPlayers : maxPlayersField; } }
 
     public bool open { get { return Live != null ? Live.Open : openField; } }
-
-    public bool visible { get { return Live != null ? Live.Visible : visibleField; } }
 
     public Hashtable customProperties { get { return customPropertiesField; } }
 
@@ -138,26 +122,6 @@ public class Room : RoomInfo
         set
         {
             Live.MaxPlayers = value;
-            PhotonServer.LobbyChanged();
-        }
-    }
-
-    public new bool open
-    {
-        get { return base.open; }
-        set
-        {
-            Live.Open = value;
-            PhotonServer.LobbyChanged();
-        }
-    }
-
-    public new bool visible
-    {
-        get { return base.visible; }
-        set
-        {
-            Live.Visible = value;
             PhotonServer.LobbyChanged();
         }
     }
@@ -197,7 +161,6 @@ public class RoomOptions
 public class TypedLobby
 {
     public string Name = "";
-    public static readonly TypedLobby Default = new TypedLobby();
 }
 
 public enum ReceiverGroup : byte

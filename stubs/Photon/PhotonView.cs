@@ -37,31 +37,9 @@ public class PhotonView : MonoBehaviour
 
     public bool isSceneView { get { return ownerId == 0; } }
 
-    public PhotonPlayer owner { get { return PhotonPlayer.Find(ownerId); } }
-
-    public bool isMine
-    {
-        get { return isSceneView ? PhotonNetwork.isMasterClient : ownerId == PhotonNetwork.player.ID; }
-    }
-
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
         PhotonServer.SendRpc(this, methodName, parameters, target, null);
-    }
-
-    public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
-    {
-        PhotonServer.SendRpc(this, methodName, parameters, null, targetPlayer);
-    }
-
-    public static PhotonView Get(Component component)
-    {
-        return component.GetComponent<PhotonView>();
-    }
-
-    public static PhotonView Get(GameObject gameObj)
-    {
-        return gameObj.GetComponent<PhotonView>();
     }
 
     public static PhotonView Find(int viewID)

@@ -27,11 +27,7 @@ namespace HutongGames.PlayMaker
     {
         public bool BoolData;
         public int IntData;
-        public float FloatData;
         public string StringData;
-        public Vector3 Vector3Data;
-        public GameObject GameObjectData;
-        public UnityEngine.Object ObjectData;
     }
 
     public class FsmEvent

@@ -102,11 +102,6 @@ namespace HutongGames.PlayMaker
         T Find<T>(string name) where T : NamedVariable => variables.Find(v => v.Name == name && v is T) as T;
 
         public FsmBool FindFsmBool(string name) => Find<FsmBool>(name);
-        public FsmInt FindFsmInt(string name) => Find<FsmInt>(name);
-        public FsmFloat FindFsmFloat(string name) => Find<FsmFloat>(name);
-        public FsmString FindFsmString(string name) => Find<FsmString>(name);
         public FsmVector3 FindFsmVector3(string name) => Find<FsmVector3>(name);
-        public FsmGameObject FindFsmGameObject(string name) => Find<FsmGameObject>(name);
-        public FsmObject FindFsmObject(string name) => Find<FsmObject>(name);
     }
 }

@@ -21,7 +21,6 @@ public class PlayMakerFSM : MonoBehaviour
         }
     }
 
-    public string FsmName { get => Fsm.Name; set => Fsm.Name = value; }
     public FsmVariables FsmVariables => Fsm.Variables;
     public string ActiveStateName => Fsm.ActiveStateName;
 

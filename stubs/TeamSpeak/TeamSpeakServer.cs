@@ -149,17 +149,6 @@ public static class TeamSpeakServer
         });
     }
 
-    public static void RemoteClientLeaves(ushort clientID)
-    {
-        Client client;
-        if (clients.TryGetValue(clientID, out client) && client.Local == null)
-        {
-            ulong channel = client.Channel;
-            RemoveClient(client);
-            Post(() => ToLocals(c => Callbacks().onClientMoveEvent(c.Handler, clientID, channel, 0, 2, "")));
-        }
-    }
-
     public static void LocalClientTalks(bool talking)
     {
         localTalking = talking;
@@ -200,12 +189,6 @@ public static class TeamSpeakServer
     {
         Client client;
         return clients.TryGetValue(clientID, out client) ? Variable(client, property) : null;
-    }
-
-    public static string ChannelOf(ushort clientID)
-    {
-        Client client;
-        return clients.TryGetValue(clientID, out client) ? channels[client.Channel].Name : null;
     }
 
     public static ushort[] ClientsIn(string channelName)

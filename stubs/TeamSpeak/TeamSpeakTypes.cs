@@ -1,6 +1,6 @@
 // Stand-in for the TeamSpeak 3 client SDK (Unity layer): the enums and small types the game uses —
 // ClientProperties, VirtualServerProperties, ChannelProperties, TalkStatus, PluginConnectStatus,
-// the error codes (Error), the SDK's TeamSpeakClient class (logErrors and its nested types) and
+// the error codes (Error), the SDK's TeamSpeakClient class (its nested types) and
 // TeamSpeakAndroidEventHandler (does nothing off Android).
 using System.Collections.Generic;
 using UnityEngine;
@@ -83,11 +83,9 @@ public static class Error
     };
 }
 
-/// <summary>The SDK's sample client class; the game uses its flag and nested types.</summary>
+/// <summary>The SDK's sample client class; the game uses its nested types.</summary>
 public class TeamSpeakClient
 {
-    public static bool logErrors;
-
     public class TeamSpeakError
     {
         public readonly uint errorCode;

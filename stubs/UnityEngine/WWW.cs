@@ -25,10 +25,6 @@ namespace UnityEngine
         private string failure;
         private byte[] body = new byte[0];
 
-        public WWW(string url) : this(url, null, null)
-        {
-        }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -91,11 +87,7 @@ namespace UnityEngine
 
         public bool isDone { get { return done; } }
 
-        public float progress { get { return done ? 1f : 0f; } }
-
         public string error { get { return done ? failure : null; } }
-
-        public byte[] bytes { get { return done ? body : new byte[0]; } }
 
         public string text
         {

@@ -73,11 +73,8 @@ public static class AkSoundEngine
     public static string GetSwitch(string group, GameObject gameObject) => switches.TryGetValue((group, gameObject), out string s) ? s : null;
 
     public static void LoadBank(uint bankId, int memPoolId) { banks.Add(bankId); }
-    /// <summary>Stand-in getter.</summary>
-    public static bool IsBankLoaded(uint bankId) => banks.Contains(bankId);
 
     public static void SetCurrentLanguage(string languageName) { language = languageName; }
-    public static string GetCurrentLanguage() => language;
 
     public static void StopAll() { }
     public static void Suspend(bool renderAnyway) { IsSuspended = true; }
@@ -94,6 +91,4 @@ public static class AkBankManager
 
     public static void LoadBank(string name, bool decodeBank, bool saveDecodedBank) { banks.Add(name); }
     public static void UnloadBank(string name) { banks.Remove(name); }
-    /// <summary>Stand-in getter.</summary>
-    public static bool IsLoaded(string name) => banks.Contains(name);
 }

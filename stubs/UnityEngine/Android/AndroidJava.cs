@@ -7,7 +7,6 @@ namespace UnityEngine
 
     public sealed class AndroidJavaException : Exception
     {
-        public AndroidJavaException(string message) : base(message) { }
     }
 
     /// <summary>A Java object reference. There is no Java VM here: calls do nothing and return default(T).</summary>

@@ -42,8 +42,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool isPlaying { get { return true; } }
-
         public static SystemLanguage systemLanguage { get { return EngineHost.SystemLanguage; } }
 
         public static NetworkReachability internetReachability { get { return EngineHost.InternetReachability; } }
@@ -62,8 +60,6 @@ namespace UnityEngine
 
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
-        public static string version { get { return "1.0"; } }
-
         /// <summary>Recorded in EngineHost.QuitRequested; the host decides when to stop.</summary>
         public static void Quit()
         {
@@ -79,10 +75,6 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 1920;
-
-        public static int height { get; internal set; } = 1080;
-
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 }

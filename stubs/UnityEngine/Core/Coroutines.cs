@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (plain stand-in of the engine): Coroutine, YieldInstruction,
-// WaitForSeconds, WaitForSecondsRealtime, CustomYieldInstruction, WaitUntil, WaitWhile, AsyncOperation.
+// WaitForSeconds, WaitForSecondsRealtime, CustomYieldInstruction, AsyncOperation.
 // A coroutine is a stack of IEnumerators stepped by EngineHost's frame loop.
 using System;
 using System.Collections;
@@ -14,8 +14,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingFor;
         internal int yieldFrame;
@@ -55,36 +53,15 @@ namespace UnityEngine
         public override bool keepWaiting { get { return Time.realtimeSinceStartup < waitUntil - 1e-5f; } }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     /// <summary>A scene load in progress; done on a frame after the one that started it.</summary>
     public class AsyncOperation : YieldInstruction
     {
         internal bool finished;
-        internal float progressValue;
         internal int startFrame;
         internal Action completion;
         private bool allowActivation = true;
 
         public bool isDone { get { return finished; } }
-
-        public float progress { get { return finished ? 1f : progressValue; } }
 
         public bool allowSceneActivation
         {
@@ -92,14 +69,11 @@ namespace UnityEngine
             set { allowActivation = value; }
         }
 
-        public int priority { get; set; }
-
         public event Action<AsyncOperation> completed;
 
         internal void Finish()
         {
             finished = true;
-            progressValue = 1f;
             if (completed != null)
             {
                 completed(this);

@@ -19,7 +19,7 @@
 //
 // Frame(dt): Time advances; Start for behaviours enabled since the last frame; FixedUpdate for each
 // elapsed fixed step (Time.fixedDeltaTime, the first frame always has one); Update; coroutines;
-// LateUpdate; Invoke timers; then the end-of-frame work: Destroy'ed objects (OnDisable,
+// LateUpdate; then the end-of-frame work: Destroy'ed objects (OnDisable,
 // OnDestroy), scene loads asked for during the frame and pending LoadSceneAsync operations.
 // Exceptions thrown by messages and coroutines are logged with Debug.LogException, as in Unity.
 using System;
@@ -32,19 +32,9 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        private sealed class InvokeEntry
-        {
-            internal MonoBehaviour owner;
-            internal string method;
-            internal double due;
-            internal float rate;
-            internal bool cancelled;
-        }
-
         private static readonly List<GameObject> sceneObjects = new List<GameObject>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         private static readonly List<Object> destroyQueue = new List<Object>();
         private static readonly List<KeyValuePair<Object, double>> timedDestroys = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
@@ -103,7 +93,6 @@ namespace UnityEngine
                 Tick("Update");
                 RunCoroutines();
                 Tick("LateUpdate");
-                RunInvokes();
                 EndOfFrame();
             }
             finally
@@ -140,7 +129,7 @@ namespace UnityEngine
             assets[NormalizePath(path)] = asset;
         }
 
-        /// <summary>A scene that SceneManager.LoadScene(name) builds; its build index is the registration order.</summary>
+        /// <summary>A scene that SceneManager.LoadScene(name) builds.</summary>
         public static void RegisterScene(string name, Action build)
         {
             for (int i = 0; i < scenes.Count; i++)
@@ -157,13 +146,6 @@ namespace UnityEngine
         public static void ApplicationPause(bool paused)
         {
             Broadcast("OnApplicationPause", paused);
-        }
-
-        /// <summary>Sends OnApplicationQuit and saves PlayerPrefs (objects are left as they are).</summary>
-        public static void ApplicationQuit()
-        {
-            Broadcast("OnApplicationQuit", null);
-            PlayerPrefs.Save();
         }
 
         // ---------------------------------------------------------------- registries
@@ -252,7 +234,6 @@ namespace UnityEngine
                     {
                         behaviours.Remove(mb);
                         StopCoroutines(mb, co => true);
-                        CancelInvokes(mb, null);
                     }
                 }
             }
@@ -487,7 +468,6 @@ namespace UnityEngine
         {
             behaviours.Remove(mb);
             StopCoroutines(mb, co => true);
-            CancelInvokes(mb, null);
         }
 
         // ---------------------------------------------------------------- frame phases
@@ -503,7 +483,7 @@ namespace UnityEngine
                     IEnumerator routine = Messages.Call(mb, "Start") as IEnumerator;
                     if (routine != null && !mb.destroyed && mb.owner.IsLive)
                     {
-                        StartCoroutine(mb, routine, null);
+                        StartCoroutine(mb, routine);
                     }
                 }
             }
@@ -565,7 +545,6 @@ namespace UnityEngine
                 }
                 if (!op.allowSceneActivation)
                 {
-                    op.progressValue = 0.9f;
                     continue;
                 }
                 pendingAsync.Remove(op);
@@ -579,9 +558,9 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- coroutines
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            Coroutine co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -684,66 +663,6 @@ namespace UnityEngine
                 if (!co.done && Ready(co))
                 {
                     Advance(co);
-                }
-            }
-        }
-
-        // ---------------------------------------------------------------- invoke
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
-        {
-            invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.timeD + Math.Max(0f, time), rate = rate });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in invokes.ToArray())
-            {
-                if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method))
-                {
-                    e.cancelled = true;
-                    invokes.Remove(e);
-                }
-            }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in invokes)
-            {
-                if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        private static void RunInvokes()
-        {
-            foreach (InvokeEntry e in invokes.ToArray())
-            {
-                if (e.cancelled || e.due > Time.timeD + 1e-5)
-                {
-                    continue;
-                }
-                if (e.rate > 0f)
-                {
-                    e.due += e.rate;
-                }
-                else
-                {
-                    invokes.Remove(e);
-                }
-                if (e.owner.destroyed)
-                {
-                    invokes.Remove(e);
-                    continue;
-                }
-                object result;
-                if (!Messages.Send(e.owner, e.method, null, false, out result))
-                {
-                    Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
                 }
             }
         }

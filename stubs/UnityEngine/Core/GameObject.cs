@@ -153,29 +153,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-            {
-                if (!c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> result = new List<T>();
             Collect(typeof(T), result);
-            return result.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> result = new List<Component>();
-            Collect(type, result);
             return result.ToArray();
         }
 
@@ -186,8 +167,6 @@ namespace UnityEngine
             object c = GetComponentInChildren(typeof(T), includeInactive);
             return c == null ? default(T) : (T)c;
         }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -202,13 +181,6 @@ namespace UnityEngine
         {
             List<T> result = new List<T>();
             CollectChildren(typeof(T), includeInactive, result, false);
-            return result.ToArray();
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> result = new List<Component>();
-            CollectChildren(type, includeInactive, result, false);
             return result.ToArray();
         }
 
@@ -232,19 +204,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> result = new List<T>();
-            for (Transform t = transformComponent; (object)t != null; t = t.parentTransform)
-            {
-                if (includeInactive || t.owner.activeInHierarchy)
-                {
-                    t.owner.Collect(typeof(T), result);
-                }
-            }
-            return result.ToArray();
         }
 
         private void Collect<T>(Type type, List<T> result)
@@ -335,18 +294,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
-        // ---------------------------------------------------------------- messages
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
@@ -354,38 +301,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = Messages.SendToObject(this, methodName, value);
-            ReportUnreceived(received, methodName, options);
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>())
-            {
-                received |= Messages.SendToComponent(mb, methodName, parameter);
-            }
-            ReportUnreceived(received, methodName, options);
-        }
-
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            for (Transform t = transformComponent; (object)t != null; t = t.parentTransform)
-            {
-                received |= Messages.SendToObject(t.owner, methodName, value);
-            }
             ReportUnreceived(received, methodName, options);
         }
 

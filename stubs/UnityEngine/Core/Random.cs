@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (plain stand-in of the engine): Random. A seeded xorshift128 generator
-// of its own: the same seed (InitState or state) gives the same sequence.
+// of its own: the same seed (InitState) gives the same sequence.
 using System;
 
 namespace UnityEngine
@@ -41,12 +41,6 @@ namespace UnityEngine
         }
 
         public static void InitState(int seed) { st = Seeded(seed); }
-
-        public static State state
-        {
-            get { return st; }
-            set { st = value; }
-        }
 
         /// <summary>In [0, 1], both ends included.</summary>
         public static float value { get { return (Next() & 0x7FFFFF) / (float)0x7FFFFF; } }

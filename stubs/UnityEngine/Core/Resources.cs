@@ -30,8 +30,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes { get { return data; } }
-
         public override string ToString() { return text; }
     }
 

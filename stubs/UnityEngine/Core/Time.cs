@@ -9,12 +9,10 @@ namespace UnityEngine
         internal static double levelStartD;
         internal static bool inFixedStep;
         private static float frameDelta;
-        private static float unscaledDelta;
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDelta = dt;
             frameDelta = dt * timeScale;
             unscaledD += dt;
             timeD += frameDelta;
@@ -25,11 +23,7 @@ namespace UnityEngine
         /// <summary>The frame's scaled step (fixedDeltaTime inside FixedUpdate).</summary>
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
 
-        public static float unscaledDeltaTime { get { return unscaledDelta; } }
-
         public static float time { get { return (float)timeD; } }
-
-        public static float unscaledTime { get { return (float)unscaledD; } }
 
         public static float realtimeSinceStartup { get { return (float)unscaledD; } }
 

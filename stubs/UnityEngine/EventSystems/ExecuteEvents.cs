@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (plain stand-in of the engine): IEventSystemHandler, UIBehaviour, EventSystem, BaseEventData, ExecuteEvents.
+// Stand-in for UnityEngine.EventSystems (plain stand-in of the engine): IEventSystemHandler, UIBehaviour, BaseEventData, ExecuteEvents.
 using System;
 using System.Collections.Generic;
 
@@ -13,15 +13,8 @@ namespace UnityEngine.EventSystems
     {
     }
 
-    public class EventSystem : UIBehaviour
-    {
-    }
-
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
     }
 
     /// <summary>Sends an event to the handler components of an object or of the nearest parent that has one.</summary>

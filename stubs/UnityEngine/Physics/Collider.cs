@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (plain stand-in of the engine): Collider, BoxCollider, SphereCollider, MeshCollider.
+// Stand-in for UnityEngine (plain stand-in of the engine): Collider, BoxCollider, MeshCollider.
 using System;
 
 namespace UnityEngine
@@ -76,14 +76,6 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
 
         protected override Bounds LocalBounds() { return new Bounds(center, size); }
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-
-        protected override Bounds LocalBounds() { return new Bounds(center, Vector3.one * (radius * 2f)); }
     }
 
     public class MeshCollider : Collider

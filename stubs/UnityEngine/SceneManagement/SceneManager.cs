@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement (plain stand-in of the engine): SceneManager, Scene,
-// LoadSceneMode. Scenes are builders registered by the host (EngineHost.RegisterScene); the build
-// index is the registration order. A Single load destroys every scene object that
+// LoadSceneMode. Scenes are builders registered by the host (EngineHost.RegisterScene). A Single
+// load destroys every scene object that
 // DontDestroyOnLoad does not keep, then runs the builder (an unknown name gives an empty scene).
 // LoadScene from the host loads at once; from inside a frame it loads at that frame's end, as
 // Unity loads on the next frame. LoadSceneAsync completes at the end of a following frame.
@@ -18,31 +18,19 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         internal string sceneName;
-        internal int index;
-        internal bool loaded;
 
         public string name { get { return sceneName; } }
-
-        public int buildIndex { get { return index; } }
-
-        public bool isLoaded { get { return loaded; } }
-
-        public bool IsValid() { return sceneName != null; }
     }
 
     public static class SceneManager
     {
-        private static Scene active = new Scene { sceneName = "", index = -1, loaded = true };
+        private static Scene active = new Scene { sceneName = "" };
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene() { return active; }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(NameOf(sceneBuildIndex), mode); }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
@@ -58,10 +46,6 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return LoadSceneAsync(NameOf(sceneBuildIndex), mode); }
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             AsyncOperation op = new AsyncOperation();
@@ -71,12 +55,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        private static string NameOf(int index)
-        {
-            List<KeyValuePair<string, Action>> scenes = EngineHost.scenes;
-            return index >= 0 && index < scenes.Count ? scenes[index].Key : "Scene" + index;
-        }
-
         private static void Load(string sceneName, LoadSceneMode mode)
         {
             if (mode == LoadSceneMode.Single)
@@ -84,18 +62,16 @@ namespace UnityEngine.SceneManagement
                 EngineHost.DestroySceneObjects();
                 Time.LevelLoaded();
             }
-            int index = -1;
             Action build = null;
             List<KeyValuePair<string, Action>> scenes = EngineHost.scenes;
             for (int i = 0; i < scenes.Count; i++)
             {
                 if (scenes[i].Key == sceneName)
                 {
-                    index = i;
                     build = scenes[i].Value;
                 }
             }
-            Scene scene = new Scene { sceneName = sceneName, index = index, loaded = true };
+            Scene scene = new Scene { sceneName = sceneName };
             if (mode == LoadSceneMode.Single)
             {
                 active = scene;

@@ -20,26 +20,5 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool> { }
-
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-
-        private bool m_IsOn;
-
-        /// <summary>Setting a different value sends onValueChanged with the new value.</summary>
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn == value)
-                {
-                    return;
-                }
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
     }
 }

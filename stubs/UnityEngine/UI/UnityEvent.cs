@@ -1,11 +1,10 @@
-// Stand-in for UnityEngine (plain stand-in of the engine): UnityEvent, UnityEvent<T0> and the UnityAction delegates.
+// Stand-in for UnityEngine (plain stand-in of the engine): UnityEvent and the UnityAction delegate.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     /// <summary>
     /// Listeners, called in order. Serializable so that Instantiate gives a copy its own list, with
@@ -17,32 +16,12 @@ namespace UnityEngine.Events
         private readonly List<UnityAction> m_Calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
 
         public void Invoke()
         {
             foreach (UnityAction call in m_Calls.ToArray())
             {
                 call();
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0>
-    {
-        private readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> call in m_Calls.ToArray())
-            {
-                call(arg0);
             }
         }
     }
