@@ -37,7 +37,7 @@ public static class GameWorld
             return;
         }
         booted = true;
-        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "LockedIn-" + Guid.NewGuid().ToString("N"));
+        EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(EngineHost.PersistentDataPath);
         EngineHost.ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
         PhotonServer.Reset();

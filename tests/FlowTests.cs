@@ -328,6 +328,13 @@ public class FlowTests : IDisposable
         Press(hosting, "Difficulty2Button");
         Assert.Equal("Medium", hosting.difficulty2Text.text);
 
+        PhotonServer.RemoteLeave(partner);
+        EngineHost.Frames(2);
+        Assert.Equal("1 / 2", hosting.playerCountText.text);
+        Assert.False(hosting.beginCButton.interactable);
+        partner = PhotonServer.RemoteJoin("Partner");
+        EngineHost.Frames(2);
+
         Press(hosting.beginCButton);
         EngineHost.Frames(3);
         Assert.True(Flow.IsInState<MultiplayerSessionState>());

@@ -30,7 +30,8 @@ public class PuzzleTests
         using var level = new PuzzleLevel(level: index);
         var puzzles = new[] { level.Puzzle<Puzzle>("PuzzleA", Puzzles.Jigsaw), level.Puzzle<Puzzle>("PuzzleB", Puzzles.FlowPanels, LevelStateTag.Progress1) };
         level.Node();
-        Singleton<DebugManager>.Instance.autoCompletePuzzles = true;
+        GameObject autoCompleteButton = level.Add("AutoCompleteButton");
+        autoCompleteButton.AddComponent<AutoCompletePuzzle>();
 
         level.Spawn();
 
@@ -40,7 +41,7 @@ public class PuzzleTests
         Assert.All(puzzles, p => Assert.Equal((level.Manager, Puzzle.PuzzleControls.Singleplayer), (p.pManager, p.puzzleControls)));
         Assert.Equal(2, level.Broadcasts.Count("PuzzleStart"));
         Assert.Empty(level.Root.GetComponentsInChildren<PuzzlePositionNode>(true));
-        Assert.False(Singleton<DebugManager>.Instance.autoCompletePuzzles);
+        Assert.False(autoCompleteButton.activeSelf); // debug auto-complete is off at level start
     }
 
     /// <summary>A puzzle ends, or the debug auto-complete button is clicked.</summary>

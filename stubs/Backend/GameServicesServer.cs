@@ -9,7 +9,7 @@
 //              to the user's bannedUserList and userId to the banned user's bannedMeUserList
 // Unknown path 404, unknown operation or bad body 400, not POST 405.
 // Host / test API: new GameServicesServer(apiKey); Start(); BaseUrl ("http://127.0.0.1:port",
-// no trailing slash); Stop() / Dispose(); VoiceServerAddress; AddUser(userId, userName);
+// no trailing slash); Stop() / Dispose(); VoiceServerAddress;
 // GetUser(userId) -> (userName, banned, bannedBy) or null.
 using System;
 using System.Collections.Generic;

@@ -10,8 +10,6 @@
 //                                    disconnected without callbacks (offlineMode off, autoJoinLobby on)
 //   Reachable                        false: ConnectUsingSettings fails (OnFailedToConnectToPhoton,
 //                                    OnDisconnectedFromPhoton)
-//   DropConnection()                 the connection is lost (OnConnectionFail, OnLeftRoom when in a
-//                                    room, OnDisconnectedFromPhoton)
 //   AddRemoteRoom(name, maxPlayers, customProperties, hostName, propertiesListedInLobby = null)
 //                                    a remote player creates a room (lobby shows the listed keys;
 //                                    null: all keys); returns the host
@@ -175,6 +173,28 @@ public static class PhotonServer
         });
         LobbyChanged();
         return player;
+    }
+
+    public static void RemoteLeave(PhotonPlayer player)
+    {
+        ServerRoom room = player.room;
+        if (room == null || player.isLocal)
+        {
+            return;
+        }
+        bool switched = RemovePlayer(room, player);
+        Post(() =>
+        {
+            if (IsLocalRoom(room))
+            {
+                if (switched)
+                {
+                    Broadcast("OnMasterClientSwitched", room.Master);
+                }
+                Broadcast("OnPhotonPlayerDisconnected", player);
+            }
+        });
+        LobbyChanged();
     }
 
     public static void RemoteSetRoomProperties(PhotonPlayer player, Hashtable properties)

@@ -14,11 +14,10 @@
 //                                         that channel (created when missing)
 //   RemoteClientTalks(clientID, talking)  talk status to the local clients in its channel that
 //                                         have not muted it
-//   RemoteClientLeaves(clientID)
 //   LocalClientTalks(talking)             the local microphone hears the player: own talk status
 //                                         (TALKING, or TALKING_WHILE_DISABLED with input off)
 //   IsMutedLocally(clientID), VolumeModifier(clientID), ClientVariable(clientID, property)
-//   ChannelOf(clientID) -> channel name, ClientsIn(channelName) -> client ids
+//   ClientsIn(channelName) -> client ids
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
