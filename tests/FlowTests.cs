@@ -452,6 +452,7 @@ public class FlowTests : IDisposable
         PhotonPlayer partner = JoinRandomMatchAsPartnerOf("Leaver", "leaver-id");
         PhotonServer.RemoteRaiseEvent(partner, GameManager.PlayerLeftEvent, "Leaver");
         EngineHost.Frame();
+        PhotonServer.RemoteLeave(partner);
         Assert.True(Flow.IsInState<OtherPlayerLeftState>());
         Assert.Equal(State.OtherPlayerLeftGame, UI.GetCurrentState());
         Assert.Equal("Leaver left the game", Panel<PopUpPanel>(State.OtherPlayerLeftGame).messageText.text);

@@ -22,9 +22,9 @@ namespace GameState.LockedInStates
         {
             ExitGames.Client.Photon.Hashtable ht = PhotonNetwork.room.customProperties;
 
-            // The master reads the partner keys and the other client reads the master keys, so
-            // each side sees the other player. A missing key leaves the field null.
-            if (PhotonNetwork.isMasterClient)
+            // The room's master reads the partner keys and the other client reads the master keys,
+            // so each side sees the other player. A missing key leaves the field null.
+            if (ht.ContainsKey("MI") && (string)ht["MI"] == Preferences.PlayerID)
             {
                 if (ht.ContainsKey("PN"))
                     _playerName = (string)ht["PN"];
