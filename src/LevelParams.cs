@@ -38,7 +38,7 @@ public class LevelParams {
 		
 
 		/// <summary>
-		/// Difficulties aren't carried through the hashtable, so they stay at the enum default.
+		/// Reads the params back from the room properties that getHashTable wrote.
 		/// </summary>
 		public LevelParams	(ExitGames.Client.Photon.Hashtable ht)
 		{			
@@ -53,6 +53,13 @@ public class LevelParams {
 
 				ht.TryGetValue ("CreatorId", out levelIndex);
 				creatorUserId = (int)levelIndex;
+
+				ht.TryGetValue ("Difficulty1", out levelIndex);
+				difficultyPuzzle1 = (DifficultyType)(int)levelIndex;
+				ht.TryGetValue ("Difficulty2", out levelIndex);
+				difficultyPuzzle2 = (DifficultyType)(int)levelIndex;
+				ht.TryGetValue ("Difficulty3", out levelIndex);
+				difficultyPuzzle3 = (DifficultyType)(int)levelIndex;
 		}
 
 		public int GameSeed {
@@ -71,6 +78,9 @@ public class LevelParams {
 				hash1.Add ("Level", selectedLevel);								
 				hash1.Add ("RandomSeed", randomSeed);
 				hash1.Add ("CreatorId", creatorUserId);
+				hash1.Add ("Difficulty1", (int)difficultyPuzzle1);
+				hash1.Add ("Difficulty2", (int)difficultyPuzzle2);
+				hash1.Add ("Difficulty3", (int)difficultyPuzzle3);
 				return hash1;
 		}
 }

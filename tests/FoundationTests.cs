@@ -107,6 +107,7 @@ public class FoundationTests : System.IDisposable
             Assert.Equal(LevelSelection.HotelLibrary, partner.selectedLevel);
             Assert.Equal(424242, partner.GameSeed);
             Assert.Equal(7, partner.creatorUserId);
+            Assert.Equal(new[] { DifficultyType.Hard, DifficultyType.Easy, DifficultyType.Medium }, new[] { partner.difficultyPuzzle1, partner.difficultyPuzzle2, partner.difficultyPuzzle3 });
 
             // The puzzles reseed from GameSeed, so the partner draws what the master drew.
             Random.InitState(partner.GameSeed);

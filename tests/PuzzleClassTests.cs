@@ -333,7 +333,9 @@ public class PuzzleClassTests : IDisposable
 
     private static LevelParams Params(int seed)
     {
-        return new LevelParams(new Hashtable { { "Level", (byte)LevelSelection.HotelLibrary }, { "RandomSeed", seed }, { "CreatorId", 1 } });
+        LevelParams levelParams = new LevelParams(LevelSelection.HotelLibrary, 1);
+        levelParams.GameSeed = seed;
+        return levelParams;
     }
 
     private static T Prepare<T>(T puzzle, Puzzles type) where T : Puzzle
