@@ -560,6 +560,7 @@ public class FlowTests : IDisposable
             RewardVideo video = Panel<RewardVideo>(State.Video);
             Assert.True(video.VideoScreen.activeSelf);
             GvrVideoPlayerTexture player = video.VPT_screen;
+            Assert.EndsWith("/End_Game_Video.mp4", player.videoURL);
             Assert.Equal(GvrVideoPlayerTexture.VideoPlayerState.Ready, player.PlayerState);
             EngineHost.RunSeconds(2.1f);
             Assert.True(player.CurrentPosition > 0);
