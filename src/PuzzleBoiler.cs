@@ -586,6 +586,10 @@ public class PuzzleBoiler : Puzzle{
 
     void CheckPuzzleCompleted()
     {
+        if (puzzleCompleted)
+        {
+            return;
+        }
         bool puzzleDone = true;
         for (int i = 0; i < valvesSolutionValues.Length; i++)
         {

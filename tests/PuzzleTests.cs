@@ -713,6 +713,7 @@ public class PuzzleTests
             Turn(valves[i], digits[i]);
         }
         Assert.True(b.puzzleCompleted);
+        Turn(valves[0], digits[0]);
         Assert.Equal((1, 1), (fsm.Count("PuzzleBoilerCompleted"), level.Broadcasts.Count("PuzzleEnd")));
         Assert.All(b.boxLightsText, lamp => Assert.False(lamp.gameObject.activeSelf));
     }
