@@ -212,9 +212,14 @@ public class PuzzleKeypad : Puzzle
         return solutionValue;
     }
 
+    /// <summary>
+    /// Only Player1 spawns the shared view, so a single copy exists across the network.
+    /// </summary>
     private void OnPlayersFinishedLoadingLevel ()
     {
-
+        if ( puzzleControls != Puzzle.PuzzleControls.Player1 )
+            return;
+        PhotonNetwork.Instantiate("PuzzleKeypadPhotonView", Vector3.zero, Quaternion.identity, 0);
     }
 
     IEnumerator RotateRandomSymbolsCoroutine ( List<List<GameObject>> symbolSetsToRotate, int nbSymbolsRotating, float rotationSpeedDegreePerSec, float rotationIntervalSec )

@@ -572,11 +572,20 @@ public class PuzzleTests
     }
 
     [Fact]
-    public void Keypad_MultiplayerGuest_BuildsItsOwnPadAndHalfTheKeys_AndEndsOnThePartnersRpc()
+    public void Keypad_Multiplayer_MasterSpawnsTheView_GuestBuildsItsOwnPadAndHalfTheKeys_AndEndsOnThePartnersRpc()
     {
+        Build.Asset("PuzzleKeypadPhotonView").With(typeof(PhotonView), typeof(PuzzleKeypadPhotonViewProxy));
+        using (var master = new PuzzleLevel(seed: 3, side: Side.Master))
+        {
+            PuzzleKeypad mk = Keypad(master, pads: 1, digits: 2, nodes: 2, s => s.shouldHaveHalfKeys = true);
+            master.Spawn();
+            Game.LevelLoaded();
+            EngineHost.Frame();
+            Click(mk.spawnedKeypads[0].Keys.First(key => key.gameObject.activeSelf));
+            Assert.Equal(mk.photonView.viewID, PhotonServer.SentRPCs.Last().ViewID);
+        }
         using var level = new PuzzleLevel(seed: 3, side: Side.Guest);
         PuzzleKeypad k = Keypad(level, pads: 1, digits: 2, nodes: 2, s => s.shouldHaveHalfKeys = true);
-        Build.Asset("PuzzleKeypadPhotonView").With(typeof(PhotonView), typeof(PuzzleKeypadPhotonViewProxy));
         level.Spawn();
         EngineHost.Frame();
 
