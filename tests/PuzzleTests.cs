@@ -268,8 +268,13 @@ public class PuzzleTests
         var right = Subset(b, PuzzleBalance_ScaleSide.Right, b.totalOfWeightsNeeded, target);
         Assert.True(left != null && right != null);
 
+        PickupProperty refused = right[0].GetComponent<PickupProperty>();
+        EngineHost.Frame();
+        refused.OnRemotePressDown();
         b.scaleLeft.SendMessage("OnTriggerEnter", right[0].GetComponent<Collider>());
         Assert.Null(right[0].targetPosition);
+        refused.OnRemotePressUp();
+        Assert.Equal(right[0].shelfPosition, right[0].transform.position);
         Drop(left[0], b.scaleLeft);
         EngineHost.RunSeconds(2.1f);
         int w = left[0].WeightValue;

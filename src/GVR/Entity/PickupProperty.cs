@@ -29,7 +29,7 @@ namespace GVR.Entity
         // Distance from the controller to the object, taken on the first step after the grab.
         private float holdDistance = -1f;
 
-        void Awake()
+        void Start()
         {
             UpdateOriginalTransform();
         }
