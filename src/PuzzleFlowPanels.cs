@@ -31,6 +31,7 @@ public class PuzzleFlowPanels : Puzzle
 	/// </summary>
 	public override void GenerateResult()
     {
+		base.GenerateResult();
 		// Panels 0 and 2 come from configuration 1, and panels 1 and 3 from configuration 2. Each
 		// is copied before the middle two are flipped.
 		panels[0] = FlowPanel.DeepCopy(FlowPanel.getConfiguration1());

@@ -804,11 +804,10 @@ public class PuzzleRoomTests : IDisposable
 
     // ------------------------------------------------------------------ flow panels
 
-    private PuzzleFlowPanels FlowPanels(PuzzleControls controls)
+    private PuzzleFlowPanels FlowPanels()
     {
         GameObject root = Make("PuzzleFlowPanels");
         PuzzleFlowPanels flow = root.AddComponent<PuzzleFlowPanels>();
-        flow.puzzleControls = controls;
         flow.buttons = Enumerable.Range(0, 8).Select(i => Make("Button" + i, root)).ToArray();
         return flow;
     }
@@ -816,7 +815,7 @@ public class PuzzleRoomTests : IDisposable
     [Fact]
     public void FlowPanels_MovedToTheOnlySolution_AllThreeColoursReachTheEnd_AndStayLit()
     {
-        PuzzleFlowPanels flow = FlowPanels(PuzzleControls.Singleplayer);
+        PuzzleFlowPanels flow = FlowPanels();
         GameObject root = flow.gameObject;
         Material on = Mat("On"), off = Mat("Off");
         FsmGameObject Edge(string name)
@@ -889,14 +888,18 @@ public class PuzzleRoomTests : IDisposable
     }
 
     [Theory]
-    [InlineData(PuzzleControls.Singleplayer, new[] { true, true, true, true, true, true, true, true })]
-    [InlineData(PuzzleControls.LocalIsMaster, new[] { true, true, false, false, true, true, false, false })]
-    [InlineData(PuzzleControls.OpponentIsMaster, new[] { false, false, true, true, false, false, true, true })]
-    public void FlowPanels_EachPlayerGetsTheUpDownButtonsOfTheirPanels(PuzzleControls controls, bool[] shown)
+    [InlineData(false, false, new[] { true, true, true, true, true, true, true, true })]
+    [InlineData(true, true, new[] { true, true, false, false, true, true, false, false })]
+    [InlineData(true, false, new[] { false, false, true, true, false, false, true, true })]
+    public void FlowPanels_EachPlayerGetsTheUpDownButtonsOfTheirPanels(bool multiplayer, bool master, bool[] shown)
     {
-        PuzzleFlowPanels flow = FlowPanels(controls);
+        game.IsMultiplayerSession = multiplayer;
+        PuzzleFlowPanels flow = FlowPanels();
         Fsm(flow.gameObject, ("FlowPanelsInitialized", null));
-        flow.GenerateResult();
+        if (master)
+            AsMaster(flow.GenerateResult);
+        else
+            flow.GenerateResult();
         Assert.Equal(shown, flow.buttons.Select(b => b.activeSelf));
         Assert.Contains("PuzzleFlowPanels:FlowPanelsInitialized", heard);
     }
