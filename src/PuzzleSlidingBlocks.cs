@@ -70,29 +70,11 @@ public class PuzzleSlidingBlocks : Puzzle
             }
             while (cells[(int)start.x, (int)start.y]);
 
-            // Breadth-first search over the cells where the block can stop.
-            Dictionary<int, int> moves = new Dictionary<int, int> { { Cell(start), 0 } };
-            Queue<Vector2> open = new Queue<Vector2>();
-            open.Enqueue(start);
-            Vector2 farthest = start;
-            while (open.Count > 0)
-            {
-                Vector2 cell = open.Dequeue();
-                for (int d = (int)Directions.Up; d <= (int)Directions.Left; d++)
-                {
-                    Vector2 step = Step((Directions)d);
-                    Vector2 stop = cell + step * FreeCells(cells, cell, step, -1);
-                    if (!moves.ContainsKey(Cell(stop)))
-                    {
-                        moves[Cell(stop)] = moves[Cell(cell)] + 1;
-                        open.Enqueue(stop);
-                        if (moves[Cell(stop)] > moves[Cell(farthest)])
-                        {
-                            farthest = stop;
-                        }
-                    }
-                }
-            }
+            // The exit is the stop farthest from the start; its route is measured again with the
+            // block stopping on it.
+            Vector2 farthest = Farthest(cells, start, -1, new Dictionary<int, int>());
+            Dictionary<int, int> moves = new Dictionary<int, int>();
+            Farthest(cells, start, Cell(farthest), moves);
 
             if (moves[Cell(farthest)] > bestMoves)
             {
@@ -181,6 +163,37 @@ public class PuzzleSlidingBlocks : Puzzle
             EndPuzzle();
         }
         return puzzleCompleted;
+    }
+
+    /// <summary>
+    /// Breadth-first search over the cells where the block can stop, the exit cell being one:
+    /// fills moves with each stop's number of slides and returns the farthest stop.
+    /// </summary>
+    private static Vector2 Farthest(bool[,] cells, Vector2 start, int exitCell, Dictionary<int, int> moves)
+    {
+        moves[Cell(start)] = 0;
+        Queue<Vector2> open = new Queue<Vector2>();
+        open.Enqueue(start);
+        Vector2 farthest = start;
+        while (open.Count > 0)
+        {
+            Vector2 cell = open.Dequeue();
+            for (int d = (int)Directions.Up; d <= (int)Directions.Left; d++)
+            {
+                Vector2 step = Step((Directions)d);
+                Vector2 stop = cell + step * FreeCells(cells, cell, step, exitCell);
+                if (!moves.ContainsKey(Cell(stop)))
+                {
+                    moves[Cell(stop)] = moves[Cell(cell)] + 1;
+                    open.Enqueue(stop);
+                    if (moves[Cell(stop)] > moves[Cell(farthest)])
+                    {
+                        farthest = stop;
+                    }
+                }
+            }
+        }
+        return farthest;
     }
 
     private static Vector2 Step(Directions direction)

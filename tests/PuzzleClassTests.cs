@@ -191,6 +191,7 @@ public class PuzzleClassTests : IDisposable
 
         List<PuzzleSlidingBlocks.Directions> path = ShortestPath(puzzle);
         Assert.Equal(start, puzzle.currentPosition);
+        Assert.Contains(" in " + path.Count + " moves", log.ToString());
         Vector2 expected = start;
         foreach (PuzzleSlidingBlocks.Directions move in path)
         {
