@@ -122,6 +122,8 @@ public class SlideRotationProperty : FocusableProperty
 		public override void Unfocus ()
 		{
 				ControllerLogic.Instance.ResetInteractionType ();
+				if (ControllerLogic.Instance.FocusedObject == gameObject)
+						ControllerLogic.Instance.FocusedObject = null;
 				isFocused = false;
 				
 				if (OnRotationZoneChanged != null)

@@ -636,6 +636,7 @@ public class InteractionTests : IDisposable
 
         Click();
         Assert.Equal("1 unfocus", zones.Last());
+        Assert.Null(ControllerLogic.Instance.FocusedObject);
         Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
         Assert.True(view.laser.gameObject.activeSelf);
         Assert.DoesNotContain(outline, wheel.GetComponent<MeshRenderer>().sharedMaterials);
