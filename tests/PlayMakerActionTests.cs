@@ -198,7 +198,7 @@ public class PlayMakerActionTests : IDisposable
     }
 
     [Fact]
-    public void MoveInFrontOfCamera_PlacesTheObjectLevelAheadOfTheCamera()
+    public void MoveInFrontOfCamera_PlacesTheObjectLevelAheadOfTheCamera_ThenBackWhereItWas()
     {
         GameObject cam = Make("TestCamera");
         cam.transform.position = new Vector3(1f, 1.6f, 2f);
@@ -206,6 +206,7 @@ public class PlayMakerActionTests : IDisposable
         FoundationTests.MakeMainCamera(cam, switchedOff);
 
         GameObject note = Make("Note");
+        note.transform.position = new Vector3(0f, 1f, 0f);
         PlayMakerFSM fsm = Run(note, new MoveInFrontOfCamera
         {
             gameObject = new FsmOwnerDefault(), moveInFrontOfCamera = true, distance = 2f, rotateTo = new Vector3(0f, 90f, 0f)
@@ -216,6 +217,10 @@ public class PlayMakerActionTests : IDisposable
         EngineHost.RunSeconds(0.6f);
         Assert.True(Vector3.Distance(new Vector3(3f, 1.6f, 2f), note.transform.position) < 1e-3f);
         Assert.Equal("Done", fsm.ActiveStateName);
+
+        Run(note, new MoveInFrontOfCamera { gameObject = new FsmOwnerDefault(), moveInFrontOfCamera = false });
+        EngineHost.RunSeconds(0.6f);
+        Assert.Equal((new Vector3(0f, 1f, 0f), Quaternion.identity), (note.transform.position, note.transform.rotation));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace HutongGames.PlayMaker.Actions
 {
@@ -19,6 +20,10 @@ namespace HutongGames.PlayMaker.Actions
 		public FsmFloat distance;
 		[Tooltip("The rotation the object will have 'toward' the camera")]
 		public FsmVector3 rotateTo;
+
+		// The return runs in another state's action, so the pose each object had before it was
+		// moved in front is kept here.
+		static readonly Dictionary<GameObject, KeyValuePair<Vector3, Quaternion>> originalPoses = new Dictionary<GameObject, KeyValuePair<Vector3, Quaternion>>();
 		
 		public override void OnEnter()
 		{
@@ -41,6 +46,8 @@ namespace HutongGames.PlayMaker.Actions
 				return;
 			}
 			
+			originalPoses[go] = new KeyValuePair<Vector3, Quaternion>(go.transform.position, go.transform.rotation);
+
 			//calculate target position
 			Vector3 camPos = Camera.main.transform.forward;
 			// Zeroing y before normalizing keeps the object level with the camera whatever its
@@ -67,10 +74,19 @@ namespace HutongGames.PlayMaker.Actions
 		void ReturnToOriginalPosition()
 		{
 			GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
-			if (go == null)
+			KeyValuePair<Vector3, Quaternion> pose;
+			if (go == null || !originalPoses.TryGetValue(go, out pose))
 			{
 				return;
 			}
+			originalPoses.Remove(go);
+
+			Hashtable args = new Hashtable();
+			args.Add("time", .5);
+			args.Add("position", pose.Key);
+			args.Add("islocal", false);
+			iTween.MoveTo(go, args);
+			go.transform.rotation = pose.Value;
 		}
 	}
 }
