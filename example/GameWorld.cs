@@ -98,7 +98,7 @@ public static class GameWorld
     {
         GameObject rig = Asset("Managers\\LifelinePlayer", "LifelinePlayer", false);
         rig.AddComponent<LifelinePlayer>();
-        rig.AddComponent<OutlineFX>();
+        rig.AddComponent<OutlineFX>().outlineMaterial = new Material((Shader)null) { name = "Outline" };
 
         GameObject head = Child(rig, "Main Camera");
         head.tag = "MainCamera";

@@ -147,8 +147,7 @@ public class InteractionTests : IDisposable
     public void Pointing_TargetsObjectOnRay_OutlinesIt_LaserEndsOnIt_ExitWhenItLeaves()
     {
         GameObject box = Make("Box", 1f, typeof(MeshRenderer), typeof(TargetableProperty));
-        Material outline = new Material((Shader)null);
-        box.GetComponent<TargetableProperty>().outlineMaterial = outline;
+        Material outline = Object.FindObjectOfType<OutlineFX>().outlineMaterial;
         LineRenderer line = view.laser.GetComponent<LineRenderer>();
         Aim();
 
