@@ -9,7 +9,7 @@
 //   Reset()                               the server restarts: only the default channel, no
 //                                         clients; connected local clients get STATUS_DISCONNECTED
 //                                         (ERROR_connection_lost) next frame; their handlers stay
-//   Addresses, Port, Password (null: none asked), Name, MaxClients   the server's settings
+//   Addresses, Port, Password (null: none asked), MaxClients   the server's settings
 //   RemoteClientJoins(nickname, channelName) -> clientID   another player's client connects into
 //                                         that channel (created when missing)
 //   RemoteClientTalks(clientID, talking)  talk status to the local clients in its channel that
@@ -22,7 +22,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
-using UnityEngine;
 
 public static class TeamSpeakServer
 {
@@ -31,8 +30,6 @@ public static class TeamSpeakServer
         internal ulong Id;
         internal ulong Parent;
         internal string Name;
-        internal double LastLeft;
-        internal readonly Dictionary<ChannelProperties, string> Vars = new Dictionary<ChannelProperties, string>();
     }
 
     internal sealed class Client
@@ -52,17 +49,9 @@ public static class TeamSpeakServer
         internal PluginConnectStatus Status;
         internal Client Self;
         internal int OwnTalkStatus;
-        internal string CaptureMode;
-        internal string CaptureDevice;
-        internal string PlaybackMode;
-        internal string PlaybackDevice;
-        internal ulong SpeedLimitUp;
-        internal ulong SpeedLimitDown;
         internal readonly Dictionary<ClientProperties, string> SelfVars = new Dictionary<ClientProperties, string>();
         internal readonly HashSet<ushort> Muted = new HashSet<ushort>();
         internal readonly Dictionary<ushort, float> Volumes = new Dictionary<ushort, float>();
-        internal readonly Dictionary<string, string> Config = new Dictionary<string, string>();
-        internal readonly Dictionary<ChannelProperties, string> NewChannelVars = new Dictionary<ChannelProperties, string>();
 
         internal bool Connected { get { return Self != null && Status == PluginConnectStatus.STATUS_CONNECTION_ESTABLISHED; } }
     }
@@ -80,7 +69,6 @@ public static class TeamSpeakServer
     public static readonly HashSet<string> Addresses = new HashSet<string> { "127.0.0.1", "localhost" };
     public static uint Port = 9987;
     public static string Password;
-    public static string Name = "Voice server";
     public static int MaxClients = 32;
 
     static TeamSpeakServer()
@@ -263,19 +251,6 @@ public static class TeamSpeakServer
         return client;
     }
 
-    internal static void RemoveClient(Client client)
-    {
-        clients.Remove(client.Id);
-        channels[client.Channel].LastLeft = Time.realtimeSinceStartup;
-    }
-
-    internal static Channel NewChannel(string name, ulong parent)
-    {
-        Channel channel = new Channel { Id = nextChannel++, Parent = parent, Name = name, LastLeft = Time.realtimeSinceStartup };
-        channels[channel.Id] = channel;
-        return channel;
-    }
-
     /// <summary>The channel at the path of names (from the top); 0 when missing, unless created is given: then the missing channels are made and added to it.</summary>
     internal static ulong FindPath(IList<string> names, List<Channel> created)
     {
@@ -297,7 +272,8 @@ public static class TeamSpeakServer
                 {
                     return 0;
                 }
-                found = NewChannel(name, parent);
+                found = new Channel { Id = nextChannel++, Parent = parent, Name = name };
+                channels[found.Id] = found;
                 created.Add(found);
             }
             parent = found.Id;

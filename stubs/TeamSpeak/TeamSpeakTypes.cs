@@ -44,7 +44,6 @@ public enum PluginConnectStatus
 public static class Error
 {
     public const uint ERROR_ok = 0x0000;
-    public const uint ERROR_undefined = 0x0001;
     public const uint ERROR_parameter_invalid = 0x0002;
     public const uint ERROR_client_invalid_id = 0x0200;
     public const uint ERROR_channel_invalid_id = 0x0300;
@@ -55,16 +54,10 @@ public static class Error
     public const uint ERROR_failed_connection_initialisation = 0x0502;
     public const uint ERROR_invalid_server_connection_handler_id = 0x0503;
     public const uint ERROR_connection_lost = 0x0504;
-    public const uint ERROR_sound_invalid_device = 0x0600;
-    public const uint ERROR_sound_invalid_mode = 0x0601;
-    public const uint ERROR_sound_no_device = 0x0602;
-    public const uint ERROR_file_not_found = 0x0700;
-    public const uint ERROR_wave_handle_invalid = 0x0701;
 
     internal static readonly Dictionary<uint, string> Messages = new Dictionary<uint, string>
     {
         { ERROR_ok, "ok" },
-        { ERROR_undefined, "undefined error" },
         { ERROR_parameter_invalid, "invalid parameter" },
         { ERROR_client_invalid_id, "invalid clientID" },
         { ERROR_channel_invalid_id, "invalid channelID" },
@@ -74,12 +67,7 @@ public static class Error
         { ERROR_already_connected, "already connected" },
         { ERROR_failed_connection_initialisation, "failed connection initialization" },
         { ERROR_invalid_server_connection_handler_id, "invalid serverconnectionhandlerID" },
-        { ERROR_connection_lost, "connection lost" },
-        { ERROR_sound_invalid_device, "invalid sound device" },
-        { ERROR_sound_invalid_mode, "invalid sound mode" },
-        { ERROR_sound_no_device, "no sound device" },
-        { ERROR_file_not_found, "file not found" },
-        { ERROR_wave_handle_invalid, "invalid wave handle" }
+        { ERROR_connection_lost, "connection lost" }
     };
 }
 
