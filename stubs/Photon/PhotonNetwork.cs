@@ -1,13 +1,11 @@
 // Stand-in for Photon PUN 1 (plain stand-in of the game server, in process): PhotonNetwork, the
 // local client. Operations go to the in-process server (PhotonServer) and their answers come back
 // on a following frame (see NetworkPump), as PUN callbacks sent as messages to every
-// MonoBehaviour of the scene: OnConnectedToPhoton, OnConnectedToMaster, OnJoinedLobby,
-// OnReceivedRoomListUpdate, OnCreatedRoom, OnJoinedRoom, OnPhotonCreateRoomFailed(object[]),
-// OnPhotonJoinRoomFailed(object[]), OnPhotonRandomJoinFailed(object[]), OnLeftRoom,
+// MonoBehaviour of the scene: OnConnectedToMaster, OnJoinedLobby, OnReceivedRoomListUpdate,
+// OnJoinedRoom, OnPhotonCreateRoomFailed(object[]), OnPhotonJoinRoomFailed(object[]), OnLeftRoom,
 // OnPhotonPlayerConnected(PhotonPlayer), OnPhotonPlayerDisconnected(PhotonPlayer),
-// OnMasterClientSwitched(PhotonPlayer), OnPhotonCustomRoomPropertiesChanged(Hashtable),
-// OnFailedToConnectToPhoton(DisconnectCause), OnConnectionFail(DisconnectCause),
-// OnDisconnectedFromPhoton, and OnPhotonInstantiate(PhotonMessageInfo) on instantiated objects.
+// OnPhotonCustomRoomPropertiesChanged(Hashtable), OnDisconnectedFromPhoton, and
+// OnPhotonInstantiate(PhotonMessageInfo) on instantiated objects.
 // After leaving a room the client is back on the master server: OnConnectedToMaster again (or the
 // lobby when autoJoinLobby). offlineMode: connected at once, without server; rooms are local, and
 // Instantiate and RPCs run locally (also outside a room).
@@ -32,8 +30,6 @@ public static class PhotonNetwork
     internal static bool lobby;
     private static bool offline;
     internal static readonly PhotonPlayer localPlayer = new PhotonPlayer(true, -1, "");
-
-    public static string gameVersion { get; private set; }
 
     public static PhotonPlayer player { get { return localPlayer; } }
 
@@ -103,7 +99,6 @@ public static class PhotonNetwork
             Debug.LogWarning("PhotonNetwork.ConnectUsingSettings: already connected or offline.");
             return false;
         }
-        PhotonNetwork.gameVersion = gameVersion;
         state = ClientState.Connecting;
         PhotonServer.Post(PhotonServer.CompleteConnect);
         return true;
@@ -118,7 +113,7 @@ public static class PhotonNetwork
         }
         if (state != ClientState.Disconnected)
         {
-            PhotonServer.DropLocal(null);
+            PhotonServer.DropLocal();
         }
     }
 
@@ -141,11 +136,6 @@ public static class PhotonNetwork
     public static RoomInfo[] GetRoomList()
     {
         return lobby ? PhotonServer.LobbyList() : new RoomInfo[0];
-    }
-
-    public static bool CreateRoom(string roomName)
-    {
-        return CreateRoom(roomName, new RoomOptions(), null);
     }
 
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
@@ -175,26 +165,6 @@ public static class PhotonNetwork
         return Start(() => PhotonServer.JoinRoomNow(roomName));
     }
 
-    public static bool JoinRandomRoom()
-    {
-        return JoinRandomRoom(null, 0);
-    }
-
-    /// <summary>Joins an open, visible room with a free place whose lobby properties equal the expected ones.</summary>
-    public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
-    {
-        if (!CanOperate("JoinRandomRoom"))
-        {
-            return false;
-        }
-        if (offline)
-        {
-            return Start(() => PhotonServer.CreateRoomNow(null, new RoomOptions()));
-        }
-        Hashtable expected = expectedCustomRoomProperties == null ? new Hashtable() : (Hashtable)expectedCustomRoomProperties.Clone();
-        return Start(() => PhotonServer.JoinRandomNow(expected, expectedMaxPlayers));
-    }
-
     public static bool LeaveRoom()
     {
         if (currentRoom == null || state != ClientState.InRoom)
@@ -208,9 +178,8 @@ public static class PhotonNetwork
     }
 
     /// <summary>
-    /// Sends an event to the room. Receivers Others (default), All (this client too, through the
-    /// server) or MasterClient; TargetActors picks actors. What reaches the remote players is
-    /// logged in PhotonServer.SentEvents.
+    /// Sends an event to every player in the room (ReceiverGroup.All), this client too, through the
+    /// server. What reaches the remote players is logged in PhotonServer.SentEvents.
     /// </summary>
     public static bool RaiseEvent(byte eventCode, object eventContent, bool sendReliable, RaiseEventOptions options)
     {
@@ -219,28 +188,22 @@ public static class PhotonNetwork
             Debug.LogError("PhotonNetwork.RaiseEvent(" + eventCode + ") failed: not in a room, or code 200 and up.");
             return false;
         }
-        PhotonServer.SendEvent(eventCode, eventContent, options ?? new RaiseEventOptions());
+        PhotonServer.SendEvent(eventCode, eventContent);
         return true;
-    }
-
-    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
-    {
-        return Instantiate(prefabName, position, rotation, group, null);
     }
 
     /// <summary>
     /// Makes a networked copy of Resources prefab prefabName (it needs a PhotonView), owned by this
-    /// player, with new view ids and the data as instantiationData; OnPhotonInstantiate is sent to
-    /// it. The other players' copies are logged in PhotonServer.SentInstantiations.
+    /// player, with new view ids; OnPhotonInstantiate is sent to it.
     /// </summary>
-    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
+    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
     {
         if (currentRoom == null && !offline)
         {
             Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room.");
             return null;
         }
-        return PhotonServer.InstantiateFor(localPlayer, prefabName, position, rotation, group, data, true);
+        return PhotonServer.InstantiateFor(localPlayer, prefabName, position, rotation);
     }
 
     /// <summary>A free view id of this player (actor number * 1000 + n; 0 * 1000 + n outside a room).</summary>

@@ -8,23 +8,22 @@
 // Host / test API:
 //   Reset()                          forget rooms, logs, queued deliveries; the local client is
 //                                    disconnected without callbacks (offlineMode off, autoJoinLobby on)
-//   Reachable                        false: ConnectUsingSettings fails (OnFailedToConnectToPhoton,
-//                                    OnDisconnectedFromPhoton)
+//   Reachable                        false: ConnectUsingSettings fails (OnDisconnectedFromPhoton)
 //   AddRemoteRoom(name, maxPlayers, customProperties, hostName, propertiesListedInLobby = null)
 //                                    a remote player creates a room (lobby shows the listed keys;
 //                                    null: all keys); returns the host
 //   RemoteJoin(playerName, roomName = null)   a remote player joins that room (null: the local
 //                                    player's room) -> OnPhotonPlayerConnected; null when it can't
-//   RemoteLeave(player)              -> OnPhotonPlayerDisconnected (and OnMasterClientSwitched)
+//   RemoteLeave(player)              -> OnPhotonPlayerDisconnected
 //   RemoteSetRoomProperties(player, properties)  -> OnPhotonCustomRoomPropertiesChanged
 //   RemoteRaiseEvent(sender, eventCode, content)  -> PhotonNetwork.OnEventCall
 //   RemoteRPC(sender, viewID, methodName, args...) -> the [PunRPC] method on the local view
-//   RemoteInstantiate(owner, prefabName, position, rotation, data = null)  the remote player's
-//                                    networked object appears here (OnPhotonInstantiate)
+//   RemoteInstantiate(owner, prefabName, position, rotation)  the remote player's networked
+//                                    object appears here (OnPhotonInstantiate)
 //   RoomProperties(roomName)         the server's copy of a room's properties (what others see)
 //   RoomNames                        rooms on the server
-//   SentEvents, SentRPCs, SentInstantiations   what the local player sent to the room: each entry
-//                                    has ReceiverIds, the remote actors it reached
+//   SentEvents, SentRPCs             what the local player sent to the room: each entry has
+//                                    ReceiverIds, the remote actors it reached
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -38,16 +37,12 @@ public static class PhotonServer
     {
         internal string Name;
         internal int MaxPlayers;
-        internal bool Open = true;
-        internal bool Visible = true;
         internal bool Offline;
         internal Hashtable Props = new Hashtable();
         internal string[] LobbyProps = new string[0];
         internal readonly List<PhotonPlayer> Players = new List<PhotonPlayer>();
         internal int MasterId;
         internal int NextActor = 1;
-
-        internal PhotonPlayer Master { get { return Players.Find(p => p.ID == MasterId); } }
 
         internal bool Full { get { return MaxPlayers > 0 && Players.Count >= MaxPlayers; } }
 
@@ -74,21 +69,7 @@ public static class PhotonServer
 
     public sealed class SentRPC
     {
-        public int ViewID;
         public string Method;
-        public object[] Args;
-        /// <summary>Null when sent to one player.</summary>
-        public PhotonTargets? Target;
-        public int[] ReceiverIds;
-    }
-
-    public sealed class SentInstantiation
-    {
-        public string PrefabName;
-        public Vector3 Position;
-        public Quaternion Rotation;
-        public object[] Data;
-        public int[] ViewIDs;
         public int[] ReceiverIds;
     }
 
@@ -101,7 +82,6 @@ public static class PhotonServer
 
     public static readonly List<SentEvent> SentEvents = new List<SentEvent>();
     public static readonly List<SentRPC> SentRPCs = new List<SentRPC>();
-    public static readonly List<SentInstantiation> SentInstantiations = new List<SentInstantiation>();
 
     public static string[] RoomNames
     {
@@ -117,7 +97,6 @@ public static class PhotonServer
         usedViewIds.Clear();
         SentEvents.Clear();
         SentRPCs.Clear();
-        SentInstantiations.Clear();
         listUpdatePending = false;
         Reachable = true;
         PhotonNetwork.offlineMode = false;
@@ -158,7 +137,7 @@ public static class PhotonServer
         ServerRoom room = roomName == null
             ? (PhotonNetwork.currentRoom != null ? PhotonNetwork.currentRoom.Live : null)
             : rooms.Find(r => r.Name == roomName);
-        if (room == null || room.Offline || !room.Open || room.Full)
+        if (room == null || room.Offline || room.Full)
         {
             Debug.LogWarning("PhotonServer.RemoteJoin: no open room with a free place (" + (roomName ?? "local room") + ").");
             return null;
@@ -182,15 +161,11 @@ public static class PhotonServer
         {
             return;
         }
-        bool switched = RemovePlayer(room, player);
+        RemovePlayer(room, player);
         Post(() =>
         {
             if (IsLocalRoom(room))
             {
-                if (switched)
-                {
-                    Broadcast("OnMasterClientSwitched", room.Master);
-                }
                 Broadcast("OnPhotonPlayerDisconnected", player);
             }
         });
@@ -218,23 +193,27 @@ public static class PhotonServer
     {
         Post(() =>
         {
+            if (sender.room == null || !IsLocalRoom(sender.room))
+            {
+                return;
+            }
             PhotonView view = PhotonView.Find(viewID);
             if (view == null)
             {
                 Debug.LogWarning("Received RPC \"" + methodName + "\" for view ID " + viewID + " but this PhotonView does not exist.");
                 return;
             }
-            ExecuteRpc(view, methodName, args, sender);
+            ExecuteRpc(view, methodName, args);
         });
     }
 
-    public static void RemoteInstantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, object[] data = null)
+    public static void RemoteInstantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
     {
         Post(() =>
         {
             if (owner.room != null && IsLocalRoom(owner.room))
             {
-                InstantiateFor(owner, prefabName, position, rotation, 0, data, false);
+                InstantiateFor(owner, prefabName, position, rotation);
             }
         });
     }
@@ -282,11 +261,9 @@ public static class PhotonServer
         if (!Reachable)
         {
             PhotonNetwork.state = PhotonNetwork.ClientState.Disconnected;
-            Broadcast("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
             Broadcast("OnDisconnectedFromPhoton", null);
             return;
         }
-        Broadcast("OnConnectedToPhoton", null);
         BackOnMaster();
     }
 
@@ -340,7 +317,7 @@ public static class PhotonServer
         List<RoomInfo> list = new List<RoomInfo>();
         foreach (ServerRoom room in rooms)
         {
-            if (room.Visible && room.Players.Count > 0)
+            if (room.Players.Count > 0)
             {
                 list.Add(new RoomInfo(room));
             }
@@ -368,8 +345,6 @@ public static class PhotonServer
         {
             Name = roomName ?? "OfflineRoom",
             MaxPlayers = options.maxPlayers,
-            Open = options.isOpen,
-            Visible = options.isVisible,
             Offline = PhotonNetwork.offlineMode,
             LobbyProps = options.customRoomPropertiesForLobby ?? new string[0]
         };
@@ -395,10 +370,6 @@ public static class PhotonServer
         {
             Fail("OnPhotonJoinRoomFailed", 32758, "Game does not exist");
         }
-        else if (!room.Open)
-        {
-            Fail("OnPhotonJoinRoomFailed", 32764, "Game closed");
-        }
         else if (room.Full)
         {
             Fail("OnPhotonJoinRoomFailed", 32765, "Game full");
@@ -407,36 +378,6 @@ public static class PhotonServer
         {
             Enter(room, false);
         }
-    }
-
-    internal static void JoinRandomNow(Hashtable expected, byte expectedMaxPlayers)
-    {
-        if (!OperationPending())
-        {
-            return;
-        }
-        ServerRoom match = rooms.Find(room =>
-        {
-            if (!room.Visible || !room.Open || room.Full || (expectedMaxPlayers > 0 && room.MaxPlayers != expectedMaxPlayers))
-            {
-                return false;
-            }
-            Hashtable listed = room.LobbyView();
-            foreach (KeyValuePair<object, object> pair in (Dictionary<object, object>)expected)
-            {
-                if (!listed.ContainsKey(pair.Key) || !Equals(listed[pair.Key], pair.Value))
-                {
-                    return false;
-                }
-            }
-            return true;
-        });
-        if (match == null)
-        {
-            Fail("OnPhotonRandomJoinFailed", 32760, "No match found");
-            return;
-        }
-        Enter(match, false);
     }
 
     private static void Fail(string callback, short code, string message)
@@ -457,10 +398,6 @@ public static class PhotonServer
         if (!room.Offline)
         {
             PhotonNetwork.state = PhotonNetwork.ClientState.InRoom;
-        }
-        if (created)
-        {
-            Broadcast("OnCreatedRoom", null);
         }
         Broadcast("OnJoinedRoom", null);
         LobbyChanged();
@@ -495,8 +432,7 @@ public static class PhotonServer
         }
     }
 
-    /// <summary>Disconnect (cause null) or a lost connection.</summary>
-    internal static void DropLocal(DisconnectCause? cause)
+    internal static void DropLocal()
     {
         bool wasInRoom = PhotonNetwork.currentRoom != null;
         if (wasInRoom)
@@ -508,10 +444,6 @@ public static class PhotonServer
         PhotonNetwork.state = PhotonNetwork.ClientState.Disconnected;
         Post(() =>
         {
-            if (cause.HasValue)
-            {
-                Broadcast("OnConnectionFail", cause.Value);
-            }
             if (wasInRoom)
             {
                 Broadcast("OnLeftRoom", null);
@@ -528,8 +460,8 @@ public static class PhotonServer
         return player;
     }
 
-    /// <summary>Takes the player out; an empty room closes. True when the master changed.</summary>
-    private static bool RemovePlayer(ServerRoom room, PhotonPlayer player)
+    /// <summary>Takes the player out; an empty room closes; the lowest remaining actor takes over as master.</summary>
+    private static void RemovePlayer(ServerRoom room, PhotonPlayer player)
     {
         int id = player.ID;
         room.Players.Remove(player);
@@ -541,19 +473,16 @@ public static class PhotonServer
         if (room.Players.Count == 0)
         {
             rooms.Remove(room);
-            return false;
         }
-        if (room.MasterId != id)
+        else if (room.MasterId == id)
         {
-            return false;
+            int lowest = int.MaxValue;
+            foreach (PhotonPlayer p in room.Players)
+            {
+                lowest = Math.Min(lowest, p.ID);
+            }
+            room.MasterId = lowest;
         }
-        int lowest = int.MaxValue;
-        foreach (PhotonPlayer p in room.Players)
-        {
-            lowest = Math.Min(lowest, p.ID);
-        }
-        room.MasterId = lowest;
-        return true;
     }
 
     private static bool IsLocalRoom(ServerRoom room)
@@ -601,35 +530,16 @@ public static class PhotonServer
         LobbyChanged();
     }
 
-    internal static void SendEvent(byte code, object content, RaiseEventOptions options)
+    /// <summary>ReceiverGroup.All: every player in the room, this client on the next frame.</summary>
+    internal static void SendEvent(byte code, object content)
     {
         ServerRoom room = PhotonNetwork.currentRoom.Live;
-        List<PhotonPlayer> receivers;
-        if (options.TargetActors != null)
-        {
-            receivers = room.Players.FindAll(p => Array.IndexOf(options.TargetActors, p.ID) >= 0);
-        }
-        else if (options.Receivers == ReceiverGroup.All)
-        {
-            receivers = new List<PhotonPlayer>(room.Players);
-        }
-        else if (options.Receivers == ReceiverGroup.MasterClient)
-        {
-            receivers = room.Players.FindAll(p => p.ID == room.MasterId);
-        }
-        else
-        {
-            receivers = room.Players.FindAll(p => !p.isLocal);
-        }
         if (!room.Offline)
         {
-            SentEvents.Add(new SentEvent { Code = code, Content = content, ReceiverIds = RemoteIds(receivers) });
+            SentEvents.Add(new SentEvent { Code = code, Content = content, ReceiverIds = RemoteIds(room.Players) });
         }
         int sender = PhotonNetwork.localPlayer.ID;
-        if (receivers.Contains(PhotonNetwork.localPlayer))
-        {
-            Post(() => DeliverEvent(room, code, content, sender));
-        }
+        Post(() => DeliverEvent(room, code, content, sender));
     }
 
     private static void DeliverEvent(ServerRoom room, byte code, object content, int senderId)
@@ -645,7 +555,8 @@ public static class PhotonServer
         return players.FindAll(p => !p.isLocal).ConvertAll(p => p.ID).ToArray();
     }
 
-    internal static void SendRpc(PhotonView view, string method, object[] args, PhotonTargets? target, PhotonPlayer targetPlayer)
+    /// <summary>PhotonTargets.All: the method runs here at once; the other players in the room are logged as receivers.</summary>
+    internal static void SendRpc(PhotonView view, string method, object[] args)
     {
         Room current = PhotonNetwork.currentRoom;
         if (current == null && !PhotonNetwork.offlineMode)
@@ -653,98 +564,32 @@ public static class PhotonServer
             Debug.LogError("PhotonView.RPC(\"" + method + "\") not sent: the client is not in a room.");
             return;
         }
-        List<PhotonPlayer> others = current == null ? new List<PhotonPlayer>() : current.Live.Players.FindAll(p => !p.isLocal);
-        bool local = false;
-        bool viaServer = false;
-        List<PhotonPlayer> remote = new List<PhotonPlayer>();
-        if (targetPlayer != null)
-        {
-            local = targetPlayer.isLocal;
-            if (!local)
-            {
-                remote.Add(targetPlayer);
-            }
-        }
-        else
-        {
-            switch (target.Value)
-            {
-                case PhotonTargets.All:
-                case PhotonTargets.AllBuffered:
-                    local = true;
-                    remote = others;
-                    break;
-                case PhotonTargets.AllViaServer:
-                case PhotonTargets.AllBufferedViaServer:
-                    local = true;
-                    viaServer = true;
-                    remote = others;
-                    break;
-                case PhotonTargets.Others:
-                case PhotonTargets.OthersBuffered:
-                    remote = others;
-                    break;
-                case PhotonTargets.MasterClient:
-                    local = PhotonNetwork.isMasterClient;
-                    remote = others.FindAll(p => p.isMasterClient);
-                    break;
-            }
-        }
         if (current != null && !current.Live.Offline)
         {
-            SentRPCs.Add(new SentRPC { ViewID = view.viewID, Method = method, Args = args, Target = target, ReceiverIds = RemoteIds(remote) });
+            SentRPCs.Add(new SentRPC { Method = method, ReceiverIds = RemoteIds(current.Live.Players) });
         }
-        if (local)
-        {
-            PhotonPlayer sender = PhotonNetwork.localPlayer;
-            if (viaServer)
-            {
-                Post(() => ExecuteRpc(view, method, args, sender));
-            }
-            else
-            {
-                ExecuteRpc(view, method, args, sender);
-            }
-        }
+        ExecuteRpc(view, method, args);
     }
 
-    /// <summary>Calls the [PunRPC] method of that name on each component of the view's object whose parameters fit (optionally with a last PhotonMessageInfo).</summary>
-    internal static void ExecuteRpc(PhotonView view, string method, object[] args, PhotonPlayer sender)
+    /// <summary>Calls the [PunRPC] method of that name on each component of the view's object whose parameters fit.</summary>
+    internal static void ExecuteRpc(PhotonView view, string method, object[] args)
     {
         if (view == null)
         {
             return;
         }
         args = args ?? new object[0];
-        PhotonMessageInfo info = new PhotonMessageInfo(sender, PhotonNetwork.time, view);
         bool found = false;
         foreach (MonoBehaviour mb in view.gameObject.GetComponents<MonoBehaviour>())
         {
             MethodInfo target = null;
-            object[] callArgs = null;
             for (Type t = mb.GetType(); target == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name != method || !m.IsDefined(typeof(PunRPC), true))
-                    {
-                        continue;
-                    }
-                    ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length == args.Length && Fits(ps, args))
+                    if (m.Name == method && m.IsDefined(typeof(PunRPC), true) && Fits(m.GetParameters(), args))
                     {
                         target = m;
-                        callArgs = args;
-                    }
-                    else if (ps.Length == args.Length + 1 && ps[args.Length].ParameterType == typeof(PhotonMessageInfo) && Fits(ps, args))
-                    {
-                        target = m;
-                        callArgs = new object[args.Length + 1];
-                        args.CopyTo(callArgs, 0);
-                        callArgs[args.Length] = info;
-                    }
-                    if (target != null)
-                    {
                         break;
                     }
                 }
@@ -756,7 +601,7 @@ public static class PhotonServer
             found = true;
             try
             {
-                target.Invoke(mb, callArgs);
+                target.Invoke(mb, args);
             }
             catch (TargetInvocationException e)
             {
@@ -771,6 +616,10 @@ public static class PhotonServer
 
     private static bool Fits(ParameterInfo[] ps, object[] args)
     {
+        if (ps.Length != args.Length)
+        {
+            return false;
+        }
         for (int i = 0; i < args.Length; i++)
         {
             Type pt = ps[i].ParameterType;
@@ -784,7 +633,7 @@ public static class PhotonServer
 
     // ---------------------------------------------------------------- instantiation and view ids
 
-    internal static GameObject InstantiateFor(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, int group, object[] data, bool local)
+    internal static GameObject InstantiateFor(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
     {
         GameObject prefab = Resources.Load<GameObject>(prefabName);
         if (prefab == null)
@@ -799,22 +648,9 @@ public static class PhotonServer
         }
         GameObject go = (GameObject)Object.Instantiate(prefab, position, rotation);
         PhotonView[] views = go.GetComponentsInChildren<PhotonView>(true);
-        int[] ids = new int[views.Length];
-        for (int i = 0; i < views.Length; i++)
+        foreach (PhotonView view in views)
         {
-            views[i].viewID = AllocateViewID(owner.ID);
-            views[i].instantiationData = data;
-            views[i].group = group;
-            ids[i] = views[i].viewID;
-        }
-        Room current = PhotonNetwork.currentRoom;
-        if (local && current != null && !current.Live.Offline)
-        {
-            SentInstantiations.Add(new SentInstantiation
-            {
-                PrefabName = prefabName, Position = position, Rotation = rotation, Data = data, ViewIDs = ids,
-                ReceiverIds = RemoteIds(current.Live.Players)
-            });
+            view.viewID = AllocateViewID(owner.ID);
         }
         go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(owner, PhotonNetwork.time, views[0]), SendMessageOptions.DontRequireReceiver);
         return go;

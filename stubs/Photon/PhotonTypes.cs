@@ -1,7 +1,8 @@
 // Stand-in for Photon PUN 1 (plain stand-in of the game server, in process): the small types —
 // PhotonPlayer, RoomInfo, Room, RoomOptions, TypedLobby, RaiseEventOptions, ReceiverGroup,
-// PhotonTargets, PhotonMessageInfo, PunRPC, DisconnectCause, and the extensions the game calls.
-// A Room reads its players, master and limits live from the server (PhotonServer); its
+// PhotonTargets, PhotonMessageInfo, PunRPC, and the extensions the game calls. The game only sends
+// to All, so ReceiverGroup and PhotonTargets have that one value.
+// A Room reads its players, master and limit live from the server (PhotonServer); its
 // customProperties is this client's cached copy, as in PUN.
 using System;
 using DictionaryEntry = System.Collections.DictionaryEntry;
@@ -32,11 +33,7 @@ public class PhotonPlayer
         set { nickName = value ?? ""; }
     }
 
-    public string name
-    {
-        get { return NickName; }
-        set { NickName = value; }
-    }
+    public string name { get { return NickName; } }
 
     public bool isMasterClient
     {
@@ -61,7 +58,6 @@ public class RoomInfo
     protected string nameField;
     protected int maxPlayersField;
     protected int playerCountField;
-    protected bool openField = true;
     protected Hashtable customPropertiesField = new Hashtable();
 
     /// <summary>Set for the room the local player is in: counts and flags are read from the server.</summary>
@@ -88,7 +84,6 @@ public class RoomInfo
     {
         maxPlayersField = room.MaxPlayers;
         playerCountField = room.Players.Count;
-        openField = room.Open;
     }
 
     public string name { get { return Live != null ? Live.Name : nameField; } }
@@ -97,13 +92,11 @@ public class RoomInfo
 
     public int maxPlayers { get { return Live != null ? Live.MaxPlayers : maxPlayersField; } }
 
-    public bool open { get { return Live != null ? Live.Open : openField; } }
-
     public Hashtable customProperties { get { return customPropertiesField; } }
 
     public override string ToString()
     {
-        return "Room: '" + name + "' " + playerCount + "/" + maxPlayers + (open ? "" : " closed") + " " + customProperties;
+        return "Room: '" + name + "' " + playerCount + "/" + maxPlayers + " " + customProperties;
     }
 }
 
@@ -113,17 +106,6 @@ public class Room : RoomInfo
     internal Room(PhotonServer.ServerRoom live) : base(live.Name, live.Props)
     {
         Live = live;
-    }
-
-    /// <summary>0 means no limit.</summary>
-    public new int maxPlayers
-    {
-        get { return base.maxPlayers; }
-        set
-        {
-            Live.MaxPlayers = value;
-            PhotonServer.LobbyChanged();
-        }
     }
 
     /// <summary>
@@ -151,8 +133,6 @@ public class RoomOptions
 {
     /// <summary>0 means no limit.</summary>
     public byte maxPlayers;
-    public bool isVisible = true;
-    public bool isOpen = true;
     public Hashtable customRoomProperties;
     /// <summary>Keys of customRoomProperties that the lobby's room list shows (and matchmaking filters on).</summary>
     public string[] customRoomPropertiesForLobby = new string[0];
@@ -160,42 +140,24 @@ public class RoomOptions
 
 public class TypedLobby
 {
-    public string Name = "";
 }
 
-public enum ReceiverGroup : byte
+public enum ReceiverGroup
 {
-    Others = 0,
-    All = 1,
-    MasterClient = 2
+    All
 }
 
 public class RaiseEventOptions
 {
-    /// <summary>One shared instance, as in PUN: callers that change it change it for everyone.</summary>
+    /// <summary>One shared instance, as in PUN.</summary>
     public static readonly RaiseEventOptions Default = new RaiseEventOptions();
 
     public ReceiverGroup Receivers;
-    /// <summary>When set, only these actors receive the event (Receivers is ignored).</summary>
-    public int[] TargetActors;
 }
 
 public enum PhotonTargets
 {
-    All,
-    Others,
-    MasterClient,
-    AllBuffered,
-    OthersBuffered,
-    AllViaServer,
-    AllBufferedViaServer
-}
-
-public enum DisconnectCause
-{
-    ExceptionOnConnect,
-    DisconnectByServerTimeout,
-    DisconnectByClientTimeout
+    All
 }
 
 public struct PhotonMessageInfo

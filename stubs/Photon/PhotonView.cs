@@ -1,9 +1,8 @@
 // Stand-in for Photon PUN 1 (plain stand-in of the game server, in process): PhotonView, a
 // networked object's id. The owner is the actor whose range the id is in (actor * 1000 + n; 0 is
-// the scene's, which the master client controls). RPC calls the [PunRPC] methods of that name on
-// the view's GameObject here (All, AllBuffered, MasterClient when this client is master; a
-// following frame for the ...ViaServer targets) and logs what goes to the remote players in
-// PhotonServer.SentRPCs.
+// the scene's, which the master client controls). RPC (PhotonTargets.All) calls the [PunRPC]
+// methods of that name on the view's GameObject here at once and logs what goes to the remote
+// players in PhotonServer.SentRPCs.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,11 +12,6 @@ public class PhotonView : MonoBehaviour
 
     [SerializeField]
     private int viewIdField;
-
-    /// <summary>The data given to PhotonNetwork.Instantiate.</summary>
-    public object[] instantiationData;
-
-    public int group;
 
     public int viewID
     {
@@ -39,7 +33,7 @@ public class PhotonView : MonoBehaviour
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        PhotonServer.SendRpc(this, methodName, parameters, target, null);
+        PhotonServer.SendRpc(this, methodName, parameters);
     }
 
     public static PhotonView Find(int viewID)
