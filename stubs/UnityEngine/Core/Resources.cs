@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine (plain stand-in of the engine): Resources, TextAsset, ScriptableObject.
 // Resources.Load returns an asset registered by the host (EngineHost.RegisterPrefab) or, for a
 // text asset, the file under EngineHost.ResourcesRoot whose name without its last extension is the
-// path ("Config/X.config" is "Config/X.config.xml"). Anything else is null unless
-// Resources.placeholderFactory (for stand-ins of art types) makes one.
+// path ("Config/X.config" is "Config/X.config.xml"). Anything else is a blank placeholder for art
+// types (ArtPlaceholders), or null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,9 +53,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, TextAsset> textCache = new Dictionary<string, TextAsset>(StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>Hook for other stand-ins: makes a placeholder asset for (path, requested type) or returns null.</summary>
-        internal static Func<string, Type, Object> placeholderFactory;
-
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -76,7 +73,7 @@ namespace UnityEngine
                     return text;
                 }
             }
-            return placeholderFactory == null ? null : placeholderFactory(EngineHost.NormalizePath(path), type);
+            return ArtPlaceholders.Make(EngineHost.NormalizePath(path), type);
         }
 
         private static TextAsset LoadText(string path)

@@ -1,24 +1,16 @@
 // Stand-in for UnityEngine (plain stand-in of the engine): the blank placeholders that Resources.Load returns for missing art.
 using System;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
     /// <summary>
     /// Art is not shipped: a texture, material, mesh or sprite that the host did not register loads
     /// as a blank one named after the asset. An untyped load gives a texture (the only art the game
-    /// loads that way); other types are left to the next factory or null.
+    /// loads that way); other types give null.
     /// </summary>
     internal static class ArtPlaceholders
     {
-        [ModuleInitializer]
-        internal static void Register()
-        {
-            Func<string, Type, Object> next = Resources.placeholderFactory;
-            Resources.placeholderFactory = (path, type) => Make(path, type) ?? (next == null ? null : next(path, type));
-        }
-
-        private static Object Make(string path, Type type)
+        internal static Object Make(string path, Type type)
         {
             Object asset = null;
             if (type == typeof(Object) || typeof(Texture).IsAssignableFrom(type) && type.IsAssignableFrom(typeof(Texture2D)))
