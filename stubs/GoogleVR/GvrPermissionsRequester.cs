@@ -8,18 +8,21 @@ public class GvrPermissionsRequester
 {
     public class PermissionStatus
     {
-        public string Name { get; }
-        public bool Granted { get; }
-        public PermissionStatus(string name, bool granted) { Name = name; Granted = granted; }
+        public readonly bool Granted;
+
+        internal PermissionStatus(bool granted)
+        {
+            Granted = granted;
+        }
     }
 
-    public static GvrPermissionsRequester Instance { get; } = new GvrPermissionsRequester();
+    public static readonly GvrPermissionsRequester Instance = new GvrPermissionsRequester();
 
     /// <summary>Stand-in: the permissions the device holds.</summary>
-    public HashSet<string> Granted { get; } = new HashSet<string>();
+    public readonly HashSet<string> Granted = new HashSet<string>();
     /// <summary>Stand-in: the user's answer to the next permission dialogs.</summary>
-    public bool GrantOnRequest { get; set; } = true;
-    readonly HashSet<string> denied = new HashSet<string>();
+    public bool GrantOnRequest = true;
+    private readonly HashSet<string> denied = new HashSet<string>();
 
     public bool[] HasPermissionsGranted(string[] permissionNames)
     {
@@ -33,14 +36,20 @@ public class GvrPermissionsRequester
 
     public void RequestPermissions(string[] permissionNames, Action<PermissionStatus[]> callback)
     {
-        var results = new PermissionStatus[permissionNames.Length];
+        PermissionStatus[] results = new PermissionStatus[permissionNames.Length];
         for (int i = 0; i < permissionNames.Length; i++)
         {
             string name = permissionNames[i];
-            if (GrantOnRequest) Granted.Add(name);
-            else if (!Granted.Contains(name)) denied.Add(name);
-            results[i] = new PermissionStatus(name, Granted.Contains(name));
+            if (GrantOnRequest)
+            {
+                Granted.Add(name);
+            }
+            else if (!Granted.Contains(name))
+            {
+                denied.Add(name);
+            }
+            results[i] = new PermissionStatus(Granted.Contains(name));
         }
-        callback?.Invoke(results);
+        callback(results);
     }
 }

@@ -1,40 +1,49 @@
 // Stand-in for I2 Localization (small working replacement): the known languages and the current
-// language. Setting a language that is not known is ignored.
+// language. A language is known by its exact name or as the same language in another region
+// ("French(France)" finds "French(Canada)"); setting one that is not known is ignored.
 using System.Collections.Generic;
 
 namespace I2.Loc
 {
     public static class LocalizationManager
     {
-        /// <summary>Stand-in: the languages of the localization data (the names the game stores).</summary>
-        public static List<string> Languages { get; } = new List<string> { "English(US)", "French(Canada)" };
+        /// <summary>The languages of the localization data (the names the game stores).</summary>
+        private static readonly List<string> languages = new List<string> { "English(US)", "French(Canada)" };
 
-        static string current = "English(US)";
+        private static string current = "English(US)";
 
         public static string CurrentLanguage
         {
-            get => current;
-            set { string known = Find(value, true); if (known != null) current = known; }
+            get { return current; }
+            set
+            {
+                string known = Find(value);
+                if (known != null)
+                {
+                    current = known;
+                }
+            }
         }
 
-        /// <summary>Exact name, or with <paramref name="allowDiscardingRegion"/> the same language in
-        /// another region ("French(France)" finds "French(Canada)"). All known languages are enabled.</summary>
-        public static bool HasLanguage(string language, bool allowDiscardingRegion = true, bool skipDisabled = true)
+        /// <summary>The game always allows discarding the region; all known languages are enabled.</summary>
+        public static bool HasLanguage(string language, bool allowDiscardingRegion, bool skipDisabled)
         {
-            return Find(language, allowDiscardingRegion) != null;
+            return Find(language) != null;
         }
 
-        static string Find(string language, bool allowDiscardingRegion)
+        private static string Find(string language)
         {
-            if (string.IsNullOrEmpty(language)) return null;
-            string exact = Languages.Find(l => l == language);
-            if (exact != null || !allowDiscardingRegion) return exact;
-            return Languages.Find(l => Base(l) == Base(language));
+            if (language == null || languages.Contains(language))
+            {
+                return language;
+            }
+            string wanted = Base(language);
+            return languages.Find(l => Base(l) == wanted);
         }
 
-        static string Base(string language)
+        private static string Base(string language)
         {
-            int i = language.IndexOfAny(new[] { '(', '[' });
+            int i = language.IndexOfAny(new char[] { '(', '[' });
             return (i < 0 ? language : language.Substring(0, i)).Trim().ToLowerInvariant();
         }
     }
