@@ -587,7 +587,7 @@ public class PuzzleTests
             Game.LevelLoaded();
             EngineHost.Frame();
             Click(mk.spawnedKeypads[0].Keys.First(key => key.gameObject.activeSelf));
-            Assert.Equal(mk.photonView.viewID, PhotonServer.SentRPCs.Last().ViewID);
+            Assert.Equal("UpdateCurrentDisplayRPC", PhotonServer.SentRPCs.Last().Method);
         }
         using var level = new PuzzleLevel(seed: 3, side: Side.Guest);
         PuzzleKeypad k = Keypad(level, pads: 1, digits: 2, nodes: 2, s => s.shouldHaveHalfKeys = true);
