@@ -84,4 +84,14 @@ public class BootTests
         Assert.Equal(UIManager.UIState.MainMenu, ui.GetCurrentState());
         Preferences.SetHasFinishedTutorial(finishedTutorial);
     }
+
+    [Fact]
+    public void BackKey_PressedForAFrame_AsksTheApplicationToQuit()
+    {
+        EngineHost.Frame();
+        Assert.False(EngineHost.QuitRequested);
+        Input.PressKey(KeyCode.Escape);
+        EngineHost.Frame();
+        Assert.True(EngineHost.QuitRequested);
+    }
 }
