@@ -62,14 +62,6 @@ public class GameManager : Singleton<GameManager>
 
     private void Awake()
     {
-        if (timer == null)
-        {
-            timer = GetComponent<Timer>();
-        }
-        if (timer == null)
-        {
-            timer = gameObject.AddComponent<Timer>();
-        }
         countdownTime = timer.timeToCountdown;
 
         PhotonNetwork.OnEventCall += OnPhotonEvent;

@@ -12,14 +12,8 @@ public class KarmaSystem : BasePanel
 
     private void Awake()
     {
-        if (nextButton != null)
-        {
-            nextButton.onClick.AddListener(OnNextButtonClick);
-        }
-        if (banButton != null)
-        {
-            banButton.onClick.AddListener(OnBanButtonClick);
-        }
+        nextButton.onClick.AddListener(OnNextButtonClick);
+        banButton.onClick.AddListener(OnBanButtonClick);
     }
 
     /// <summary>
@@ -31,10 +25,7 @@ public class KarmaSystem : BasePanel
         {
             playerNameText.text = playerName;
         }
-        if (banButton != null)
-        {
-            banButton.interactable = !string.IsNullOrEmpty(playerId);
-        }
+        banButton.interactable = !string.IsNullOrEmpty(playerId);
     }
 
     public void OnNextButtonClick()

@@ -117,11 +117,6 @@ public class PuzzleChestCrests : Puzzle
     public override void GenerateResult()
     {
         base.GenerateResult();
-        if (selectedDifficultySettings == null)
-        {
-            // No settings were configured: the asset's defaults.
-            selectedDifficultySettings = ScriptableObject.CreateInstance<PuzzleChestCrestsDifficultySettings>();
-        }
         puzzleCompleted = false;
         int nbPlayers = puzzleControls == PuzzleControls.Singleplayer ? 1 : 2;
         int localSide = puzzleControls == PuzzleControls.OpponentIsMaster ? 1 : 0;

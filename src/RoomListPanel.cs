@@ -45,11 +45,6 @@ public class RoomListPanel : BasePanel
         }
         roomButtons.Clear();
 
-        if (roomButtonTemplate == null)
-        {
-            return;
-        }
-
         foreach (RoomInfo room in PhotonNetwork.GetRoomList())
         {
             if (room.playerCount >= NetworkManager.GetMaxPlayersPerRoom())

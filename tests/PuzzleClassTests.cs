@@ -91,6 +91,7 @@ public class PuzzleClassTests : IDisposable
     public void ChestCrests_SameSeedGivesTheSameRingsAndCrests()
     {
         PuzzleChestCrests chest = Chest();
+        chest.ConfigureDifficulty(DifficultyType.Easy);
         Game.lParams = Params(77);
         chest.GenerateResult();
         string[] shown = Shown(chest);
@@ -378,6 +379,7 @@ public class PuzzleClassTests : IDisposable
     {
         GameObject go = Make("PuzzleChestCrests");
         PuzzleChestCrests chest = Prepare(go.AddComponent<PuzzleChestCrests>(), Puzzles.ChestCrests);
+        chest.difficultySettings = Build.BothModes<PuzzleChestCrestsDifficultySettings>(DifficultyType.Easy);
         chest.iconMeshes = Enumerable.Range(0, 12).Select(i => new Mesh { name = "Icon" + i }).ToArray();
         chest.mottoMeshes = Enumerable.Range(0, 8).Select(i => new Mesh { name = "Motto" + i }).ToArray();
         chest.rings = new RingHelper[2];

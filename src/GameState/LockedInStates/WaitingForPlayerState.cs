@@ -26,12 +26,6 @@ namespace GameState.LockedInStates
         public override void Enter()
         {
             GameObject prefab = Resources.Load<GameObject>(PanelPrefabPath);
-            if (prefab == null)
-            {
-                Logger.Log("WaitingForPlayerState: no prefab at " + PanelPrefabPath, Logger.LogMessageType.Error);
-                return;
-            }
-
             panelObject = Object.Instantiate(prefab);
             panelObject.transform.SetParent(Singleton<UIManager>.Instance.PanelHolder, false);
             panelObject.SetActive(true);
