@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GVR.Entity;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -20,42 +18,18 @@ public class PuzzleClassTests : IDisposable
 {
     private static GameManager Game { get { return Singleton<GameManager>.Instance; } }
 
-    private readonly List<GameObject> made = new List<GameObject>();
-    private readonly TextWriter console = Console.Out;
-    private readonly StringWriter log = new StringWriter();
-    private readonly LevelParams savedParams = Game.lParams;
-    private readonly bool savedMultiplayer = Game.IsMultiplayerSession;
-    private readonly LevelIndex savedIndex = Game.currentLevelIndex;
-    private readonly LevelStateTag savedStage = Game.currentLevelStage;
+    private readonly PuzzleLevel level = new PuzzleLevel();
     private int allCompleted;
-
-    public PuzzleClassTests()
-    {
-        Console.SetOut(log);
-    }
 
     public void Dispose()
     {
-        try
+        if (PhotonNetwork.inRoom)
         {
-            if (PhotonNetwork.inRoom)
-            {
-                Singleton<NetworkManager>.Instance.LeaveGame();
-                EngineHost.Frames(3);
-                PhotonServer.Reset();
-            }
-            made.ForEach(go => { if (go != null) Object.DestroyImmediate(go); });
-            EngineHost.Frame();
+            Singleton<NetworkManager>.Instance.LeaveGame();
+            EngineHost.Frames(3);
+            PhotonServer.Reset();
         }
-        finally
-        {
-            Game.lParams = savedParams;
-            Game.IsMultiplayerSession = savedMultiplayer;
-            Game.currentLevelIndex = savedIndex;
-            Game.currentLevelStage = savedStage;
-            Console.SetOut(console);
-        }
-        Assert.DoesNotContain("[Exception]", log.ToString());
+        level.Dispose();
     }
 
     // ------------------------------------------------------------------ chest crests
@@ -143,7 +117,7 @@ public class PuzzleClassTests : IDisposable
         PhotonServer.RemoteRPC(master, chest.photonView.viewID, "RingSolvedRPC", 0);
         EngineHost.Frame();
         Assert.True(chest.puzzleCompleted);
-        Assert.Equal("Notified", chest.pManager.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
+        Assert.Equal(new[] { "OnNotifyPuzzleCompleted" }, level.ManagerFsm.Events);
     }
 
     // ------------------------------------------------------------------ sliding blocks
@@ -192,7 +166,7 @@ public class PuzzleClassTests : IDisposable
 
         List<PuzzleSlidingBlocks.Directions> path = ShortestPath(puzzle);
         Assert.Equal(start, puzzle.currentPosition);
-        Assert.Contains(" in " + path.Count + " moves", log.ToString());
+        Assert.Contains(" in " + path.Count + " moves", level.Log);
         Vector2 expected = start;
         foreach (PuzzleSlidingBlocks.Directions move in path)
         {
@@ -328,9 +302,7 @@ public class PuzzleClassTests : IDisposable
 
     private GameObject Make(string name)
     {
-        GameObject go = new GameObject(name);
-        made.Add(go);
-        return go;
+        return level.Add(name);
     }
 
     private static LevelParams Params(int seed)
@@ -355,20 +327,10 @@ public class PuzzleClassTests : IDisposable
     private PuzzleManager StartLevel(int seed)
     {
         Game.lParams = Params(seed);
-        Game.currentLevelIndex = LevelIndex.level_0;
-        GameObject go = Make("PuzzleManager");
-        PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
-        fsm.Fsm.AddState("Playing");
-        fsm.Fsm.AddState("Notified");
-        fsm.Fsm.AddTransition("Playing", "OnNotifyPuzzleCompleted", "Notified");
-        PuzzleManager manager = go.AddComponent<PuzzleManager>();
-        manager.transitionActionsEasy = Make("TransitionsEasy");
-        manager.transitionActionsMedium = Make("TransitionsMedium");
-        manager.transitionActionsHard = Make("TransitionsHard");
-        manager.OnAllPuzzlesCompleted += () => allCompleted++;
+        level.Manager.OnAllPuzzlesCompleted += () => allCompleted++;
         EngineHost.Frame();
-        manager.EnableTransitionActions();
-        return manager;
+        level.Manager.EnableTransitionActions();
+        return level.Manager;
     }
 
     /// <summary>
