@@ -68,7 +68,7 @@ public class FoundationTests : System.IDisposable
         Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + " got " + actual);
     }
     [Fact]
-    public void Singleton_MadeFromManagersPrefab_FoundInScene_KeptAcrossSceneLoad()
+    public void SoundManager_SingletonKeptAcrossSceneLoad_PlaysMusic_QueuesVoiceOvers_SwitchesLanguage()
     {
         SoundManager manager = Singleton<SoundManager>.Instance;
         Assert.NotNull(manager);
@@ -89,6 +89,24 @@ public class FoundationTests : System.IDisposable
         Assert.True(manager != null);
         Assert.Same(manager, Singleton<SoundManager>.Instance);
         Assert.Single(Object.FindObjectsOfType<SoundManager>());
+
+        // In-game music follows the level stage on the player; queued voice overs play one after another.
+        int before = AkSoundEngine.PostedEvents.Count;
+        GameObject player = LifelinePlayer.Instance.gameObject;
+        manager.StartMusic(false);
+        manager.UpdateMusicState(LevelStateTag.Progress2);
+        Assert.Equal(AK.SWITCHES.MUSIC_PROGRESSION.SWITCH.PZ3.ToString(), AkSoundEngine.GetSwitch(AK.SWITCHES.MUSIC_PROGRESSION.GROUP.ToString(), player));
+        manager.PlayVO("VO_First");
+        manager.PlayVO("VO_Second");
+        Assert.Equal(new object[] { AK.EVENTS.PLAY_INGAME_MUSIC, "VO_First" }, AkSoundEngine.PostedEvents.Skip(before).Select(e => e.Event));
+        EngineHost.Frames(2);
+        Assert.Equal("VO_Second", AkSoundEngine.PostedEvents.Last().Event);
+        manager.StopMusic();
+
+        string language = Preferences.Language;
+        manager.switchLanguage("French(Canada)");
+        Assert.Equal("French(Canada)", AkSoundEngine.GetCurrentLanguage());
+        manager.switchLanguage(language);
     }
 
     [Fact]

@@ -1,9 +1,9 @@
 // Stand-in for the Wwise sound engine and its Unity integration (plain stand-in, no audio):
 // AkSoundEngine, AkCallbackType, AkCallbackManager.EventCallback, AkBankManager. PostEvent logs the
 // event in PostedEvents, returns a new playing id (counting up from 1) and, when AK_EndOfEvent is
-// asked for, calls the callback one frame later (through a hidden coroutine runner); RTPCs and
-// switches are kept and readable through the stand-in getters. Banks, the language, suspending and
-// rendering have no effect.
+// asked for, calls the callback one frame later (through a hidden coroutine runner); RTPCs,
+// switches and the language are kept and readable through the stand-in getters. Banks, suspending
+// and rendering have no effect.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -33,6 +33,7 @@ public static class AkSoundEngine
     private static readonly Dictionary<string, float> rtpcs = new Dictionary<string, float>();
     private static readonly Dictionary<KeyValuePair<string, GameObject>, string> switches = new Dictionary<KeyValuePair<string, GameObject>, string>();
     private static AkCallbackRunner runner;
+    private static string language;
 
     /// <summary>Stand-in: the events posted so far, oldest first.</summary>
     public static readonly List<PostedEvent> PostedEvents = new List<PostedEvent>();
@@ -111,7 +112,16 @@ public static class AkSoundEngine
 
     public static void LoadBank(uint bankId, int memPoolId) { }
 
-    public static void SetCurrentLanguage(string languageName) { }
+    public static void SetCurrentLanguage(string languageName)
+    {
+        language = languageName;
+    }
+
+    /// <summary>Stand-in getter: the language last set, or null.</summary>
+    public static string GetCurrentLanguage()
+    {
+        return language;
+    }
 
     public static void StopAll() { }
 
