@@ -90,7 +90,7 @@ public class FoundationTests : System.IDisposable
         Assert.Same(manager, Singleton<SoundManager>.Instance);
         Assert.Single(Object.FindObjectsOfType<SoundManager>());
 
-        // In-game music follows the level stage on the player; queued voice overs play one after another.
+        // Music follows the stage; queued voice overs play in turn.
         int before = AkSoundEngine.PostedEvents.Count;
         GameObject player = LifelinePlayer.Instance.gameObject;
         manager.StartMusic(false);

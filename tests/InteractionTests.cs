@@ -418,7 +418,8 @@ public class InteractionTests : IDisposable
     [InlineData(true)]
     public void Rig_SpawnsAtTutorialPointUntilTutorialDone_ThenAtNormalPoint_FacingIt(bool finishedTutorial)
     {
-        NavigationPointProperty home = CurrentNavPoint();
+        NavigationPointProperty home = GameObject.Find("SpawnPoint").GetComponent<NavigationPointProperty>();
+        home.MoveToNavigationPoint(false, true);
         NavigationPointProperty tutorial = NavPoint("TutorialSpawn", new Vector3(3f, 0f, 3f), 90f);
         NavigationPointProperty normal = NavPoint("Spawn", new Vector3(-3f, 0f, 3f), 200f);
         tutorial.isTutorialSpawnPoint = true;

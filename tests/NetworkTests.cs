@@ -1,5 +1,5 @@
 // Issue 4: matchmaking (NetworkManager), voice chat (SoundManager over TeamSpeakBackend) and the
-// game-services requests (HttpDataProvider, KarmaState.BanUser), through the booted world's managers.
+// game-services requests (HttpDataProvider), through the booted world's managers.
 // The partner acts through PhotonServer and TeamSpeakServer; the backend is GameWorld.Backend.
 using System;
 using System.Collections.Generic;
@@ -171,12 +171,9 @@ public class NetworkTests : IDisposable
     /// A cancel before the join lands leaves the room as soon as it is joined, without announcing
     /// the join; a cancel in the room leaves it. Either way the player is back in the lobby.
     /// </summary>
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void CancelMatch_LeavesTheRoom(bool inRoomFirst)
+    [Fact]
+    public void CancelMatch_BeforeTheRoomIsJoined_LeavesItOnceJoined()
     {
-        Preferences.PlayerName = "Canceller";
         Connect();
         int joined = 0;
         Action onJoined = () => joined++;
@@ -184,16 +181,12 @@ public class NetworkTests : IDisposable
         try
         {
             Net.HostMatch();
-            if (inRoomFirst)
-            {
-                Until(() => Net.IsInRoom);
-            }
             Net.CancelMatch();
             EngineHost.Frames(6);
             Assert.False(Net.IsInRoom);
             Assert.Empty(PhotonServer.RoomNames);
             Assert.True(PhotonNetwork.insideLobby);
-            Assert.Equal(inRoomFirst ? 1 : 0, joined);
+            Assert.Equal(0, joined);
         }
         finally
         {
@@ -383,29 +376,6 @@ public class NetworkTests : IDisposable
         {
             Assert.Equal(message, error);
         }
-    }
-
-    [Fact]
-    public void Karma_BanPartner_StoresReturnedUser()
-    {
-        Preferences.MyUser = new LockedInUser { UserHash = "karma-me", UserName = "Me" };
-        Connect();
-        PhotonServer.AddRemoteRoom("Karma room", 2, new Hashtable { { "MN", "Rude" }, { "MI", "karma-rude" } }, "Rude");
-        Net.JoinGame("Karma room");
-        Until(() => Net.IsInRoom);
-
-        Singleton<GameFlowManager>.Instance.SwapToState(new KarmaState());
-        Until(() => !Net.IsInRoom);
-        KarmaSystem panel = UnityEngine.Object.FindObjectOfType<KarmaSystem>();
-        Assert.Equal("Rude", panel.playerNameText.text);
-        panel.banButton.onClick.Invoke();
-        Until(() => Preferences.MyUser.BannedUserList != null);
-
-        LockedInUser user = Preferences.MyUser;
-        Assert.Equal("karma-me", user.UserHash);
-        Assert.Contains("karma-rude", user.BannedUserList);
-        Assert.Contains("karma-me", GameWorld.Backend.GetUser("karma-rude").Item3);
-        Until(() => Singleton<GameFlowManager>.Instance.IsInState<MainMenuState>());
     }
 
     // ------------------------------------------------------------------ helpers

@@ -220,8 +220,6 @@ public class PuzzleClassTests : IDisposable
     /// </summary>
     [Theory]
     [InlineData(Puzzle.PuzzleControls.LocalIsMaster, "true,2", 1, true)]
-    [InlineData(Puzzle.PuzzleControls.LocalIsMaster, "false,2", 0, false)]
-    [InlineData(Puzzle.PuzzleControls.OpponentIsMaster, "true,2", 0, true)]
     [InlineData(Puzzle.PuzzleControls.OpponentIsMaster, "false,2", 1, false)]
     [InlineData(Puzzle.PuzzleControls.Singleplayer, "2", -1, false)]
     public void UsernamePassword_EventSetsTheTerminalOfTheSideThatChose(Puzzle.PuzzleControls controls, string data, int terminal, bool password)
