@@ -24,7 +24,7 @@ namespace GameState.LockedInStates
 
             // The room's master reads the partner keys and the other client reads the master keys,
             // so each side sees the other player. A missing key leaves the field null.
-            if (ht.ContainsKey("MI") && (string)ht["MI"] == Preferences.PlayerID)
+            if ((string)ht["MI"] == Preferences.PlayerID)
             {
                 if (ht.ContainsKey("PN"))
                     _playerName = (string)ht["PN"];
