@@ -505,10 +505,14 @@ public class InteractionTests : IDisposable
         Assert.Equal(60f, dial.transform.localEulerAngles.z, 3);
         Turn(0f, 0f, 120f);
         Assert.Equal(80f, dial.transform.localEulerAngles.z, 3);
-        Assert.Equal(new[] { "OnClick", "UpdateValue 3", "UpdateValue 6", "UpdateValue 8" }, dial.GetComponent<InteractionRecorder>().Calls);
+        // Rolled below minAngle (350 is -10°) counts as minAngle, so rolling back up turns it again.
+        Turn(0f, 0f, 350f);
+        Turn(0f, 0f, 20f);
+        Assert.Equal(20f, dial.transform.localEulerAngles.z, 3);
+        Assert.Equal(new[] { "OnClick", "UpdateValue 3", "UpdateValue 6", "UpdateValue 8", "UpdateValue 0", "UpdateValue 2" }, dial.GetComponent<InteractionRecorder>().Calls);
 
         Click();
-        Assert.Equal(new[] { 8 }, checkedValues);
+        Assert.Equal(new[] { 2 }, checkedValues);
         Assert.Equal(InteractionType.Default_Interaction, ControllerLogic.InteractionType);
     }
 

@@ -200,7 +200,7 @@ namespace GVR.Entity {
 
 						if (currentRotation > maxAngle && currentRotation <= 270f) {
 								currentRotation = maxAngle;
-						} else if (currentRotation < minAngle && currentRotation > 270f) {
+						} else if (currentRotation < minAngle || currentRotation > 270f) {
 								currentRotation = minAngle;
 						}
 			
