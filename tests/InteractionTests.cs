@@ -517,6 +517,25 @@ public class InteractionTests : IDisposable
     }
 
     [Fact]
+    public void Dial_NewMode_ClampedToEitherEndReportsTheEndSegment()
+    {
+        GameObject dial = Make("Dial", 1f, typeof(HoldRotationProperty), typeof(InteractionRecorder));
+        HoldRotationProperty hold = dial.GetComponent<HoldRotationProperty>();
+        hold.useNewRotationIteration = true;
+        hold.finalAngle = 90f;
+        hold.numberOfDivisions = 9;
+        hold.rotationSensitivity = 1f;
+        Aim();
+        Click();
+        // The roll is folded with its sign flipped: 335 is +25°, 250 is +110° (past 90), then 40 is -40°.
+        Turn(0f, 0f, 335f);
+        Turn(0f, 0f, 250f);
+        Assert.Equal(90f, dial.transform.localEulerAngles.z, 3);
+        Turn(0f, 0f, 40f);
+        Assert.Equal(new[] { "OnClick", "UpdateValue 3", "UpdateValue 9", "UpdateValue 1" }, dial.GetComponent<InteractionRecorder>().Calls);
+    }
+
+    [Fact]
     public void Slider_SmallYawStepsMoveHandle_JumpsIgnored_ReleaseReportsIndex()
     {
         Vector3 start = Ahead(1f);

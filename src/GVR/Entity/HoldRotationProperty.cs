@@ -114,9 +114,9 @@ namespace GVR.Entity {
 								float checkMinimumRotation = initialAngle + ((i - 1) * segmentSpace);
 								float checkMaximumRotation = initialAngle + (i * segmentSpace);
 								
-								// The bounds are strict, so an angle exactly on a segment edge
-								// matches no segment and falls through to the checks below.
-								if (pointerRotation > checkMinimumRotation && pointerRotation < checkMaximumRotation) {
+								// The bounds are inclusive, so an angle on a segment edge, or clamped
+								// to either end, matches the lower segment.
+								if (pointerRotation >= checkMinimumRotation && pointerRotation <= checkMaximumRotation) {
 
 										if (currentIndex != i) {
 												currentIndex = i;
