@@ -91,9 +91,9 @@ namespace GVR.Entity {
 										}
 								}
 				
-								// Angles above 180 turn positive and angles at or below 180 turn
-								// negative, which takes the shorter way toward 0.
-								if (gameObject.transform.localEulerAngles.z > 180f) {
+								// Angles more than 180 past the roll turn positive and the rest turn
+								// negative, which takes the shorter way toward the roll.
+								if ((gameObject.transform.localEulerAngles.z - currentRotation + 360f) % 360f > 180f) {
 										gameObject.transform.RotateAround (gameObject.transform.position, gameObject.transform.forward, animationToOriginSpeed * Time.deltaTime);
 								} else {
 										gameObject.transform.RotateAround (gameObject.transform.position, gameObject.transform.forward, -animationToOriginSpeed * Time.deltaTime);
