@@ -114,7 +114,7 @@ public class SlideRotationProperty : FocusableProperty
 				originalPosition = gameObject.transform.position;
 				originalRotation = gameObject.transform.localEulerAngles;
 				// Rounded to whole degrees so that small drift doesn't count as a change.
-				previousControllerAngle = originalControllerAngle = currentControllerAngle = Mathf.RoundToInt (GvrController.Orientation.eulerAngles.y);
+				previousControllerAngle = originalControllerAngle = currentControllerAngle = Mathf.RoundToInt (GvrController.Orientation.eulerAngles.z);
 				previousRotationApplied = currentControllerAngle;
 		}
 
@@ -143,8 +143,7 @@ public class SlideRotationProperty : FocusableProperty
 						ControllerLogic.Instance.SetControllerVisible (false, true);
 						gameObject.GetComponent<GVR.Entity.TargetableProperty> ().ApplyOutline (true);
 						
-						// Roll, not the yaw captured in Focus, drives the steps; the baselines mix
-						// the two on the first frame.
+						// Roll drives the steps, measured from the roll captured in Focus.
 						currentControllerAngle = Mathf.RoundToInt (remoteTransform.localEulerAngles.z);
 				
 						// Each frame past the sensibility threshold moves currentSnap by only 1,
@@ -153,12 +152,12 @@ public class SlideRotationProperty : FocusableProperty
 								
 								bool increaseAngle = false;
 
-								// The 300..360 to 0..60 test treats a wrap past 0 as continued
-								// motion in the same direction.
-								if (currentControllerAngle > previousControllerAngle || 
+								// The 300..360 to 0..60 tests treat a wrap past 0 as continued motion
+								// in the same direction; a rise of 180 or more is a wrap backward.
+								if ((currentControllerAngle > previousControllerAngle && currentControllerAngle - previousControllerAngle < 180f) || 
 										(previousControllerAngle < 360f && 
 												previousControllerAngle > 300f &&
-												(currentControllerAngle > 0f && currentControllerAngle < 60f))) {
+												(currentControllerAngle >= 0f && currentControllerAngle < 60f))) {
 										
 										currentSnap = currentSnap + 1;
 										
@@ -167,7 +166,7 @@ public class SlideRotationProperty : FocusableProperty
 												currentSnap = maxSnap;
 								} else if (currentControllerAngle < previousControllerAngle ||
 										(previousControllerAngle < 60f && 
-												previousControllerAngle > 0f &&
+												previousControllerAngle >= 0f &&
 												(currentControllerAngle > 300f && currentControllerAngle < 360f))) {
 										
 										currentSnap = currentSnap - 1;

@@ -666,6 +666,28 @@ public class InteractionTests : IDisposable
     }
 
     [Fact]
+    public void SlideRotation_FocusTakesTheRollAsBaseline_RollingBackAcrossZeroStepsBack()
+    {
+        GameObject wheel = Make("Wheel", 1f, typeof(MeshRenderer), typeof(TargetableProperty), typeof(SlideRotationProperty));
+        wheel.GetComponent<TargetableProperty>().outlineMaterial = new Material((Shader)null);
+        SlideRotationProperty slide = wheel.GetComponent<SlideRotationProperty>();
+        slide.snapDivisionSizes = 1f;
+        slide.startSnapPosition = SlideRotationProperty.RotationSnapStartPosition.MiddleDivision;
+        List<int> zones = new List<int>();
+        slide.OnRotationZoneChanged = (zone, unfocus) => zones.Add(zone);
+        // Facing 40° aside with the controller level: focusing and holding still changes nothing.
+        GvrController.Orientation = Quaternion.Euler(0f, 40f, 0f);
+        Aim();
+        Click();
+        Aim();
+        Assert.Empty(zones);
+
+        Turn(0f, 0f, 10f);
+        Turn(0f, 0f, 350f);
+        Assert.Equal(new[] { 6, 5 }, zones);
+    }
+
+    [Fact]
     public void SwipeFling_TurnsOnlyAfterFingerLifts_SlowingToAStop()
     {
         GameObject globe = Make("Globe", 1f, typeof(TouchFixedRotatableProperty));
