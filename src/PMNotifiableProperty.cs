@@ -15,7 +15,7 @@ public class PMNotifiableProperty : GVR.Entity.InteractableProperty
 		{
 				if (fsmToInvoke) {
 						Fsm.EventData = new FsmEventData () {
-								StringData = fsmToInvoke.gameObject.name,
+								StringData = gameObject.name,
 								IntData = parameter
 						};
 						
