@@ -191,13 +191,15 @@ public class ControllerLogic : MonoBehaviour
             }
             else
             {
-                // When switching targets, the old one always gets a point-exit. The new one
-                // becomes the target only if it is an InteractableObject and some handler in its
-                // hierarchy received the point-enter.
+                // When switching targets, the old one always gets a point-exit and stops being the
+                // target. The new one becomes the target only if it is an InteractableObject and
+                // some handler in its hierarchy received the point-enter.
                 if (TargetedObject != null && !TargetedObject.Equals(pointerHit.collider.gameObject))
                 {
                     ExecuteEvents.Execute<IRemoteInputEventHandler>(TargetedObject, null,
                       (x, y) => x.OnRemotePointExit(out handled));
+                    controllerView.SetHasTarget(false);
+                    TargetedObject = null;
 
                     if (pointerHit.collider.gameObject.GetComponent<InteractableObject>())
                     {
