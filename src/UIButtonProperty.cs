@@ -4,12 +4,17 @@ using System.Collections;
 public class UIButtonProperty : GVR.Entity.InteractableProperty
 {
     private bool isDoingAnimation = false;
+    private Vector3 punchStartPosition;
 
     void OnEnable ()
     {
-        // Cancels a punch that was interrupted by disabling, and restores the scale so the button
-        // isn't left mid-animation.
+        // Cancels a punch that was interrupted by disabling, and restores the scale and the
+        // position the punch started from, so the button isn't left mid-animation.
         iTween.StopByName(gameObject, "ButtonPunch");
+        if (isDoingAnimation)
+        {
+            gameObject.transform.localPosition = punchStartPosition;
+        }
         gameObject.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
         isDoingAnimation = false;
     }
@@ -30,6 +35,7 @@ public class UIButtonProperty : GVR.Entity.InteractableProperty
 				animParams.Add("amount", new UnityEngine.Vector3(0f, 0f, 1.5f));
 				animParams.Add("easetype", iTween.EaseType.easeInBounce);
 				animParams.Add("OnComplete", "OnPunchComplete");
+				punchStartPosition = gameObject.transform.localPosition;
 				iTween.PunchPosition(gameObject, animParams);
 				
 				isDoingAnimation = true;
