@@ -173,6 +173,7 @@ public class PuzzleBoiler : Puzzle{
         {
             Logger.Log("PuzzleBoiler:: enableCrossPuzzleWithKeypad turned off since PuzzleKeypad solution is bigger than boiler solution!");
             enableCrossPuzzleWithKeypad = false;
+            DisableCrossOverFrame();
             RandomizeValveValues();
         }
         else

@@ -793,6 +793,7 @@ public class PuzzleTests
         Assert.Equal(digits == 4, code.SequenceEqual(b.valvesSolutionValues));
         Assert.Equal(digits == 4, b.enableCrossPuzzleWithKeypad);
         Assert.All(b.boxes, box => Assert.Equal(digits != 4, box.activeSelf));
+        Assert.Equal(digits == 4, b.frameKeypadPosition.parent.gameObject.activeSelf);
         Turn(Valves(b)[0], b.valvesSolutionValues[0]);
     }
 
