@@ -573,7 +573,11 @@ public class PuzzleKeypad : Puzzle
                 keypad.gameObject.SetActive(true);
             }
 
-            // One display slot per code digit, each starting on the hidden symbol.
+            // One display slot per code digit, each starting on the hidden symbol. A reused keypad
+            // drops the slots of its previous setup first.
+            foreach ( InfopadSymbol oldSymbol in keypad.DisplaySymbols )
+                Destroy ( oldSymbol.gameObject );
+            keypad.DisplaySymbols.Clear ();
             for ( int i = 0; i < nbDigitsTotal; i++ )
             {
 				GameObject instantiatedInfopadSymbol = GameObject.Instantiate(infopadSymbolPrefab);

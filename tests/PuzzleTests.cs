@@ -577,6 +577,21 @@ public class PuzzleTests
     }
 
     [Fact]
+    public void Keypad_TutorialEnabledAgain_ReusesItsKeypad_WithOneDisplaySlotPerDigit()
+    {
+        using var level = new PuzzleLevel(seed: 3);
+        PuzzleKeypad k = Keypad(level, 1, 4, 1);
+        level.Spawn();
+        k.Set("tutorialDifficultySettings", k.selectedDifficultySettings);
+        k.gameObject.SetActive(false);
+        k.gameObject.SetActive(true);
+        EngineHost.Frame();
+        Assert.Single(k.spawnedKeypads);
+        Assert.Equal(4, k.spawnedKeypads[0].DisplaySymbols.Count);
+        Assert.Equal(4, k.spawnedKeypads[0].SymbolsParent.childCount);
+    }
+
+    [Fact]
     public void Keypad_Multiplayer_MasterSpawnsTheView_GuestBuildsItsOwnPadAndHalfTheKeys_AndEndsOnThePartnersRpc()
     {
         Build.Asset("PuzzleKeypadPhotonView").With(typeof(PhotonView), typeof(PuzzleKeypadPhotonViewProxy));
