@@ -279,14 +279,16 @@ public class ScaleTriggerZone : MonoBehaviour {
                     if (weightOnAllScale)
                     {
                         Pickup.isInTriggerZone = true;
-                        // In multiplayer a new slot is taken on every entry and the earlier
-                        // reference is overwritten without being released.
+                        // In multiplayer a new slot is taken on every entry; a slot the weight
+                        // still holds here is released first.
+                        ReleaseAvailablePosition(wight.targetPosition);
                         wight.targetPosition = GetAvailablePosition(wight.WeightValue);
                         wight.scaleName = gameObject.name;
                     }
                     else if (wight.scaleOwner == scaleSide)
                     {
                         Pickup.isInTriggerZone = true;
+                        ReleaseAvailablePosition(wight.targetPosition);
                         wight.targetPosition = GetAvailablePosition(wight.WeightValue);
                         wight.scaleName = gameObject.name;
                     }
@@ -333,9 +335,8 @@ public class ScaleTriggerZone : MonoBehaviour {
                     }
                     else if (wight.scaleOwner == scaleSide)
                     {
-                        // Here the slot is returned but targetPosition is kept, so the weight
-                        // still points at a slot that another weight may now take.
                         ReleaseAvailablePosition(wight.targetPosition);
+                        wight.targetPosition = null;
                         wight.scaleName = string.Empty;
                     }
                 }

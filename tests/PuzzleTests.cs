@@ -311,6 +311,12 @@ public class PuzzleTests
         Drop(mine, b.scaleRight);
         Assert.Equal(1, fsm.Count("OnScaleWeightChanged"));
         Assert.Equal(mine.name + "=" + mine.targetPosition.name + "=ScaleRight", b.fsmData);
+        ScaleTriggerZone zone = b.scaleRight.GetComponent<ScaleTriggerZone>();
+        Func<int> free = () => zone.availablePositionRestriction1.Count + zone.availablePositionRestriction2.Count + zone.availablePositionRestriction3.Count;
+        b.scaleRight.SendMessage("OnTriggerEnter", mine.GetComponent<Collider>());
+        Assert.Equal(11, free());
+        b.scaleRight.SendMessage("OnTriggerExit", mine.GetComponent<Collider>());
+        Assert.Equal((12, null), (free(), mine.targetPosition));
 
         Transform slot = b.scaleLeft.GetComponent<ScaleTriggerZone>().positionRestriction3[0];
         b.UpdateBalanceWithWeightReceived(theirs.name + "=" + slot.name + "=ScaleLeft");
