@@ -1404,7 +1404,10 @@ public class PuzzleBalance : Puzzle
         // placed gives about 76.9%. With weightFinalResult at 0 the float division gives Infinity
         // or NaN rather than throwing.
         float percentage = 100.0f * (weightOnRight+weightOnLeft) / (weightFinalResult * 2);
-        resultIndicator.UpdateIndicator(percentage);
+        if (resultIndicator)
+        {
+            resultIndicator.UpdateIndicator(percentage);
+        }
         
 		if(balanceMoveSound != string.Empty)
 		{

@@ -378,6 +378,7 @@ public class PuzzleTests
         b.leftScaleCrossPuzzleTag = level.Add("LeftTag", b.gameObject);
         b.rightScaleCrossPuzzleTag = level.Add("RightTag", b.gameObject);
         b.fixedSolutionWeight = 4;
+        b.resultIndicator = null; // this room's balance has no needle
         b.weightPool = level.Add("Pool", b.gameObject);
         var weights = Enumerable.Range(0, 8).Select(i =>
         {
