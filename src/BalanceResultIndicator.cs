@@ -20,11 +20,11 @@ public class BalanceResultIndicator : MonoBehaviour {
 	/// Resets the value and tweens the needle to zeroPosition in local space over 2 seconds.
 	/// </summary>
 	public void InitIndicator(){
-		currentValue	= zeroPosition;
+		currentValue	= 0f;
 		
 		Hashtable motionVals  		 	= new Hashtable();
 		motionVals.Add("time",2.0);
-		motionVals.Add("y",currentValue);
+		motionVals.Add("y",zeroPosition);
 		motionVals.Add("islocal",true);	
 					
 		iTween.MoveTo(gameObject,motionVals);
@@ -52,12 +52,13 @@ public class BalanceResultIndicator : MonoBehaviour {
 		float zeroToMaxVisibleDistance	= (zeroPosition - maximumPosition)/200f;
 		
 		// A value of 200 lands exactly on maximumPosition.
-		currentValue	= zeroPosition - newValue * zeroToMaxVisibleDistance;
+		currentValue	= newValue;
+		float position	= zeroPosition - newValue * zeroToMaxVisibleDistance;
 		
 		
 		Hashtable motionVals  		 	= new Hashtable();
 		motionVals.Add("time",2.0);
-		motionVals.Add("y",currentValue);
+		motionVals.Add("y",position);
 		motionVals.Add("islocal",true);	
 					
 		// Each call starts a new 2-second MoveTo from wherever the needle is now.
