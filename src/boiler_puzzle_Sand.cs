@@ -31,6 +31,7 @@ public class boiler_puzzle_Sand : MonoBehaviour {
             boolValue = 0;
         }
         mat[0].SetFloat("_Reverse_On", boolValue);
+        ReverseCash = Reverse;
 	}
 	
 	// Update is called once per frame
@@ -85,8 +86,6 @@ public class boiler_puzzle_Sand : MonoBehaviour {
             mat[0].SetFloat("_Reverse_On", boolValue);
             sandInterpolation = 0;
             sandDrop = 0;
-            // ReverseCash starts false, so a Reverse set true in the inspector replays once after
-            // the first run ends.
             ReverseCash = Reverse;
             playAnimation = true;
         }
