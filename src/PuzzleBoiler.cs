@@ -58,6 +58,7 @@ public class PuzzleBoiler : Puzzle{
 	public bool puzzleCompleted;
     protected bool allPlayersFinishedLoadingLevel;
     protected bool startPuzzleInitialized;
+    protected Coroutine valueUpdateTimer;
     #endregion
 
 
@@ -121,8 +122,8 @@ public class PuzzleBoiler : Puzzle{
             selectedDifficultySettings.Difficulty != DifficultyType.Easy
             && !enableCrossPuzzleWithKeypad)
         {
-            //reset "time-bomb" logic
-            StartCoroutine(StartValueUpdateTimer());
+            //start "time-bomb" logic once, whichever puzzle completes first
+            if (valueUpdateTimer == null) valueUpdateTimer = StartCoroutine(StartValueUpdateTimer());
         }
     }
 
@@ -134,8 +135,8 @@ public class PuzzleBoiler : Puzzle{
             selectedDifficultySettings.Difficulty != DifficultyType.Easy
             && !enableCrossPuzzleWithKeypad)
         {
-            //reset "time-bomb" logic
-            StartCoroutine(StartValueUpdateTimer());
+            //start "time-bomb" logic once, whichever puzzle completes first
+            if (valueUpdateTimer == null) valueUpdateTimer = StartCoroutine(StartValueUpdateTimer());
         }
     }
 
