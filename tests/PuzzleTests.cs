@@ -311,6 +311,12 @@ public class PuzzleTests
         Drop(mine, b.scaleRight);
         Assert.Equal(1, fsm.Count("OnScaleWeightChanged"));
         Assert.Equal(mine.name + "=" + mine.targetPosition.name + "=ScaleRight", b.fsmData);
+        ScaleTriggerZone zone = b.scaleRight.GetComponent<ScaleTriggerZone>();
+        Func<int> free = () => zone.availablePositionRestriction1.Count + zone.availablePositionRestriction2.Count + zone.availablePositionRestriction3.Count;
+        b.scaleRight.SendMessage("OnTriggerEnter", mine.GetComponent<Collider>());
+        Assert.Equal(11, free());
+        b.scaleRight.SendMessage("OnTriggerExit", mine.GetComponent<Collider>());
+        Assert.Equal((12, null), (free(), mine.targetPosition));
 
         Transform slot = b.scaleLeft.GetComponent<ScaleTriggerZone>().positionRestriction3[0];
         b.UpdateBalanceWithWeightReceived(theirs.name + "=" + slot.name + "=ScaleLeft");
@@ -372,6 +378,7 @@ public class PuzzleTests
         b.leftScaleCrossPuzzleTag = level.Add("LeftTag", b.gameObject);
         b.rightScaleCrossPuzzleTag = level.Add("RightTag", b.gameObject);
         b.fixedSolutionWeight = 4;
+        b.resultIndicator = null; // this room's balance has no needle
         b.weightPool = level.Add("Pool", b.gameObject);
         var weights = Enumerable.Range(0, 8).Select(i =>
         {
@@ -574,6 +581,21 @@ public class PuzzleTests
         Assert.NotEqual(before, after);
         Assert.Equal(before.OrderBy(p => p.x).ThenBy(p => p.y), after.OrderBy(p => p.x).ThenBy(p => p.y));
         Assert.Equal(new[] { 7, 10 }, k.currentValue.Take(2));
+    }
+
+    [Fact]
+    public void Keypad_TutorialEnabledAgain_ReusesItsKeypad_WithOneDisplaySlotPerDigit()
+    {
+        using var level = new PuzzleLevel(seed: 3);
+        PuzzleKeypad k = Keypad(level, 1, 4, 1);
+        level.Spawn();
+        k.Set("tutorialDifficultySettings", k.selectedDifficultySettings);
+        k.gameObject.SetActive(false);
+        k.gameObject.SetActive(true);
+        EngineHost.Frame();
+        Assert.Single(k.spawnedKeypads);
+        Assert.Equal(4, k.spawnedKeypads[0].DisplaySymbols.Count);
+        Assert.Equal(4, k.spawnedKeypads[0].SymbolsParent.childCount);
     }
 
     [Fact]
@@ -793,6 +815,7 @@ public class PuzzleTests
         Assert.Equal(digits == 4, code.SequenceEqual(b.valvesSolutionValues));
         Assert.Equal(digits == 4, b.enableCrossPuzzleWithKeypad);
         Assert.All(b.boxes, box => Assert.Equal(digits != 4, box.activeSelf));
+        Assert.Equal(digits == 4, b.frameKeypadPosition.parent.gameObject.activeSelf);
         Turn(Valves(b)[0], b.valvesSolutionValues[0]);
     }
 
