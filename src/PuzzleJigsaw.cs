@@ -44,8 +44,8 @@ public class PuzzleJigsaw : Puzzle {
         public Vector3 localScale;
 
         /// <summary>
-        /// A match needs every position axis within 0.05 and every Euler angle within 10 degrees of
-        /// the recorded transform.
+        /// A match needs every position axis within 0.05 and the rotation within 10 degrees of the
+        /// recorded transform.
         /// </summary>
         public bool isEqualToTransform(Transform anotherTransform)
         {
@@ -63,17 +63,11 @@ public class PuzzleJigsaw : Puzzle {
             }
 
             bool RotationIsEqual = false;
-            // Compares Euler angles from eulerAngles, so an angle near 0 and the same angle near
-            // 360 do not count as equal.
-            if (rotation.eulerAngles.x.AlmostEquals(anotherTransform.rotation.eulerAngles.x, 10f))
+            // Compares the rotations themselves, so Euler readings near 0 and near 360, or split
+            // differently at a -90 tilt, still count as equal.
+            if (Quaternion.Angle(rotation, anotherTransform.rotation) < 10f)
             {
-                if (rotation.eulerAngles.y.AlmostEquals(anotherTransform.rotation.eulerAngles.y, 10f))
-                {
-                    if (rotation.eulerAngles.z.AlmostEquals(anotherTransform.rotation.eulerAngles.z, 10f))
-                    {
-                        RotationIsEqual = true;
-                    }
-                }
+                RotationIsEqual = true;
             }
 
             if (PositionIsEqual && RotationIsEqual)

@@ -384,6 +384,33 @@ public class PuzzleRoomTests : IDisposable
         Assert.True(Quaternion.Angle(lever, master.resetButton.transform.parent.rotation) > 1f);
     }
 
+    [Fact]
+    public void Jigsaw_OnAFrameLeaningBackOnASideWall_PiecesTurnedHome_Complete()
+    {
+        game.IsMultiplayerSession = true;
+        PuzzleJigsaw jigsaw = Jigsaw("JigsawLeaning");
+        jigsaw.jigsawPictureParent.transform.rotation = Quaternion.Euler(10f, 90f, 0f);
+        EngineHost.Frame();
+        Transform[] pieces = jigsaw.jigsawPictureParent.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("Piece")).ToArray();
+        Vector3[] homes = pieces.Select(p => p.position).ToArray();
+        Quaternion home = pieces[0].rotation;
+        AsMaster(jigsaw.OnPlayersFinishedLoadingLevel);
+        jigsaw.SetJigsawPiecesViewID(jigsaw.jigsawPiecesViewIDList);
+
+        for (int i = 0; i < pieces.Length; i++)
+        {
+            string id = pieces[i].GetComponent<PhotonView>().viewID.ToString();
+            pieces[i].position = homes[i];
+            jigsaw.OnSnapObject(id + "=true");
+            for (int turns = 0; Quaternion.Angle(home, pieces[i].rotation) > 1f; turns++)
+            {
+                Assert.True(turns < 4);
+                jigsaw.RotatePiece(id);
+            }
+        }
+        Assert.True(jigsaw.isPuzzleCompleted);
+    }
+
     // ------------------------------------------------------------------ lights
 
     private PuzzleLights Lights(bool singlePlayer, params int[] mapping)
