@@ -342,7 +342,7 @@ public class PuzzleJigsaw : Puzzle {
 
                 // Random.Range with ints excludes the upper bound, giving 0, 90, 180 or 270
                 // degrees.
-                float randomRotation = Random.Range(0, 5) * 90;
+                float randomRotation = Random.Range(0, 4) * 90;
 
                 piece.transform.localRotation = Quaternion.Euler(new Vector3(-90, randomRotation, 0));
 
