@@ -84,6 +84,10 @@ public class RuntimeDial : MonoBehaviour
 
     internal void Blink()
     {
+        if (blinkingLightCoroutine != null)
+        {
+            StopCoroutine(blinkingLightCoroutine);
+        }
         blinkingLightCoroutine = StartCoroutine(BlinkLightCoroutine(controllerLight, treeLights, controllerHelper.blinkDelay, controllerHelper.nbBlinks,
             controllerHelper.controllerLightOffMaterial, controllerHelper.controllerLightOnMaterial,
             controllerHelper.treeLightOffMaterial, controllerHelper.treeLightOnMaterial,

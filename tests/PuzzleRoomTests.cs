@@ -674,6 +674,8 @@ public class PuzzleRoomTests : IDisposable
         Assert.Same(controller.treeLightOnMaterial, dials[0].treeLights[0].sharedMaterial);
 
         SolveBySwipes(dials[4]);
+        // Released again while its lights still blink: the blink starts over, the puzzle ends once.
+        Swipe(dials[4].denominatorDial, 0);
         EngineHost.RunSeconds(1.5f);
         Assert.Equal(0, completed);
         EngineHost.RunSeconds(1f);
