@@ -163,6 +163,7 @@ public class PuzzleOfficeXmas : Puzzle
 
 			// Each dial reports back here when its blinking ends, which is where completion is
 			// checked.
+			dial.OnBlinkingEndedCallback -= OnBlinkingHasEnded;
 			dial.OnBlinkingEndedCallback += OnBlinkingHasEnded;
 			index++;
 		}
@@ -270,6 +271,8 @@ public class PuzzleOfficeXmas : Puzzle
 	/// </summary>
 	void ConfigureProjector()
 	{
+		projectorHelper.previousButton.OnButtonPressed -= OnProjectorPreviousSlide;
+		projectorHelper.nextButton.OnButtonPressed -= OnProjectorNextSlide;
 		projectorHelper.previousButton.OnButtonPressed += OnProjectorPreviousSlide;
 		projectorHelper.nextButton.OnButtonPressed += OnProjectorNextSlide;
 
@@ -322,7 +325,8 @@ public class PuzzleOfficeXmas : Puzzle
             }
 		}
 
-        // Starts on the first slide; selectedSlideIndex keeps its value, so it must be 0 here.
+        // Starts on the first slide.
+        selectedSlideIndex = 0;
         slides[0].Show();
 	}
 
@@ -542,8 +546,8 @@ public class PuzzleOfficeXmas : Puzzle
 		XmasSlide oldSlide = slides[idx];
 		oldSlide.Hide();
 
-		// Steps forward with wraparound, e.g. from the last of 10 slides to slide 0.
-		selectedSlideIndex = (selectedSlideIndex + 1) % (slides.Count);
+		// Steps backward, wrapping from 0 to the last slide.
+		selectedSlideIndex = selectedSlideIndex == 0 ? slides.Count - 1 : selectedSlideIndex - 1;
 		idx = selectedSlideIndex;
 		XmasSlide newslide = slides[idx];
 		newslide.Show();
@@ -557,8 +561,8 @@ public class PuzzleOfficeXmas : Puzzle
 		XmasSlide oldSlide = slides[idx];
 		oldSlide.Hide();
 
-		// Steps backward, wrapping from 0 to the last slide.
-		selectedSlideIndex = selectedSlideIndex == 0 ? slides.Count - 1 : selectedSlideIndex - 1;
+		// Steps forward with wraparound, e.g. from the last of 10 slides to slide 0.
+		selectedSlideIndex = (selectedSlideIndex + 1) % (slides.Count);
 		idx = selectedSlideIndex;
 		XmasSlide newslide = slides[idx];
 		newslide.Show();
@@ -634,9 +638,9 @@ public class PuzzleOfficeXmas : Puzzle
             break;
 
         case PuzzleOfficeXmasDifficultySettings.DialNumbers.Random:
-            // Six numbers are chosen when the roll exceeds dialNumbersSixProbability, so a higher
-            // value means fewer six-number dials.
-            if(UnityEngine.Random.value > selectedDifficultySettings.dialNumbersSixProbability)
+            // Six numbers are chosen when the roll falls below dialNumbersSixProbability, so a
+            // higher value means more six-number dials.
+            if(UnityEngine.Random.value < selectedDifficultySettings.dialNumbersSixProbability)
             {
                 numbers = 6;
             }
