@@ -48,6 +48,7 @@ public class RuntimeDial : MonoBehaviour
 
     public void StartPuzzleHook()
     {
+        EndPuzzleHook();
         TouchSwipeInCircleProperty x = numeratorDial.GetComponent<TouchSwipeInCircleProperty>();
         TouchSwipeInCircleProperty y = denominatorDial.GetComponent<TouchSwipeInCircleProperty>();
 
