@@ -665,6 +665,7 @@ public class PuzzleInstructionRelay : Puzzle {
 					
 					lastIndexOf = textModified1.LastIndexOf(" ");
 				}
+				textModified1 = textModified.Substring(0, Mathf.Max(lastIndexOf, 0));
 				
 				textModified = textModified.Remove(0, lastIndexOf + 1);
 				
