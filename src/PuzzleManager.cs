@@ -468,7 +468,7 @@ public class PuzzleManager : MonoBehaviour
             }
         }
 
-        // The shuffled copy is never read; the loop below walks availablePuzzles in enum order.
+        // The loop below walks this shuffled copy, so any fitting puzzle can be chosen.
         Puzzles[] puzzlesList = availablePuzzles.ToArray();
         LifelineLibrary.ShuffleArray<Puzzles>(puzzlesList);
 
@@ -480,7 +480,7 @@ public class PuzzleManager : MonoBehaviour
 
         // Returns the first remaining puzzle whose surface table supports this node's surface, or
         // None if none fit.
-        foreach (var pt in availablePuzzles)
+        foreach (var pt in puzzlesList)
         {
             foreach (Constants.PuzzleXSurface pX in Constants.PuzzleXSurfaceList)
             {
