@@ -48,6 +48,7 @@ public class RuntimeDial : MonoBehaviour
 
     public void StartPuzzleHook()
     {
+        EndPuzzleHook();
         TouchSwipeInCircleProperty x = numeratorDial.GetComponent<TouchSwipeInCircleProperty>();
         TouchSwipeInCircleProperty y = denominatorDial.GetComponent<TouchSwipeInCircleProperty>();
 
@@ -84,6 +85,10 @@ public class RuntimeDial : MonoBehaviour
 
     internal void Blink()
     {
+        if (blinkingLightCoroutine != null)
+        {
+            StopCoroutine(blinkingLightCoroutine);
+        }
         blinkingLightCoroutine = StartCoroutine(BlinkLightCoroutine(controllerLight, treeLights, controllerHelper.blinkDelay, controllerHelper.nbBlinks,
             controllerHelper.controllerLightOffMaterial, controllerHelper.controllerLightOnMaterial,
             controllerHelper.treeLightOffMaterial, controllerHelper.treeLightOnMaterial,
