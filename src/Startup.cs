@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Runs once per scene load, before other start-up code reads player preferences or touches the
-/// managers.
+/// Runs once, at the first scene load, before other start-up code reads player preferences or
+/// touches the managers.
 /// </summary>
 public class Startup : MonoBehaviour {
 
@@ -18,6 +18,7 @@ public class Startup : MonoBehaviour {
 		PlayMakerGUI.EnableStateLabels = false;
 		if (IsInitialized)
 			return;
+		IsInitialized = true;
 		string PName = Preferences.PlayerName;
 		// The match ignores case, so names such as "Player", "PLAYER" or "myplayer7" all count as
 		// default names.

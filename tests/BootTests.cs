@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using GameState.LockedInStates;
 using I2.Loc;
 using UnityEngine;
@@ -12,7 +13,7 @@ using Xunit;
 public class BootTests
 {
     [Fact]
-    public void Startup_NumbersDefaultNameOnWindows_SavesNewSeed_SetsLanguage_CreatesManagers()
+    public void Startup_NumbersDefaultNameOnWindows_SavesNewSeed_SetsLanguage_CreatesManagers_OnlyOnce()
     {
         // The start scene's Startup already made the managers, one each.
         Assert.Single(Object.FindObjectsOfType<SoundManager>());
@@ -31,8 +32,11 @@ public class BootTests
         Preferences.RandomSeed = -5;
         Preferences.Language = "";
         GameObject startup = new GameObject("Startup");
+        FieldInfo initialized = typeof(Startup).GetField("IsInitialized", BindingFlags.NonPublic | BindingFlags.Static);
         try
         {
+            // As at the game's first scene load.
+            initialized.SetValue(null, false);
             startup.AddComponent<Startup>();
         }
         finally
@@ -51,6 +55,23 @@ public class BootTests
         Assert.Equal("English(US)", LocalizationManager.CurrentLanguage);
         // Still the same managers.
         Assert.Single(Object.FindObjectsOfType<GameManager>());
+
+        // A later scene load's Startup keeps the saved name and seed.
+        string name = Preferences.PlayerName;
+        long seed = Preferences.RandomSeed;
+        EngineHost.Platform = RuntimePlatform.WindowsPlayer;
+        GameObject again = new GameObject("Startup");
+        try
+        {
+            again.AddComponent<Startup>();
+        }
+        finally
+        {
+            EngineHost.Platform = platform;
+            Object.Destroy(again);
+        }
+        Assert.Equal(name, Preferences.PlayerName);
+        Assert.Equal(seed, Preferences.RandomSeed);
     }
 
     [Fact]
