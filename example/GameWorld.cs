@@ -84,10 +84,10 @@ public static class GameWorld
         wp.lblTimeLeft = Label(waiting, "TimeLeft", "");
     }
 
-    /// <summary>The manager prefab that Singleton&lt;T&gt; loads from Managers\\&lt;full type name&gt;.</summary>
+    /// <summary>The manager prefab that Singleton&lt;T&gt; loads from Managers/&lt;full type name&gt;.</summary>
     private static T Manager<T>() where T : MonoBehaviour
     {
-        return Asset("Managers\\" + typeof(T).ToString(), typeof(T).Name, false).AddComponent<T>();
+        return Asset("Managers/" + typeof(T).ToString(), typeof(T).Name, false).AddComponent<T>();
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ public static class GameWorld
     /// </summary>
     private static void PlayerRig()
     {
-        GameObject rig = Asset("Managers\\LifelinePlayer", "LifelinePlayer", false);
+        GameObject rig = Asset("Managers/LifelinePlayer", "LifelinePlayer", false);
         rig.AddComponent<LifelinePlayer>();
         rig.AddComponent<OutlineFX>().outlineMaterial = new Material((Shader)null) { name = "Outline" };
 
@@ -149,7 +149,7 @@ public static class GameWorld
     /// <summary>UIManager with its PanelHolder and one panel prefab per UIState that has a panel.</summary>
     private static void UIManagerPrefab()
     {
-        GameObject root = Asset("Managers\\UIManager", "UIManager", false);
+        GameObject root = Asset("Managers/UIManager", "UIManager", false);
         UIManager ui = root.AddComponent<UIManager>();
         ui.PanelHolder = Child(root, "PanelHolder", true).GetComponent<RectTransform>();
         List<UIManager.UIElementDescription> panels = new List<UIManager.UIElementDescription>();
@@ -295,7 +295,7 @@ public static class GameWorld
 
     private static T Panel<T>(List<UIManager.UIElementDescription> panels, UIManager.UIState state) where T : BasePanel
     {
-        GameObject go = Asset("UI\\Panels\\" + state, state + "Panel", true);
+        GameObject go = Asset("UI/Panels/" + state, state + "Panel", true);
         panels.Add(new UIManager.UIElementDescription { PanelType = state, PanelPrefab = go });
         return go.AddComponent<T>();
     }

@@ -53,7 +53,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
                     if (_instance == null)
                     {
                         // load new instance
-                        var singletonString = "Managers\\" + typeof(T).ToString();
+                        var singletonString = "Managers/" + typeof(T).ToString();
                         // The prefab must sit at Resources/Managers/<type name> and carry a T
                         // component. Otherwise Instantiate or GetComponent yields null.
                         var prefab = Resources.Load<GameObject>(singletonString);

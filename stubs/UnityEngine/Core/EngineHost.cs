@@ -150,9 +150,11 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- registries
 
+        /// <summary>Resource paths use '/'; only Windows also takes a backslash as a separator.</summary>
         internal static string NormalizePath(string path)
         {
-            return (path ?? "").Replace('\\', '/').Trim('/');
+            bool windows = Platform == RuntimePlatform.WindowsPlayer || Platform == RuntimePlatform.WindowsEditor;
+            return (windows ? (path ?? "").Replace('\\', '/') : (path ?? "")).Trim('/');
         }
 
         internal static Object FindAsset(string path)
