@@ -99,8 +99,8 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			// Textures are loaded by name from Resources under Textures/Panel_Puzzle; a missing or
 			// non-texture asset gives null.
-			Texture mainTexture = (Resources.Load("Textures\\Panel_Puzzle\\" + fp.mainTextureName)) as Texture;
-			Texture maskTexture = (Resources.Load("Textures\\Panel_Puzzle\\" + fp.maskTextureName)) as Texture;
+			Texture mainTexture = (Resources.Load("Textures/Panel_Puzzle/" + fp.mainTextureName)) as Texture;
+			Texture maskTexture = (Resources.Load("Textures/Panel_Puzzle/" + fp.maskTextureName)) as Texture;
 			
 			mr.materials[index].SetTexture("_Main_texture", mainTexture);
 			mr.materials[index].SetTexture("_Mask", maskTexture);
