@@ -42,6 +42,7 @@ public class AlphaMaterialAnimation : MonoBehaviour
 			if (this.currentColorSetting.a > 1f)
 			{
 				this.glowing = !this.glowing;
+				this.isFirstLoop = false;
 			}
 		}
 		else
