@@ -190,7 +190,7 @@ public class Timer : MonoBehaviour
 		float waitForTime = (speed != 0) ? (1 / speed) : 1;
 		while (timeToCountdown < targetTime)
 		{
-			timeToCountdown += deltaTime;
+			timeToCountdown = System.Math.Min(timeToCountdown + deltaTime, targetTime);
 			// Exponential steps add 1, 2, 3, 4…; for 10 seconds that is 4 steps instead of 10.
 			if (isExponential)
 			{
