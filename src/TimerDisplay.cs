@@ -26,6 +26,10 @@ public class TimerDisplay : MonoBehaviour
 
 	private bool isTimerPulsing;
 
+	private bool isLowTimePulse;
+
+	private Coroutine pulsingCoroutine;
+
 	private int lastSecValue;
 
     private StringBuilder sBuilder = new StringBuilder(5);
@@ -72,11 +76,13 @@ public class TimerDisplay : MonoBehaviour
 				{
 					StartPulsing();
                     isTimerPulsing = true;
+					isLowTimePulse = true;
 				}
 			}
-			else
+			else if (isLowTimePulse)
 			{
-				// Only clears the flag; the running pulse then fades back to full alpha.
+				// Only clears the flag; the running pulse then fades back to full alpha. A pulse that
+				// AddTime asked for runs until the added time is in.
 				StopPulsing();
                 isTimerPulsing = false;
 			}
@@ -107,12 +113,18 @@ public class TimerDisplay : MonoBehaviour
 	public void StartPulsing()
 	{
 		isTimerPulsing = true;
-        StartCoroutine(PulsingCoroutine());
+		isLowTimePulse = false;
+		if (pulsingCoroutine != null)
+		{
+			StopCoroutine(pulsingCoroutine);
+		}
+        pulsingCoroutine = StartCoroutine(PulsingCoroutine());
 	}
 
 	public void StopPulsing()
 	{
 		isTimerPulsing = false;
+		isLowTimePulse = false;
 	}
 
 	private IEnumerator PulsingCoroutine()
