@@ -20,6 +20,10 @@ public class SoundManager : Singleton<SoundManager>
     /// Narration queue: index 0 is the line now playing, and later entries wait their turn.
     /// </summary>
     private List<string> voiceOverList = new List<string>();
+    /// <summary>
+    /// Cookie of the line at index 0; only that line's end advances the queue.
+    /// </summary>
+    private object voiceOverCookie;
 
     public SoundBackendOptions SelectedSoundBackend = SoundBackendOptions.TeamSpeak;
 
@@ -174,7 +178,7 @@ public class SoundManager : Singleton<SoundManager>
 
     public void EnableOpponentVoice(bool enabled)
     {
-        CurrentSoundBackend.OpponentMuted = enabled;
+        CurrentSoundBackend.OpponentMuted = !enabled;
     }
 
     public bool isOpponentMuted()
@@ -184,7 +188,7 @@ public class SoundManager : Singleton<SoundManager>
 
     public bool amIMuted()
     {
-        return CurrentSoundBackend.VoiceEnabled;
+        return !CurrentSoundBackend.VoiceEnabled;
     }
 
     public bool isTransmitingVoice()
@@ -266,7 +270,7 @@ public class SoundManager : Singleton<SoundManager>
     }
 
     /// <summary>
-    /// Plays outside the queue, but its end callback still runs VOEnded and advances the queue.
+    /// Plays outside the queue; its end callback leaves a non-empty queue alone.
     /// </summary>
     public void PlayVO(uint voiceOverWWiseId)
     {
@@ -283,16 +287,18 @@ public class SoundManager : Singleton<SoundManager>
 
     public void wwiseAudioCallback(System.Object in_cookie, AkCallbackType in_type, System.Object in_info)
     {
-        // Only end-of-event advances the queue, matching the callback flag used when posting.
-        if (in_type == AkCallbackType.AK_EndOfEvent)
+        // Only end-of-event advances the queue, matching the callback flag used when posting. The
+        // end of any line but the one at index 0 leaves a non-empty queue alone.
+        if (in_type == AkCallbackType.AK_EndOfEvent && (in_cookie == voiceOverCookie || voiceOverList.Count == 0))
             VOEnded();
     }
 
     private void VOStart(string wwiseId)
     {
         SetPlayerVoice(0.5f);
+        voiceOverCookie = new object();
         var playingId = AkSoundEngine.PostEvent(wwiseId, this.gameObject, (uint) (AkCallbackType.AK_EndOfEvent),
-            this.wwiseAudioCallback, this);
+            this.wwiseAudioCallback, voiceOverCookie);
         // A failed post counts as an immediate end so the queue moves on. VOStart and VOEnded then
         // recurse once per failing entry.
         if (playingId == AkSoundEngine.AK_INVALID_PLAYING_ID)

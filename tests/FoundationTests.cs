@@ -101,6 +101,19 @@ public class FoundationTests : System.IDisposable
         Assert.Equal(new object[] { AK.EVENTS.PLAY_INGAME_MUSIC, "VO_First" }, AkSoundEngine.PostedEvents.Skip(before).Select(e => e.Event));
         EngineHost.Frames(2);
         Assert.Equal("VO_Second", AkSoundEngine.PostedEvents.Last().Event);
+        // The end of a line that was cut off, or played outside the queue, leaves the queue's
+        // playing line in place: the line appended next waits for it.
+        manager.PlayVO("VO_Old");
+        manager.PlayVO("VO_Now", false, false);
+        manager.PlayVO("VO_Next");
+        EngineHost.Frame();
+        manager.PlayVO("VO_Last");
+        Assert.Equal("VO_Next", AkSoundEngine.PostedEvents.Last().Event);
+        manager.PlayVO(7u);
+        EngineHost.Frame();
+        manager.PlayVO("VO_After");
+        Assert.Equal("VO_Last", AkSoundEngine.PostedEvents.Last().Event);
+        EngineHost.Frames(3);
         manager.StopMusic();
 
         string language = Preferences.Language;

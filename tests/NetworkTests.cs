@@ -208,7 +208,7 @@ public class NetworkTests : IDisposable
             Sound.Initialize();
             Assert.True(Sound.Connect("Voice host", room, true));
             Until(() => TeamSpeakServer.ClientsIn(room).Length == 1 && address.Equals(PhotonServer.RoomProperties(room)["VSA"]));
-            Assert.True(Sound.amIMuted()); // VoiceEnabled: the mic is on in the match channel
+            Assert.False(Sound.amIMuted()); // the mic is on in the match channel
 
             Sound.Disconnect();
             Until(() => TeamSpeakServer.ClientsIn(room).Length == 0 && !TeamSpeakClientLifeline.GetInstance().IsConnected);
@@ -237,7 +237,7 @@ public class NetworkTests : IDisposable
 
             ushort partner = TeamSpeakServer.RemoteClientJoins("Master", "Voice match");
             PhotonServer.RemoteSetRoomProperties(master, new Hashtable { { "VSA", address } });
-            Until(() => TeamSpeakServer.ClientsIn("Voice match").Length == 2 && Sound.amIMuted());
+            Until(() => TeamSpeakServer.ClientsIn("Voice match").Length == 2 && !Sound.amIMuted());
             Assert.Equal(address, Net.GetComponent<TeamSpeakBackend>().serverAddress);
             ushort me = TeamSpeakServer.ClientsIn("Voice match").Single(id => id != partner);
 
@@ -245,10 +245,10 @@ public class NetworkTests : IDisposable
             Until(() => Sound.IsPlayingOpponentVoice());
             Sound.OtherPlayerVolume = 0.25f;
             Assert.Equal(-4f, TeamSpeakServer.VolumeModifier(partner));
-            Sound.EnableOpponentVoice(true);
+            Sound.EnableOpponentVoice(false);
             Assert.True(Sound.isOpponentMuted());
             Assert.True(TeamSpeakServer.IsMutedLocally(partner));
-            Sound.EnableOpponentVoice(false);
+            Sound.EnableOpponentVoice(true);
             Assert.False(TeamSpeakServer.IsMutedLocally(partner));
 
             Sound.ToggleMicrophone(false);
