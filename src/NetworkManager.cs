@@ -209,10 +209,10 @@ public class NetworkManager : ConnectionManager<NetworkManager>{
         Hashtable customProps = PhotonNetwork.room.customProperties;
         if (customProps.ContainsKey("VSA"))
         {
-            // Removes the key from the locally held table and then sends that table back to the
-            // room.
+            // Removes the key from the locally held table and then sends it to the room with a
+            // null value, which is how a property update deletes a key.
             customProps.Remove("VSA");
-            PhotonNetwork.room.SetCustomProperties(customProps);
+            PhotonNetwork.room.SetCustomProperties(new Hashtable { { "VSA", null } });
         }
 
     }

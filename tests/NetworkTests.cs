@@ -94,13 +94,14 @@ public class NetworkTests : IDisposable
             Until(() => joined == 2 && Net.GetPartnerLastLevel() == 5);
             Assert.Equal("Guest", Net.GetOpponentName());
 
-            // Published on the next Update, for the partner; removed from this player's table.
+            // Published on the next Update, for the partner; removed from the room again.
             Net.SetVoiceServerAddress("voice.test");
             Assert.Null(PhotonServer.RoomProperties("Hostess")["VSA"]);
             Until(() => "voice.test".Equals(PhotonServer.RoomProperties("Hostess")["VSA"]));
             Assert.Equal("voice.test", Net.GetVoiceServerAddress());
             Net.RemoveVoiceServerAddress();
             Assert.Null(Net.GetVoiceServerAddress());
+            Assert.Null(PhotonServer.RoomProperties("Hostess")["VSA"]);
         }
         finally
         {
