@@ -16,7 +16,7 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
     private string playerName = null;
     private string channelName = null;
     private bool voiceEnabled = false;
-    private bool opponentEnabled = true;
+    private bool opponentEnabled = false;
     private float opponentVolume = 1.0f;
     private bool isEventHandlerPresent = false;
     private Dictionary<ushort, bool> voiceStatus = new Dictionary<ushort, bool>();
@@ -172,6 +172,12 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
 
     private void OnDestroy()
     {
+        TeamSpeakCallbacks.onTalkStatusChangeEvent -= onTalkStatusChangeEvent;
+        TeamSpeakCallbacks.onConnectStatusChangeEvent -= TeamSpeakCallbacks_onConnectStatusChangeEvent;
+        TeamSpeakCallbacks.onNewChannelCreatedEvent -= TeamSpeakCallbacks_onNewChannelCreatedEvent;
+        TeamSpeakCallbacks.onClientMoveMovedEvent -= TeamSpeakCallbacks_onClientMoveMovedEvent;
+        TeamSpeakCallbacks.onServerErrorEvent -= TeamSpeakCallbacks_onServerErrorEvent;
+
         ts3_client.StopClient();
     }
 
@@ -373,7 +379,8 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
 
         if (newStatus == (int) PluginConnectStatus.STATUS_DISCONNECTED)
         {
-            // The client is marked disconnected only when the SDK reports it.
+            // A disconnect reported by the SDK marks the client disconnected (StopClient marks it
+            // itself).
             ts3_client.IsConnected = false;
         }
     }

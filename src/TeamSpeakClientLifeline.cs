@@ -39,9 +39,8 @@ public class TeamSpeakClientLifeline
 	/// </summary>
 	private ulong scHandlerID;
 	/// <summary>
-	/// Set to true only after startConnection returns OK. Disconnect never sets it back to false,
-	/// so after a disconnect Connect refuses to run again until StopClient and CreateNewConnection
-	/// have been called.
+	/// Set to true only after startConnection returns OK. Disconnect leaves it to the SDK's
+	/// disconnected status event to clear it; StopClient clears it with the handler.
 	/// </summary>
 	public bool IsConnected { get; set; }
 
@@ -259,6 +258,7 @@ public class TeamSpeakClientLifeline
 				Disconnect ();
 			uint error = TeamSpeakInterface.ts3client_destroyServerConnectionHandler (this.scHandlerID);
 			this.scHandlerID = 0;
+			IsConnected = false;
 			if (error != Error.ERROR_ok) {				
 				LogError (error);
 			}

@@ -272,6 +272,24 @@ public class NetworkTests : IDisposable
     }
 
     /// <summary>
+    /// A destroyed voice backend stops the client and handles no more callbacks (it would switch
+    /// the mic off); the client starts again and connects at once.
+    /// </summary>
+    [Fact]
+    public void Voice_DestroyedBackend_StopsTheClient_WhichConnectsAgain()
+    {
+        string room = HostRoom("Voice again");
+        TeamSpeakBackend voice = Net.GetComponent<TeamSpeakBackend>();
+        Sound.Initialize();
+        Assert.True(voice.ConnectTo("Voice again", room, "localhost"));
+        UnityEngine.Object.DestroyImmediate(new GameObject("Old voice", typeof(TeamSpeakBackend)));
+        Sound.Initialize();
+        Assert.True(voice.ConnectTo("Voice again", room, "localhost"));
+        Until(() => TeamSpeakServer.ClientsIn(room).Length == 1);
+        Assert.Equal("0", TeamSpeakServer.ClientVariable(TeamSpeakServer.ClientsIn(room)[0], ClientProperties.CLIENT_INPUT_DEACTIVATED));
+    }
+
+    /// <summary>
     /// While the backend answers errors the master asks again, each time after twice the last
     /// delay; the first answer with a server connects. Answers take no game time here (frames of
     /// 0 s while a request is out), the delays run on 0.05 s frames.
