@@ -118,9 +118,8 @@ public class TeamSpeakClientLifeline
 	 */
 	public bool InitClient ()
 	{
-		// Runs only once per process. The flag is not cleared by StopClient, even though that
-		// calls DestroyClientLib, so a second InitClient after a stop does not re-run
-		// InitClientLib.
+		// Runs once until StopClient destroys the library and clears the flag, so an InitClient
+		// after a stop runs InitClientLib again.
 		if (!TeamSpeakClientLifeline.cbsInitialized) {
 			TeamSpeakClientLifeline.cbs = default(ClientUIFunctions);
 			TeamSpeakClientLifeline.cbs_rare = default(ClientUIFunctionsRare);
@@ -182,13 +181,15 @@ public class TeamSpeakClientLifeline
 			identity = PlayerPrefs.GetString("ts3_identity", string.Empty);
 			// This loop repeats only while the identity is empty. The identity is stored in
 			// PlayerPrefs before the native buffer is freed, so the same identity is reused on
-			// later launches. If identity creation fails, started stays false, and the handler and
-			// devices opened above are not destroyed.
+			// later launches. If identity creation fails, started stays false and the handler,
+			// with the devices opened above on it, is destroyed.
 			while (identity == String.Empty) {
 				IntPtr id = IntPtr.Zero;
 				error = TeamSpeakInterface.ts3client_createIdentity (out id);
 				if (error != Error.ERROR_ok) {
 					LogError (error);
+					TeamSpeakInterface.ts3client_destroyServerConnectionHandler (this.scHandlerID);
+					this.scHandlerID = 0;
 					return false;
 				}
 				// The managed string is copied out before ts3client_freeMemory releases the native
@@ -279,6 +280,7 @@ public class TeamSpeakClientLifeline
 			if (logErrors)
 				Debug.Log ("TeamSpeak client successfully stopped: " + this);
 			TeamSpeakClientLifeline.started = false;
+			TeamSpeakClientLifeline.cbsInitialized = false;
 
 		}
 	}
@@ -1188,8 +1190,8 @@ public class TeamSpeakClientLifeline
 			if (error == Error.ERROR_ok) {
 
 				// The mode list is an array of string pointers ending in a null pointer. Each
-				// string is freed as soon as it has been copied. The outer array is not freed
-				// here. The loop stops at 100 entries even if no null pointer has been found.
+				// string is freed as soon as it has been copied, the outer array after the loop.
+				// The loop stops at 100 entries even if no null pointer has been found.
 				int structSize = Marshal.SizeOf (modeIDList);
 				IntPtr modeID = Marshal.ReadIntPtr (modeIDList);
 				int counter = 0;
@@ -1201,6 +1203,7 @@ public class TeamSpeakClientLifeline
 					counter++;
 					modeID = Marshal.ReadIntPtr (modeIDList, (counter * structSize)); 
 				}
+				TeamSpeakInterface.ts3client_freeMemory (modeIDList);
 			} else {
 				LogError (error);
 			}
@@ -1360,6 +1363,7 @@ public class TeamSpeakClientLifeline
 					counter++;
 					modeID = Marshal.ReadIntPtr (modeIDList, (counter * structSize)); 
 				}
+				TeamSpeakInterface.ts3client_freeMemory (modeIDList);
 			} else {
 				LogError (error);
 			}
