@@ -9,6 +9,8 @@ namespace GameState.LockedInStates
     /// </summary>
     public abstract class MultiplayerSetupState : TORNENORState<GameFlowManager>
     {
+        private Coroutine waitForRooms;
+
         protected MultiplayerSetupState()
             : base()
         {
@@ -38,6 +40,10 @@ namespace GameState.LockedInStates
         {
             Singleton<NetworkManager>.Instance.OnConnectionReady -= NetworkManager_OnConnectionReady;
             Singleton<NetworkManager>.Instance.OnDisconnect -= NetowrkManager_OnDisconnect;
+            if (waitForRooms != null)
+            {
+                MachineContainer.StopCoroutine(waitForRooms);
+            }
         }
 
         /// <summary>
@@ -53,7 +59,7 @@ namespace GameState.LockedInStates
 
         private void NetworkManager_OnConnectionReady()
         {
-            MachineContainer.StartCoroutine(WaitForRooms());
+            waitForRooms = MachineContainer.StartCoroutine(WaitForRooms());
         }
 
         private IEnumerator WaitForRooms()
