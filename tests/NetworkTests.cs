@@ -94,13 +94,14 @@ public class NetworkTests : IDisposable
             Until(() => joined == 2 && Net.GetPartnerLastLevel() == 5);
             Assert.Equal("Guest", Net.GetOpponentName());
 
-            // Published on the next Update, for the partner; removed from this player's table.
+            // Published on the next Update, for the partner; removed from the room again.
             Net.SetVoiceServerAddress("voice.test");
             Assert.Null(PhotonServer.RoomProperties("Hostess")["VSA"]);
             Until(() => "voice.test".Equals(PhotonServer.RoomProperties("Hostess")["VSA"]));
             Assert.Equal("voice.test", Net.GetVoiceServerAddress());
             Net.RemoveVoiceServerAddress();
             Assert.Null(Net.GetVoiceServerAddress());
+            Assert.Null(PhotonServer.RoomProperties("Hostess")["VSA"]);
         }
         finally
         {
@@ -208,7 +209,7 @@ public class NetworkTests : IDisposable
             Sound.Initialize();
             Assert.True(Sound.Connect("Voice host", room, true));
             Until(() => TeamSpeakServer.ClientsIn(room).Length == 1 && address.Equals(PhotonServer.RoomProperties(room)["VSA"]));
-            Assert.True(Sound.amIMuted()); // VoiceEnabled: the mic is on in the match channel
+            Assert.False(Sound.amIMuted()); // the mic is on in the match channel
 
             Sound.Disconnect();
             Until(() => TeamSpeakServer.ClientsIn(room).Length == 0 && !TeamSpeakClientLifeline.GetInstance().IsConnected);
@@ -237,7 +238,7 @@ public class NetworkTests : IDisposable
 
             ushort partner = TeamSpeakServer.RemoteClientJoins("Master", "Voice match");
             PhotonServer.RemoteSetRoomProperties(master, new Hashtable { { "VSA", address } });
-            Until(() => TeamSpeakServer.ClientsIn("Voice match").Length == 2 && Sound.amIMuted());
+            Until(() => TeamSpeakServer.ClientsIn("Voice match").Length == 2 && !Sound.amIMuted());
             Assert.Equal(address, Net.GetComponent<TeamSpeakBackend>().serverAddress);
             ushort me = TeamSpeakServer.ClientsIn("Voice match").Single(id => id != partner);
 
@@ -245,10 +246,10 @@ public class NetworkTests : IDisposable
             Until(() => Sound.IsPlayingOpponentVoice());
             Sound.OtherPlayerVolume = 0.25f;
             Assert.Equal(-4f, TeamSpeakServer.VolumeModifier(partner));
-            Sound.EnableOpponentVoice(true);
+            Sound.EnableOpponentVoice(false);
             Assert.True(Sound.isOpponentMuted());
             Assert.True(TeamSpeakServer.IsMutedLocally(partner));
-            Sound.EnableOpponentVoice(false);
+            Sound.EnableOpponentVoice(true);
             Assert.False(TeamSpeakServer.IsMutedLocally(partner));
 
             Sound.ToggleMicrophone(false);
@@ -268,6 +269,24 @@ public class NetworkTests : IDisposable
             TeamSpeakServer.LocalClientTalks(false);
             TeamSpeakServer.Addresses.Remove(address);
         }
+    }
+
+    /// <summary>
+    /// A destroyed voice backend stops the client and handles no more callbacks (it would switch
+    /// the mic off); the client starts again and connects at once.
+    /// </summary>
+    [Fact]
+    public void Voice_DestroyedBackend_StopsTheClient_WhichConnectsAgain()
+    {
+        string room = HostRoom("Voice again");
+        TeamSpeakBackend voice = Net.GetComponent<TeamSpeakBackend>();
+        Sound.Initialize();
+        Assert.True(voice.ConnectTo("Voice again", room, "localhost"));
+        UnityEngine.Object.DestroyImmediate(new GameObject("Old voice", typeof(TeamSpeakBackend)));
+        Sound.Initialize();
+        Assert.True(voice.ConnectTo("Voice again", room, "localhost"));
+        Until(() => TeamSpeakServer.ClientsIn(room).Length == 1);
+        Assert.Equal("0", TeamSpeakServer.ClientVariable(TeamSpeakServer.ClientsIn(room)[0], ClientProperties.CLIENT_INPUT_DEACTIVATED));
     }
 
     /// <summary>
