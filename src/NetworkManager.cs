@@ -162,21 +162,21 @@ public class NetworkManager : ConnectionManager<NetworkManager>{
 
     public int GetMasterLastLevel()
     {
-        Hashtable propertiesThatChanged = PhotonNetwork.room.customProperties;
-        if (propertiesThatChanged.ContainsKey("MLL"))
+        Hashtable roomProperties = PhotonNetwork.room.customProperties;
+        if (roomProperties.ContainsKey("MLL"))
         {
             // The stored value is cast straight to int; -1 means the key is absent.
-            return (int)propertiesThatChanged["MLL"];
+            return (int)roomProperties["MLL"];
         }
         return -1;
     }
 
     public int GetPartnerLastLevel()
     {
-        Hashtable propertiesThatChanged = PhotonNetwork.room.customProperties;
-        if (propertiesThatChanged.ContainsKey("PLL"))
+        Hashtable roomProperties = PhotonNetwork.room.customProperties;
+        if (roomProperties.ContainsKey("PLL"))
         {
-            return (int)propertiesThatChanged["PLL"];
+            return (int)roomProperties["PLL"];
         }
         return -1;
     }
@@ -219,14 +219,14 @@ public class NetworkManager : ConnectionManager<NetworkManager>{
 
     public string GetVoiceServerAddress()
     {
-        Hashtable propertiesThatChanged = PhotonNetwork.room.customProperties;
+        Hashtable roomProperties = PhotonNetwork.room.customProperties;
         // Returns null when no voice server address has been published yet.
-        if (false == propertiesThatChanged.ContainsKey("VSA"))
+        if (false == roomProperties.ContainsKey("VSA"))
         {
             return null;
         }
 
-        return (string)propertiesThatChanged["VSA"];
+        return (string)roomProperties["VSA"];
     }
     #endregion
 
