@@ -276,18 +276,18 @@ public class NetworkManager : ConnectionManager<NetworkManager>{
     private string FindSuitableRoom(Hashtable searchProperties, RoomInfo[] roomList)
     {
         Logger.Log("NetworkManager::FindSuitableRoom", Logger.LogMessageType.Normal);
-        List<string> collidableRooms = new List<string>();
+        List<string> candidateRooms = new List<string>();
         for (int i = 0; i < roomList.Length; i++)
         {
             // Room names are compared against the block lists, so this relies on hosts naming
             // rooms by player id as JoinRandomMatch does.
             if(roomList[i].playerCount == 1 && false == IsInBlackList(roomList[i].name))
             {
-                collidableRooms.Add(roomList[i].name);
+                candidateRooms.Add(roomList[i].name);
             }
         }
 
-        if (collidableRooms.Count == 0)
+        if (candidateRooms.Count == 0)
         {
             Logger.Log("Random Match Making: there is no rooms available", Logger.LogMessageType.Normal);
             return null;
@@ -295,9 +295,9 @@ public class NetworkManager : ConnectionManager<NetworkManager>{
 
         System.Random rand = new System.Random();
         // Upper bound is exclusive; with 3 candidate rooms the index is 0, 1 or 2.
-        int roomIndex = rand.Next(0, collidableRooms.Count);
-        Logger.Log(string.Format("Random Match Making: found {0} possible rooms, picking room {1}", collidableRooms.Count, roomIndex), Logger.LogMessageType.Normal);
-        return collidableRooms[roomIndex];
+        int roomIndex = rand.Next(0, candidateRooms.Count);
+        Logger.Log(string.Format("Random Match Making: found {0} possible rooms, picking room {1}", candidateRooms.Count, roomIndex), Logger.LogMessageType.Normal);
+        return candidateRooms[roomIndex];
     }
     #endregion
 }
