@@ -52,8 +52,8 @@ namespace GameState.LockedInStates
 
         public void NextState()
         {
-            GameFlowManager temp = MachineContainer as GameFlowManager;
-            temp.ReturnToStartScene(new MainMenuState());
+            GameFlowManager flow = MachineContainer as GameFlowManager;
+            flow.ReturnToStartScene(new MainMenuState());
         }
 
         public void BanUser()
@@ -74,12 +74,12 @@ namespace GameState.LockedInStates
             NextState();
         }
 
-        private void KarmaPoints_OnComplete(LockedInUser obj)
+        private void KarmaPoints_OnComplete(LockedInUser user)
         {
-            Logger.Log("User Data Retrieved: " + obj, 
+            Logger.Log("User Data Retrieved: " + user, 
                 Logger.LogMessageType.Normal);
 
-            Preferences.MyUser = obj;
+            Preferences.MyUser = user;
         }
     }
 }
