@@ -13,20 +13,20 @@ public class KarmaReplayMatch : MonoBehaviour {
 				ExitGames.Client.Photon.Hashtable hash = roomToReuse.customProperties;
 				if(PhotonNetwork.isMasterClient)
 				{
-						foreach ( System.Collections.DictionaryEntry i in hash)
+						foreach ( System.Collections.DictionaryEntry entry in hash)
 						{
-								if(i.Key.ToString()=="PN"){
-										PlayerName.text = (string)i.Value;
+								if(entry.Key.ToString()=="PN"){
+										PlayerName.text = (string)entry.Value;
 										break;
 								}
 						}
 				}
 				else
 				{
-						foreach ( System.Collections.DictionaryEntry i in hash)
+						foreach ( System.Collections.DictionaryEntry entry in hash)
 						{
-								if(i.Key.ToString()=="MN"){
-										PlayerName.text = (string)i.Value;
+								if(entry.Key.ToString()=="MN"){
+										PlayerName.text = (string)entry.Value;
 										break;
 								}
 						}
