@@ -135,15 +135,15 @@ public class SoundManager : Singleton<SoundManager>
     private void RequestServerAddress()
     {
         Logger.Log("Request an available Voice Server from the Backend", Logger.LogMessageType.Normal);
-        GetVoiceServer m = new GetVoiceServer();
-        m.OnComplete += Request_OnComplete;
-        m.OnError += Request_OnError;
+        GetVoiceServer voiceServerRequest = new GetVoiceServer();
+        voiceServerRequest.OnComplete += Request_OnComplete;
+        voiceServerRequest.OnError += Request_OnError;
         PlayerRequest request = new PlayerRequest
         {
             Operation = PlayerOperation.GET_VOICE_SERVER,
             UserId = Preferences.PlayerID,
         };
-        m.Send(request);
+        voiceServerRequest.Send(request);
     }
 
     void Request_OnError(string err)
@@ -249,9 +249,9 @@ public class SoundManager : Singleton<SoundManager>
             // plays next. Any other queued lines are dropped.
             if (voiceOverList.Count > 0)
             {
-                string t = voiceOverList[0];
+                string playingLine = voiceOverList[0];
                 voiceOverList.Clear();
-                voiceOverList.Add(t);
+                voiceOverList.Add(playingLine);
                 voiceOverList.Add(wwiseId);
             }
             else
