@@ -16,7 +16,7 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
     private string playerName = null;
     private string channelName = null;
     private bool voiceEnabled = false;
-    private bool opponentEnabled = false;
+    private bool opponentMuted = false;
     private float opponentVolume = 1.0f;
     private bool isEventHandlerPresent = false;
     private Dictionary<ushort, bool> voiceStatus = new Dictionary<ushort, bool>();
@@ -82,12 +82,12 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
     {
         get
         {
-            return opponentEnabled;
+            return opponentMuted;
         }
         set
         {
-            opponentEnabled = value;
-            if (opponentEnabled)
+            opponentMuted = value;
+            if (opponentMuted)
             {
                 ts3_client.RequestMuteClients(new ushort[] {opClientId});
             }
