@@ -266,10 +266,10 @@ public class TeamSpeakClientLifeline
 
 			// A new wrapper class reference is used here instead of the teamSpeakWrapper field.
 			// Both refer to the same Java class, so the static calls are the same.
-			AndroidJavaClass _AudioManager =
+			AndroidJavaClass wrapperClass =
 				new AndroidJavaClass("com.teamspeak.unity.TeamSpeakWrapper");
-			_AudioManager.CallStatic("StopAudio");
-			_AudioManager.CallStatic("DestroyClientLib");
+			wrapperClass.CallStatic("StopAudio");
+			wrapperClass.CallStatic("DestroyClientLib");
 			// The Java calls return no status, so this check never fails and the method always
 			// reaches the point where started is cleared.
 			error = Error.ERROR_ok;
