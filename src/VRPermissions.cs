@@ -89,11 +89,11 @@ public class VRPermissions : MonoBehaviour
             return;
         }
 
-        AndroidJavaClass PermissionsFragment = new AndroidJavaClass("com.brararel.lockedInNative.permissions.PermissionsFragment");
-        Logger.Log("VRPermissions:Awake() get PermissionsFragment "+PermissionsFragment);
+        AndroidJavaClass permissionsFragmentClass = new AndroidJavaClass("com.brararel.lockedInNative.permissions.PermissionsFragment");
+        Logger.Log("VRPermissions:Awake() get PermissionsFragment "+permissionsFragmentClass);
         // The fragment is static and shared. Every other member dereferences it without a null
         // check, so this Awake must have run first.
-        permissionsFragment = PermissionsFragment.CallStatic<AndroidJavaObject>("getInstance", GetActivity());
+        permissionsFragment = permissionsFragmentClass.CallStatic<AndroidJavaObject>("getInstance", GetActivity());
         Debug.Log("VRPermissions:Awake() getInstance "+permissionsFragment);
         permissionsCallback = new PermissionsCallback();
 
@@ -126,8 +126,8 @@ public class VRPermissions : MonoBehaviour
         // The Java side returns a wrapper whose "array" field holds one int per name. The callback
         // below pairs these with permissionNames by index.
         AndroidJavaObject returnData = permissionsFragment.Call<AndroidJavaObject>("checkPermissions", (object)permissions);
-        AndroidJavaObject temp = returnData.Get<AndroidJavaObject>("array");
-        int[] results = AndroidJNIHelper.ConvertFromJNIArray<int[]>(temp.GetRawObject());
+        AndroidJavaObject array = returnData.Get<AndroidJavaObject>("array");
+        int[] results = AndroidJNIHelper.ConvertFromJNIArray<int[]>(array.GetRawObject());
         return results;
     }
 
