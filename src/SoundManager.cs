@@ -316,8 +316,7 @@ public class SoundManager : Singleton<SoundManager>
             voiceOverList.RemoveAt(0);
         if (voiceOverList.Count > 0)
         {
-            string a = voiceOverList[0];
-            VOStart(a);
+            VOStart(voiceOverList[0]);
         }
         else
         {

@@ -200,9 +200,8 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
             
             // Connect returns the SDK's result for starting the connection. Channel placement
             // happens later, in the connect status callback.
-            var connected = ts3_client.Connect(serverAddress, (UInt32) serverPort, serverPassword, playerName,
-                                               ref channelNames, string.Empty);
-            return connected;
+            return ts3_client.Connect(serverAddress, (UInt32) serverPort, serverPassword, playerName,
+                                      ref channelNames, string.Empty);
         }
         catch (Exception e)
         {

@@ -127,8 +127,7 @@ public class VRPermissions : MonoBehaviour
         // below pairs these with permissionNames by index.
         AndroidJavaObject returnData = permissionsFragment.Call<AndroidJavaObject>("checkPermissions", (object)permissions);
         AndroidJavaObject array = returnData.Get<AndroidJavaObject>("array");
-        int[] results = AndroidJNIHelper.ConvertFromJNIArray<int[]>(array.GetRawObject());
-        return results;
+        return AndroidJNIHelper.ConvertFromJNIArray<int[]>(array.GetRawObject());
     }
 
     /// <summary>
