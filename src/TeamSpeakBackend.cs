@@ -16,7 +16,7 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
     private string playerName = null;
     private string channelName = null;
     private bool voiceEnabled = false;
-    private bool opponentEnabled = false;
+    private bool opponentMuted = false;
     private float opponentVolume = 1.0f;
     private bool isEventHandlerPresent = false;
     private Dictionary<ushort, bool> voiceStatus = new Dictionary<ushort, bool>();
@@ -82,12 +82,12 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
     {
         get
         {
-            return opponentEnabled;
+            return opponentMuted;
         }
         set
         {
-            opponentEnabled = value;
-            if (opponentEnabled)
+            opponentMuted = value;
+            if (opponentMuted)
             {
                 ts3_client.RequestMuteClients(new ushort[] {opClientId});
             }
@@ -200,9 +200,8 @@ public class TeamSpeakBackend : MonoBehaviour, ISoundBackend
             
             // Connect returns the SDK's result for starting the connection. Channel placement
             // happens later, in the connect status callback.
-            var connected = ts3_client.Connect(serverAddress, (UInt32) serverPort, serverPassword, playerName,
-                                               ref channelNames, string.Empty);
-            return connected;
+            return ts3_client.Connect(serverAddress, (UInt32) serverPort, serverPassword, playerName,
+                                      ref channelNames, string.Empty);
         }
         catch (Exception e)
         {
