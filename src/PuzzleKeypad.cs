@@ -343,7 +343,7 @@ public class PuzzleKeypad : Puzzle
             nbKeypadKeys = keyPadPrefab.GetComponent<PuzzleKeypadKeypadHelper> ().Keys.FindAll ( k => k.isSolutionKey ).Count;
         }
         // This sentinel string means no forced value is set, so a random solution is generated.
-        if ( selectedDifficultySettings.ForcedSolutionValue == "No forced value set" )
+        if ( selectedDifficultySettings.ForcedSolutionValue == PuzzleKeypadDifficultySettings.NoForcedSolution )
         {
             // Only the log below uses this upper bound. With 10 solution keys and 4 digits it is
             // 10^4 - 1 = 9999.
