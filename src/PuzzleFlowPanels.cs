@@ -119,7 +119,7 @@ public class PuzzleFlowPanels : Puzzle
 		lights[3,0] = panels [3].hasPower (FlowPanelColors.Red);
 		// Row 4 is on only when the rightmost panel has power and its output for the colour is not
 		// -1000.
-		lights [4,0] = panels [3].hasPower (FlowPanelColors.Red) && (panels [3].powerOutput (FlowPanelColors.Red) != -1000);
+		lights [4,0] = panels [3].hasPower (FlowPanelColors.Red) && (panels [3].powerOutput (FlowPanelColors.Red) != FlowPanel.Blocked);
 		// Row 5 latches: once a colour has reached row 4, it stays on even after later moves.
 		lights [5,0] = hasFinishedRedBefore || lights [4,0];
 		if (lights [5,0]) {
@@ -130,7 +130,7 @@ public class PuzzleFlowPanels : Puzzle
 		lights[1,1] = panels [1].hasPower (FlowPanelColors.Blue);
 		lights[2,1] = panels [2].hasPower (FlowPanelColors.Blue);
 		lights[3,1] = panels [3].hasPower (FlowPanelColors.Blue);
-		lights [4,1] = panels [3].hasPower (FlowPanelColors.Blue) && (panels [3].powerOutput (FlowPanelColors.Blue) != -1000);
+		lights [4,1] = panels [3].hasPower (FlowPanelColors.Blue) && (panels [3].powerOutput (FlowPanelColors.Blue) != FlowPanel.Blocked);
 		lights [5,1] = hasFinishedBlueBefore || lights [4,1];
 		if (lights [5,1]) {
 			hasFinishedBlueBefore = true;
@@ -140,7 +140,7 @@ public class PuzzleFlowPanels : Puzzle
 		lights[1,2] = panels [1].hasPower (FlowPanelColors.Green);
 		lights[2,2] = panels [2].hasPower (FlowPanelColors.Green);
 		lights[3,2] = panels [3].hasPower (FlowPanelColors.Green);
-		lights [4,2] = panels [3].hasPower (FlowPanelColors.Green) && (panels [3].powerOutput (FlowPanelColors.Green) != -1000);
+		lights [4,2] = panels [3].hasPower (FlowPanelColors.Green) && (panels [3].powerOutput (FlowPanelColors.Green) != FlowPanel.Blocked);
 		lights [5,2] = hasFinishedGreenBefore || lights [4,2];
 		if (lights [5,2]) {
 			hasFinishedGreenBefore = true;
