@@ -369,7 +369,7 @@ public class PuzzleManager : MonoBehaviour
         return null;
     }
 
-    public List<PuzzlePositionNode> GetListOfPositions(Puzzles[] exclusionTags, LevelStateTag lstageTag, PuzzleSurfaces[] crestsSurfacesExclusionTags)
+    public List<PuzzlePositionNode> GetListOfPositions(Puzzles[] exclusionTags, LevelStateTag lstageTag, PuzzleSurfaces[] surfaceExclusionTags)
     {
         PuzzlePositionNode[] positionNodeList = FindObjectsOfType<PuzzlePositionNode>();
         List<PuzzlePositionNode> returnArray = new List<PuzzlePositionNode>();
@@ -381,7 +381,7 @@ public class PuzzleManager : MonoBehaviour
             if (ppNode.levelState != lstageTag) { continue; }
 
             // Nodes whose surface is excluded are skipped.
-            if (Array.Exists(crestsSurfacesExclusionTags, tag => tag == ppNode.surface))
+            if (Array.Exists(surfaceExclusionTags, tag => tag == ppNode.surface))
             { continue; }
 
             List<Puzzles> exclusionListForNode = new List<Puzzles>(ppNode.puzzleExclusionList);
