@@ -774,7 +774,7 @@ public class PuzzleBalance : Puzzle
 
         newWeightGOList.Clear();
 
-        float lastweight = -1;
+        float lastWidth = -1;
         float lastdepth = -1;
         int lastWeightValue = -1;
 
@@ -815,7 +815,7 @@ public class PuzzleBalance : Puzzle
                     offsetDepth = wContainer.depth;
                 }
 
-                lastweight = wContainer.width;
+                lastWidth = wContainer.width;
                 lastdepth = wContainer.depth;
                 lastWeightValue = leftScaleWeightList[i];
 
@@ -826,10 +826,10 @@ public class PuzzleBalance : Puzzle
                 {
                     repeted = false;
                     offsetDepth = 0;
-                    offsetWidth += lastweight / 2 + wContainer.width / 2 - offsetRep;
+                    offsetWidth += lastWidth / 2 + wContainer.width / 2 - offsetRep;
                     offsetRep = 0;
 
-                    lastweight = wContainer.width;
+                    lastWidth = wContainer.width;
                     lastdepth = wContainer.depth;
                     lastWeightValue = leftScaleWeightList[i];
                 }
@@ -844,7 +844,7 @@ public class PuzzleBalance : Puzzle
                     // subtract it.
                     offsetWidth += offsetRep = wContainer.width / 5;
 
-                    lastweight = wContainer.width;
+                    lastWidth = wContainer.width;
                     lastdepth = wContainer.depth;
                     lastWeightValue = leftScaleWeightList[i];
                 }
@@ -870,8 +870,8 @@ public class PuzzleBalance : Puzzle
                 }
 
                 repeted = false;
-                offsetWidth += lastweight / 2 + wContainer.width / 2;
-                lastweight = wContainer.width;
+                offsetWidth += lastWidth / 2 + wContainer.width / 2;
+                lastWidth = wContainer.width;
                 lastdepth = wContainer.depth;
                 lastWeightValue = leftScaleWeightList[i];
             }
@@ -884,7 +884,7 @@ public class PuzzleBalance : Puzzle
 
         offsetWidth = 0;
         offsetDepth = 0;
-        lastweight = -1;
+        lastWidth = -1;
         lastdepth = -1;
         lastWeightValue = -1;
         offsetRep = 0;
@@ -917,7 +917,7 @@ public class PuzzleBalance : Puzzle
                     offsetDepth = wContainer.depth*-1;
                 }
 
-                lastweight = wContainer.width;
+                lastWidth = wContainer.width;
                 lastdepth = wContainer.depth;
                 lastWeightValue = rightScaleWeightList[i];
 
@@ -928,10 +928,10 @@ public class PuzzleBalance : Puzzle
                 {
                     repeted = false;
                     offsetDepth = 0;
-                    offsetWidth += lastweight / 2 + wContainer.width / 2 - offsetRep;
+                    offsetWidth += lastWidth / 2 + wContainer.width / 2 - offsetRep;
                     offsetRep = 0;
 
-                    lastweight = wContainer.width;
+                    lastWidth = wContainer.width;
                     lastdepth = wContainer.depth;
                     lastWeightValue = rightScaleWeightList[i];
                 }
@@ -942,7 +942,7 @@ public class PuzzleBalance : Puzzle
                     offsetDepth -= lastdepth / 2 + wContainer.depth / 2;
                     offsetWidth += offsetRep = wContainer.width / 5;
 
-                    lastweight = wContainer.width;
+                    lastWidth = wContainer.width;
                     lastdepth = wContainer.depth;
                     lastWeightValue = rightScaleWeightList[i];
                 }
@@ -966,8 +966,8 @@ public class PuzzleBalance : Puzzle
                 }
 
                 repeted = false;
-                offsetWidth += lastweight / 2 + wContainer.width / 2;
-                lastweight = wContainer.width;
+                offsetWidth += lastWidth / 2 + wContainer.width / 2;
+                lastWidth = wContainer.width;
                 lastdepth = wContainer.depth;
                 lastWeightValue = rightScaleWeightList[i];
             }
