@@ -621,10 +621,10 @@ public class PuzzleBalance : Puzzle
                 continue;
             }
 
-            PuzzleScavengerObject weightPopulationLeftSP = child.GetComponent<PuzzleScavengerObject>();
-            if (weightPopulationLeftSP)
+            PuzzleScavengerObject scavengerObject = child.GetComponent<PuzzleScavengerObject>();
+            if (scavengerObject)
             {
-                weightPopulationLeftSP.gameObject.SetActive(false);
+                scavengerObject.gameObject.SetActive(false);
             }
         }
     }
@@ -801,8 +801,8 @@ public class PuzzleBalance : Puzzle
             // weights, so each player handles only their own side.
             if (puzzleControls == PuzzleControls.Master)
             {
-                Collider wC = newWeight.GetComponent<Collider>();
-                wC.enabled = false;
+                Collider weightCollider = newWeight.GetComponent<Collider>();
+                weightCollider.enabled = false;
             }
 
             // For the first weight, [i+1] is read without a bounds check, so a list holding a
@@ -906,8 +906,8 @@ public class PuzzleBalance : Puzzle
 
             if (puzzleControls == PuzzleControls.OpponentIsMaster)
             {
-                Collider wC = newWeight.GetComponent<Collider>();
-                wC.enabled = false;
+                Collider weightCollider = newWeight.GetComponent<Collider>();
+                weightCollider.enabled = false;
             }
 
             if (lastWeightValue == -1)
@@ -1030,16 +1030,16 @@ public class PuzzleBalance : Puzzle
             weightFinalResult = -1;
 
             //generates all the weights on the left
-            List<int> l = new List<int>();
-            l.AddRange(inputData);
+            List<int> weightValues = new List<int>();
+            weightValues.AddRange(inputData);
 
             // Each draw shuffles the five powers of two and takes the first one, so the left set
             // is TotalOfWeightsAvailable values chosen with repetition.
             while (leftScaleWeightList.Count < selectedDifficultySettings.TotalOfWeightsAvailable)
             {
-                LifelineLibrary.ShuffleArray(l);
+                LifelineLibrary.ShuffleArray(weightValues);
 
-                leftScaleWeightList.Add(l[0]);
+                leftScaleWeightList.Add(weightValues[0]);
             }
 
             if (!IsValidWeightSet(leftScaleWeightList))
