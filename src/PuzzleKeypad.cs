@@ -601,15 +601,15 @@ public class PuzzleKeypad : Puzzle
         {
             // Keys are dealt round-robin: with 10 keys and 2 players this gives 0,1,0,1,..., five
             // each, and then shuffled. In single player every entry is 0, so all keys stay.
-            int [] keyPadCounts = new int[nbKeypadKeys];
+            int [] keyPlayerIDs = new int[nbKeypadKeys];
             int currentPlayerID = 0;
             for ( int i = 0; i < nbKeypadKeys; i++ )
             {
-                keyPadCounts[i] = currentPlayerID;
+                keyPlayerIDs[i] = currentPlayerID;
                 currentPlayerID = (currentPlayerID + 1)%nbPlayers;
             }
 
-            LifelineLibrary.ShuffleArray ( keyPadCounts );
+            LifelineLibrary.ShuffleArray ( keyPlayerIDs );
 
             foreach(PuzzleKeypadKeypadHelper helper in spawnedKeypads)
             {
@@ -618,7 +618,7 @@ public class PuzzleKeypad : Puzzle
                 {
                     // Keys dealt to the other player are hidden here. Those keys are shown on the
                     // other player's keypad.
-                    if ( keyPadCounts[keySeedIndex] != playerID )
+                    if ( keyPlayerIDs[keySeedIndex] != playerID )
                     {
                         key.gameObject.SetActive(false);
                     }
