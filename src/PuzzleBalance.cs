@@ -467,7 +467,7 @@ public class PuzzleBalance : Puzzle
 
                 if (keyKeypadGo != null)
                 {
-                    GameObject crossSymbol = (GameObject)Instantiate(keyKeypadGo);
+                    GameObject crossSymbol = Instantiate(keyKeypadGo);
                     crossSymbol.transform.parent=wC.crossOverCrestIconPosition.parent;
                     crossSymbol.transform.position = wC.crossOverCrestIconPosition.position;
                     crossSymbol.transform.localEulerAngles = new Vector3(0, 180, 0);
@@ -726,25 +726,25 @@ public class PuzzleBalance : Puzzle
         if (weightBasePrefabList.Count() != 5)
         {
             Logger.Log("weightBasePrefabList must have 5 weights prefab", Logger.LogMessageType.Error);
-            return (GameObject)Instantiate(baseWeight);
+            return Instantiate(baseWeight);
         }
         GameObject weightPrefab = null;
         switch (weight)
         {
             case 1:
-                weightPrefab = (GameObject)Instantiate(weightBasePrefabList[0]);
+                weightPrefab = Instantiate(weightBasePrefabList[0]);
                 break;
             case 2:
-                weightPrefab = (GameObject)Instantiate(weightBasePrefabList[1]);
+                weightPrefab = Instantiate(weightBasePrefabList[1]);
                 break;
             case 4:
-                weightPrefab = (GameObject)Instantiate(weightBasePrefabList[2]);
+                weightPrefab = Instantiate(weightBasePrefabList[2]);
                 break;
             case 8:
-                weightPrefab = (GameObject)Instantiate(weightBasePrefabList[3]);
+                weightPrefab = Instantiate(weightBasePrefabList[3]);
                 break;
             case 16:
-                weightPrefab = (GameObject)Instantiate(weightBasePrefabList[4]);
+                weightPrefab = Instantiate(weightBasePrefabList[4]);
                 break;
         }
 

@@ -482,7 +482,7 @@ public class PuzzleBoiler : Puzzle{
 
         //duplicate emblem in box
         for(int i = 0; i < emblemPositions_Boxes.Length; i++){
-            GameObject emblemObj = (GameObject) Instantiate (pullOfEmblems[i]); 
+            GameObject emblemObj = Instantiate (pullOfEmblems[i]); 
             emblemObj.transform.parent = enableCrossPuzzleWithKeypad ? frameEmblemPositions[i]  : emblemPositions_Boxes[i];
             emblemObj.transform.localPosition = Vector3.zero;
             emblemObj.transform.localRotation = Quaternion.identity;

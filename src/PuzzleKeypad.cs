@@ -507,7 +507,7 @@ public class PuzzleKeypad : Puzzle
 
                     // The pad is flipped 180 degrees around up relative to its node.
                     var rot = t.rotation * Quaternion.AngleAxis ( 180f, Vector3.up );
-                    GameObject instantiatedInfoPad = Object.Instantiate ( infoPadPrefab, t.position, rot) as GameObject;
+                    GameObject instantiatedInfoPad = Object.Instantiate ( infoPadPrefab, t.position, rot);
                     Transform instantiatedInfoPadTransform = instantiatedInfoPad.transform;
                     // Parenting with world position kept leaves the pad where it spawned.
                     instantiatedInfoPadTransform.SetParent ( transform, true );
@@ -554,7 +554,7 @@ public class PuzzleKeypad : Puzzle
                 Transform t = transform;
 
                 // The keypad spawns at this puzzle's own transform.
-                GameObject instantiatedKeyPad = Instantiate ( keyPadPrefab, t.position, t.rotation ) as GameObject;
+                GameObject instantiatedKeyPad = Instantiate ( keyPadPrefab, t.position, t.rotation );
                 Transform instantiatedKeyPadTransform = instantiatedKeyPad.transform;
                 instantiatedKeyPadTransform.SetParent ( transform, true );
 
