@@ -705,15 +705,15 @@ public class PuzzleBalance : Puzzle
         UnityEngine.Random.InitState(Singleton<GameManager>.Instance.lParams.GameSeed);
 
         // Copying the static list means the shuffle never reorders solutionListData itself.
-        List<int> testDSet = new List<int>(solutionListData);
+        List<int> shuffledSolutionData = new List<int>(solutionListData);
 
-        LifelineLibrary.ShuffleArray(testDSet);
+        LifelineLibrary.ShuffleArray(shuffledSolutionData);
 
         possibleCombinationsForTheRightScale.Clear();//generates to the right 
 
         // Every right-side candidate has exactly TotalOfWeightsAvailable items taken from this
         // shuffled 14-item list, so that setting must be 14 or less to get any candidates.
-        GetAllPossibleSolutions(testDSet, selectedDifficultySettings.TotalOfWeightsAvailable, -1, out possibleCombinationsForTheRightScale);
+        GetAllPossibleSolutions(shuffledSolutionData, selectedDifficultySettings.TotalOfWeightsAvailable, -1, out possibleCombinationsForTheRightScale);
     }
 
     /// <summary>
