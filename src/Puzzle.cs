@@ -241,9 +241,9 @@ public class Puzzle : MonoBehaviour {
         // appearing.
         SetPuzzleVisibility(false, renderersToHide, canvasesToHide);
 
-        foreach (TransitionHelper go in objectsToTransition)
+        foreach (TransitionHelper helper in objectsToTransition)
 		{
-			go.Initialize(shouldAppear,false,false,false,0f);
+			helper.Initialize(shouldAppear,false,false,false,0f);
 		}
 
 		// time grows after the yield, so the first frame uses 0 and Finalize sets the exact end
@@ -251,17 +251,17 @@ public class Puzzle : MonoBehaviour {
 		float time = 0f;
 		while (time < timeToDissolve)
 		{
-			foreach (TransitionHelper go in objectsToTransition)
+			foreach (TransitionHelper helper in objectsToTransition)
 			{
-				go.UpdateTransition(shouldAppear, time, timeToDissolve);
+				helper.UpdateTransition(shouldAppear, time, timeToDissolve);
 			}
 			yield return null;
 			time += Time.deltaTime;
 		}
 
-		foreach(TransitionHelper go in objectsToTransition)
+		foreach(TransitionHelper helper in objectsToTransition)
 		{
-			go.Finalize(shouldAppear);
+			helper.Finalize(shouldAppear);
 		}
 
         // Non-transition renderers and canvases come back only after an appear; after a disappear
