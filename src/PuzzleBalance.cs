@@ -467,7 +467,7 @@ public class PuzzleBalance : Puzzle
 
                 if (keyKeypadGo != null)
                 {
-                    GameObject crossSymbol = (GameObject)Instantiate(keyKeypadGo);
+                    GameObject crossSymbol = Instantiate(keyKeypadGo);
                     crossSymbol.transform.parent=wC.crossOverCrestIconPosition.parent;
                     crossSymbol.transform.position = wC.crossOverCrestIconPosition.position;
                     crossSymbol.transform.localEulerAngles = new Vector3(0, 180, 0);
@@ -621,10 +621,10 @@ public class PuzzleBalance : Puzzle
                 continue;
             }
 
-            PuzzleScavengerObject weightPopulationLeftSP = child.GetComponent<PuzzleScavengerObject>();
-            if (weightPopulationLeftSP)
+            PuzzleScavengerObject scavengerObject = child.GetComponent<PuzzleScavengerObject>();
+            if (scavengerObject)
             {
-                weightPopulationLeftSP.gameObject.SetActive(false);
+                scavengerObject.gameObject.SetActive(false);
             }
         }
     }
@@ -705,15 +705,15 @@ public class PuzzleBalance : Puzzle
         UnityEngine.Random.InitState(Singleton<GameManager>.Instance.lParams.GameSeed);
 
         // Copying the static list means the shuffle never reorders solutionListData itself.
-        List<int> testDSet = new List<int>(solutionListData);
+        List<int> shuffledSolutionData = new List<int>(solutionListData);
 
-        LifelineLibrary.ShuffleArray(testDSet);
+        LifelineLibrary.ShuffleArray(shuffledSolutionData);
 
         possibleCombinationsForTheRightScale.Clear();//generates to the right 
 
         // Every right-side candidate has exactly TotalOfWeightsAvailable items taken from this
         // shuffled 14-item list, so that setting must be 14 or less to get any candidates.
-        GetAllPossibleSolutions(testDSet, selectedDifficultySettings.TotalOfWeightsAvailable, -1, out possibleCombinationsForTheRightScale);
+        GetAllPossibleSolutions(shuffledSolutionData, selectedDifficultySettings.TotalOfWeightsAvailable, -1, out possibleCombinationsForTheRightScale);
     }
 
     /// <summary>
@@ -726,25 +726,25 @@ public class PuzzleBalance : Puzzle
         if (weightBasePrefabList.Count() != 5)
         {
             Logger.Log("weightBasePrefabList must have 5 weights prefab", Logger.LogMessageType.Error);
-            return (GameObject)Instantiate(baseWeight);
+            return Instantiate(baseWeight);
         }
         GameObject weightPrefab = null;
         switch (weight)
         {
             case 1:
-                weightPrefab = (GameObject)Instantiate(weightBasePrefabList[0]);
+                weightPrefab = Instantiate(weightBasePrefabList[0]);
                 break;
             case 2:
-                weightPrefab = (GameObject)Instantiate(weightBasePrefabList[1]);
+                weightPrefab = Instantiate(weightBasePrefabList[1]);
                 break;
             case 4:
-                weightPrefab = (GameObject)Instantiate(weightBasePrefabList[2]);
+                weightPrefab = Instantiate(weightBasePrefabList[2]);
                 break;
             case 8:
-                weightPrefab = (GameObject)Instantiate(weightBasePrefabList[3]);
+                weightPrefab = Instantiate(weightBasePrefabList[3]);
                 break;
             case 16:
-                weightPrefab = (GameObject)Instantiate(weightBasePrefabList[4]);
+                weightPrefab = Instantiate(weightBasePrefabList[4]);
                 break;
         }
 
@@ -774,7 +774,7 @@ public class PuzzleBalance : Puzzle
 
         newWeightGOList.Clear();
 
-        float lastweight = -1;
+        float lastWidth = -1;
         float lastdepth = -1;
         int lastWeightValue = -1;
 
@@ -801,8 +801,8 @@ public class PuzzleBalance : Puzzle
             // weights, so each player handles only their own side.
             if (puzzleControls == PuzzleControls.Master)
             {
-                Collider wC = newWeight.GetComponent<Collider>();
-                wC.enabled = false;
+                Collider weightCollider = newWeight.GetComponent<Collider>();
+                weightCollider.enabled = false;
             }
 
             // For the first weight, [i+1] is read without a bounds check, so a list holding a
@@ -815,7 +815,7 @@ public class PuzzleBalance : Puzzle
                     offsetDepth = wContainer.depth;
                 }
 
-                lastweight = wContainer.width;
+                lastWidth = wContainer.width;
                 lastdepth = wContainer.depth;
                 lastWeightValue = leftScaleWeightList[i];
 
@@ -826,10 +826,10 @@ public class PuzzleBalance : Puzzle
                 {
                     repeted = false;
                     offsetDepth = 0;
-                    offsetWidth += lastweight / 2 + wContainer.width / 2 - offsetRep;
+                    offsetWidth += lastWidth / 2 + wContainer.width / 2 - offsetRep;
                     offsetRep = 0;
 
-                    lastweight = wContainer.width;
+                    lastWidth = wContainer.width;
                     lastdepth = wContainer.depth;
                     lastWeightValue = leftScaleWeightList[i];
                 }
@@ -844,7 +844,7 @@ public class PuzzleBalance : Puzzle
                     // subtract it.
                     offsetWidth += offsetRep = wContainer.width / 5;
 
-                    lastweight = wContainer.width;
+                    lastWidth = wContainer.width;
                     lastdepth = wContainer.depth;
                     lastWeightValue = leftScaleWeightList[i];
                 }
@@ -870,8 +870,8 @@ public class PuzzleBalance : Puzzle
                 }
 
                 repeted = false;
-                offsetWidth += lastweight / 2 + wContainer.width / 2;
-                lastweight = wContainer.width;
+                offsetWidth += lastWidth / 2 + wContainer.width / 2;
+                lastWidth = wContainer.width;
                 lastdepth = wContainer.depth;
                 lastWeightValue = leftScaleWeightList[i];
             }
@@ -884,7 +884,7 @@ public class PuzzleBalance : Puzzle
 
         offsetWidth = 0;
         offsetDepth = 0;
-        lastweight = -1;
+        lastWidth = -1;
         lastdepth = -1;
         lastWeightValue = -1;
         offsetRep = 0;
@@ -906,8 +906,8 @@ public class PuzzleBalance : Puzzle
 
             if (puzzleControls == PuzzleControls.OpponentIsMaster)
             {
-                Collider wC = newWeight.GetComponent<Collider>();
-                wC.enabled = false;
+                Collider weightCollider = newWeight.GetComponent<Collider>();
+                weightCollider.enabled = false;
             }
 
             if (lastWeightValue == -1)
@@ -917,7 +917,7 @@ public class PuzzleBalance : Puzzle
                     offsetDepth = wContainer.depth*-1;
                 }
 
-                lastweight = wContainer.width;
+                lastWidth = wContainer.width;
                 lastdepth = wContainer.depth;
                 lastWeightValue = rightScaleWeightList[i];
 
@@ -928,10 +928,10 @@ public class PuzzleBalance : Puzzle
                 {
                     repeted = false;
                     offsetDepth = 0;
-                    offsetWidth += lastweight / 2 + wContainer.width / 2 - offsetRep;
+                    offsetWidth += lastWidth / 2 + wContainer.width / 2 - offsetRep;
                     offsetRep = 0;
 
-                    lastweight = wContainer.width;
+                    lastWidth = wContainer.width;
                     lastdepth = wContainer.depth;
                     lastWeightValue = rightScaleWeightList[i];
                 }
@@ -942,7 +942,7 @@ public class PuzzleBalance : Puzzle
                     offsetDepth -= lastdepth / 2 + wContainer.depth / 2;
                     offsetWidth += offsetRep = wContainer.width / 5;
 
-                    lastweight = wContainer.width;
+                    lastWidth = wContainer.width;
                     lastdepth = wContainer.depth;
                     lastWeightValue = rightScaleWeightList[i];
                 }
@@ -966,8 +966,8 @@ public class PuzzleBalance : Puzzle
                 }
 
                 repeted = false;
-                offsetWidth += lastweight / 2 + wContainer.width / 2;
-                lastweight = wContainer.width;
+                offsetWidth += lastWidth / 2 + wContainer.width / 2;
+                lastWidth = wContainer.width;
                 lastdepth = wContainer.depth;
                 lastWeightValue = rightScaleWeightList[i];
             }
@@ -1030,16 +1030,16 @@ public class PuzzleBalance : Puzzle
             weightFinalResult = -1;
 
             //generates all the weights on the left
-            List<int> l = new List<int>();
-            l.AddRange(inputData);
+            List<int> weightValues = new List<int>();
+            weightValues.AddRange(inputData);
 
             // Each draw shuffles the five powers of two and takes the first one, so the left set
             // is TotalOfWeightsAvailable values chosen with repetition.
             while (leftScaleWeightList.Count < selectedDifficultySettings.TotalOfWeightsAvailable)
             {
-                LifelineLibrary.ShuffleArray(l);
+                LifelineLibrary.ShuffleArray(weightValues);
 
-                leftScaleWeightList.Add(l[0]);
+                leftScaleWeightList.Add(weightValues[0]);
             }
 
             if (!IsValidWeightSet(leftScaleWeightList))

@@ -343,7 +343,7 @@ public class PuzzleKeypad : Puzzle
             nbKeypadKeys = keyPadPrefab.GetComponent<PuzzleKeypadKeypadHelper> ().Keys.FindAll ( k => k.isSolutionKey ).Count;
         }
         // This sentinel string means no forced value is set, so a random solution is generated.
-        if ( selectedDifficultySettings.ForcedSolutionValue == "No forced value set" )
+        if ( selectedDifficultySettings.ForcedSolutionValue == PuzzleKeypadDifficultySettings.NoForcedSolution )
         {
             // Only the log below uses this upper bound. With 10 solution keys and 4 digits it is
             // 10^4 - 1 = 9999.
@@ -507,7 +507,7 @@ public class PuzzleKeypad : Puzzle
 
                     // The pad is flipped 180 degrees around up relative to its node.
                     var rot = t.rotation * Quaternion.AngleAxis ( 180f, Vector3.up );
-                    GameObject instantiatedInfoPad = Object.Instantiate ( infoPadPrefab, t.position, rot) as GameObject;
+                    GameObject instantiatedInfoPad = Object.Instantiate ( infoPadPrefab, t.position, rot);
                     Transform instantiatedInfoPadTransform = instantiatedInfoPad.transform;
                     // Parenting with world position kept leaves the pad where it spawned.
                     instantiatedInfoPadTransform.SetParent ( transform, true );
@@ -554,7 +554,7 @@ public class PuzzleKeypad : Puzzle
                 Transform t = transform;
 
                 // The keypad spawns at this puzzle's own transform.
-                GameObject instantiatedKeyPad = Instantiate ( keyPadPrefab, t.position, t.rotation ) as GameObject;
+                GameObject instantiatedKeyPad = Instantiate ( keyPadPrefab, t.position, t.rotation );
                 Transform instantiatedKeyPadTransform = instantiatedKeyPad.transform;
                 instantiatedKeyPadTransform.SetParent ( transform, true );
 
@@ -601,15 +601,15 @@ public class PuzzleKeypad : Puzzle
         {
             // Keys are dealt round-robin: with 10 keys and 2 players this gives 0,1,0,1,..., five
             // each, and then shuffled. In single player every entry is 0, so all keys stay.
-            int [] keyPadCounts = new int[nbKeypadKeys];
+            int [] keyPlayerIDs = new int[nbKeypadKeys];
             int currentPlayerID = 0;
             for ( int i = 0; i < nbKeypadKeys; i++ )
             {
-                keyPadCounts[i] = currentPlayerID;
+                keyPlayerIDs[i] = currentPlayerID;
                 currentPlayerID = (currentPlayerID + 1)%nbPlayers;
             }
 
-            LifelineLibrary.ShuffleArray ( keyPadCounts );
+            LifelineLibrary.ShuffleArray ( keyPlayerIDs );
 
             foreach(PuzzleKeypadKeypadHelper helper in spawnedKeypads)
             {
@@ -618,7 +618,7 @@ public class PuzzleKeypad : Puzzle
                 {
                     // Keys dealt to the other player are hidden here. Those keys are shown on the
                     // other player's keypad.
-                    if ( keyPadCounts[keySeedIndex] != playerID )
+                    if ( keyPlayerIDs[keySeedIndex] != playerID )
                     {
                         key.gameObject.SetActive(false);
                     }
