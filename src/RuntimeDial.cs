@@ -49,26 +49,26 @@ public class RuntimeDial : MonoBehaviour
     public void StartPuzzleHook()
     {
         EndPuzzleHook();
-        TouchSwipeInCircleProperty x = numeratorDial.GetComponent<TouchSwipeInCircleProperty>();
-        TouchSwipeInCircleProperty y = denominatorDial.GetComponent<TouchSwipeInCircleProperty>();
+        TouchSwipeInCircleProperty numeratorSwipe = numeratorDial.GetComponent<TouchSwipeInCircleProperty>();
+        TouchSwipeInCircleProperty denominatorSwipe = denominatorDial.GetComponent<TouchSwipeInCircleProperty>();
 
-        x.OnRotationChangedOwner += RotationChanged;
-        x.OnTouchExitOwner += OnDialButtonReleased;
+        numeratorSwipe.OnRotationChangedOwner += RotationChanged;
+        numeratorSwipe.OnTouchExitOwner += OnDialButtonReleased;
 
-        y.OnRotationChangedOwner += RotationChanged;
-        y.OnTouchExitOwner += OnDialButtonReleased;
+        denominatorSwipe.OnRotationChangedOwner += RotationChanged;
+        denominatorSwipe.OnTouchExitOwner += OnDialButtonReleased;
     }
 
     public void EndPuzzleHook()
     {
-        TouchSwipeInCircleProperty x = numeratorDial.GetComponent<TouchSwipeInCircleProperty>();
-        TouchSwipeInCircleProperty y = denominatorDial.GetComponent<TouchSwipeInCircleProperty>();
+        TouchSwipeInCircleProperty numeratorSwipe = numeratorDial.GetComponent<TouchSwipeInCircleProperty>();
+        TouchSwipeInCircleProperty denominatorSwipe = denominatorDial.GetComponent<TouchSwipeInCircleProperty>();
 
-        x.OnRotationChangedOwner -= RotationChanged;
-        x.OnTouchExitOwner -= OnDialButtonReleased;
+        numeratorSwipe.OnRotationChangedOwner -= RotationChanged;
+        numeratorSwipe.OnTouchExitOwner -= OnDialButtonReleased;
 
-        y.OnRotationChangedOwner -= RotationChanged;
-        y.OnTouchExitOwner -= OnDialButtonReleased;
+        denominatorSwipe.OnRotationChangedOwner -= RotationChanged;
+        denominatorSwipe.OnTouchExitOwner -= OnDialButtonReleased;
     }
 
     public override string ToString()
