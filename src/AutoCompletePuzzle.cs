@@ -4,10 +4,10 @@ public class AutoCompletePuzzle : MonoBehaviour
 {
 	private void Start()
 	{
-		GameObject gameObject = GameObject.Find("PuzzleManager");
-		if (gameObject)
+		GameObject managerObject = GameObject.Find("PuzzleManager");
+		if (managerObject)
 		{
-			this.pManager = gameObject.GetComponent<PuzzleManager>();
+			this.pManager = managerObject.GetComponent<PuzzleManager>();
 		}
 	}
 
