@@ -23,9 +23,5 @@ public class AutoCompletePuzzle : MonoBehaviour
 		}
 	}
 
-	public AutoCompletePuzzle()
-	{
-	}
-
 	private PuzzleManager pManager;
 }
