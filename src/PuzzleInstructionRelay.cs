@@ -623,24 +623,24 @@ public class PuzzleInstructionRelay : Puzzle {
 			case(PuzzleInteractableControls.Dial):
 				textModified = textModified.Replace(" position ", " ");
 				
-				string[] actions1 = {"Set", "Move", "Dial", "Turn", "Rotate"};
-				LifelineLibrary.ShuffleArray(actions1);
+				string[] dialActions = {"Set", "Move", "Dial", "Turn", "Rotate"};
+				LifelineLibrary.ShuffleArray(dialActions);
 				
-				textModified = textModified.Replace("Change", actions1[0]);
+				textModified = textModified.Replace("Change", dialActions[0]);
 				
-				int replaceNumber = ((PuzzleInteractableDialController)instructionList[opponentCurrentInstruction]).finalValue;
-				textModified = textModified.Replace("DIALPOSITION", replaceNumber.ToString());
+				int dialPosition = ((PuzzleInteractableDialController)instructionList[opponentCurrentInstruction]).finalValue;
+				textModified = textModified.Replace("DIALPOSITION", dialPosition.ToString());
 				break;
 			case(PuzzleInteractableControls.Slider):
 				textModified = textModified.Replace(" position ", " ");
 
-				string[] actions2 = {"Set", "Slide", "Move", "Place"};
-				LifelineLibrary.ShuffleArray(actions2);
+				string[] sliderActions = {"Set", "Slide", "Move", "Place"};
+				LifelineLibrary.ShuffleArray(sliderActions);
 
-				textModified = textModified.Replace("Change", actions2[0]);
+				textModified = textModified.Replace("Change", sliderActions[0]);
 
-				int replaceNumber1 = ((PuzzleInteractableSliderController)instructionList[opponentCurrentInstruction]).finalValue;
-				textModified = textModified.Replace("SLIDEPOSITION", replaceNumber1.ToString());
+				int slidePosition = ((PuzzleInteractableSliderController)instructionList[opponentCurrentInstruction]).finalValue;
+				textModified = textModified.Replace("SLIDEPOSITION", slidePosition.ToString());
 				break;
 			}
 			
@@ -649,27 +649,27 @@ public class PuzzleInstructionRelay : Puzzle {
 			// text.
 			if(textModified.Length > _MAX_DISPLAY_LINE_SIZE)
 			{
-				string textModified1 = textModified;
+				string firstLine = textModified;
 				
-				int lastIndexOf = textModified1.LastIndexOf(" ");
-				// Each search runs on textModified1, which keeps shrinking, but the cut is always
+				int lastIndexOf = firstLine.LastIndexOf(" ");
+				// Each search runs on firstLine, which keeps shrinking, but the cut is always
 				// taken from the full textModified string.
 				while(lastIndexOf > 0)
 				{
-					textModified1 = textModified.Substring(0, lastIndexOf);
+					firstLine = textModified.Substring(0, lastIndexOf);
 					
-					if(textModified1.Length < _MAX_DISPLAY_LINE_SIZE)
+					if(firstLine.Length < _MAX_DISPLAY_LINE_SIZE)
 					{
 						break;
 					}
 					
-					lastIndexOf = textModified1.LastIndexOf(" ");
+					lastIndexOf = firstLine.LastIndexOf(" ");
 				}
-				textModified1 = textModified.Substring(0, Mathf.Max(lastIndexOf, 0));
+				firstLine = textModified.Substring(0, Mathf.Max(lastIndexOf, 0));
 				
 				textModified = textModified.Remove(0, lastIndexOf + 1);
 				
-				textModified = textModified1 + "\n" + textModified;
+				textModified = firstLine + "\n" + textModified;
 			}
 			
 			IntructionPanelText.text = textModified;
