@@ -228,12 +228,12 @@ public class PuzzleOfficeXmas : Puzzle
 			dial.UpdateDialTexts();
 			dial.UpdateDialAlignment();
 
-            // In single player without useAllDials, each dial's screen is switched on with even
-            // odds.
+            // In single player without useAllDials, each dial's screen shows its numerator or its
+            // denominator with even odds.
             if(!selectedDifficultySettings.useAllDials && puzzleControls == PuzzleControls.Singleplayer)
             {
-                bool enableScreen = UnityEngine.Random.value > 0.5;
-                dial.EnableScreen(enableScreen);
+                bool useNumerator = UnityEngine.Random.value > 0.5;
+                dial.EnableScreen(useNumerator);
             }
 
             // The locked symbol's enum value equals the dial index, so that dial starts already
@@ -520,9 +520,9 @@ public class PuzzleOfficeXmas : Puzzle
 
         for(int i=0; i<nbItems; i++)
         {
-            bool puzzleRightNow = UnityEngine.Random.value > 0.5f;
+            bool takeFromFirst = UnityEngine.Random.value > 0.5f;
 
-            if(puzzleRightNow && fi < firstSource.Count)
+            if(takeFromFirst && fi < firstSource.Count)
             {
                 result.Add(firstSource[fi++]);
             }
