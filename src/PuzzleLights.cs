@@ -105,7 +105,7 @@ public class PuzzleLights : Puzzle
 
         PlayMakerFSM switchController = Switches.GetComponent<PlayMakerFSM>();
 
-        if(LightStates == 63)
+        if(LightStates == solution)
         {
             Logger.Log("INFO - Puzzle2Logic::LightBulbs - Puzzle 2 completed", Logger.LogMessageType.Normal);
             isPuzzleOver = true;
