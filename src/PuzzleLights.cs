@@ -119,10 +119,10 @@ public class PuzzleLights : Puzzle
         // Broadcast only on the first interaction of the session.
         if (interactionCount == 1)
         {
-            FsmEventData eventData = new FsmEventData();
-            eventData.IntData = interactionCount;
+            FsmEventData interactionData = new FsmEventData();
+            interactionData.IntData = interactionCount;
 
-            Fsm.EventData = eventData;
+            Fsm.EventData = interactionData;
             PlayMakerFSM.BroadcastEvent("PuzzleLightsInteracted");
         }
         UpdateSwitches();
@@ -130,9 +130,9 @@ public class PuzzleLights : Puzzle
 
     private void UpdateLightStates()
     {
-        BitArray b = new BitArray(new int[] { LightStates });
+        BitArray bits = new BitArray(new int[] { LightStates });
         // Six characters from the highest bit to the lowest, for example 13 gives "001101".
-        eventData = (b[5] ? 1 : 0) + "" + (b[4] ? 1 : 0) + "" + (b[3] ? 1 : 0) + "" + (b[2] ? 1 : 0) + "" + (b[1] ? 1 : 0) + "" + (b[0] ? 1 : 0);
+        eventData = (bits[5] ? 1 : 0) + "" + (bits[4] ? 1 : 0) + "" + (bits[3] ? 1 : 0) + "" + (bits[2] ? 1 : 0) + "" + (bits[1] ? 1 : 0) + "" + (bits[0] ? 1 : 0);
     }
 
     public override void GenerateResult()
@@ -229,20 +229,20 @@ public class PuzzleLights : Puzzle
     {
         GameObject onLight = switches[lastSwitchActivated].GetComponent<SwitchContainer>().onLight;
         GameObject offLight = switches[lastSwitchActivated].GetComponent<SwitchContainer>().offLight;
-        GameObject gObject = switches[lastSwitchActivated].GetComponent<SwitchContainer>().gameObject;
+        GameObject switchObject = switches[lastSwitchActivated].GetComponent<SwitchContainer>().gameObject;
 
         if (isSwitchOn)
         {
             onLight.SetActive(true);
             offLight.SetActive(false);
             // Rotation is relative, so the switch must alternate on and off or it drifts.
-            iTween.RotateBy(gObject, SwitchRotationOn, rotationSpeed);
+            iTween.RotateBy(switchObject, SwitchRotationOn, rotationSpeed);
         }
         else
         {
             onLight.SetActive(false);
             offLight.SetActive(true);
-            iTween.RotateBy(gObject, SwitchRotationOff, rotationSpeed);
+            iTween.RotateBy(switchObject, SwitchRotationOff, rotationSpeed);
         }
     }
 
