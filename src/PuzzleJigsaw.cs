@@ -301,11 +301,11 @@ public class PuzzleJigsaw : Puzzle {
         DrawPuzzlePiecesOnBoard();
         AllocateViewIDForJigsawPieces();
 
-        PlayMakerFSM pGenerator = this.gameObject.GetComponent<PlayMakerFSM>();
+        PlayMakerFSM playMaker = this.gameObject.GetComponent<PlayMakerFSM>();
 
-        if (pGenerator)
+        if (playMaker)
         {
-            pGenerator.SendEvent("OnNewPuzzleResult");
+            playMaker.SendEvent("OnNewPuzzleResult");
         }
     }
 
@@ -397,11 +397,11 @@ public class PuzzleJigsaw : Puzzle {
         // Reshuffles positions only; the recorded solution and view IDs stay the same.
         DrawPuzzlePiecesOnBoard();
 
-        PlayMakerFSM pGenerator = this.gameObject.GetComponent<PlayMakerFSM>();
+        PlayMakerFSM playMaker = this.gameObject.GetComponent<PlayMakerFSM>();
 
-        if (pGenerator)
+        if (playMaker)
         {
-            pGenerator.SendEvent("OnPlayLeverAnimation");
+            playMaker.SendEvent("OnPlayLeverAnimation");
         }
     }
 }
