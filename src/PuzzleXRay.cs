@@ -395,10 +395,10 @@ public class PuzzleXRay : Puzzle
 
 				slide.transform.localRotation = Quaternion.Euler(new Vector3(-90f, z, 0f));
 	
-				LookAtCamera lookAtCameraZleft = slide.GetComponent<LookAtCamera>();
-				if (lookAtCameraZleft)
+				LookAtCamera lookAtCamera = slide.GetComponent<LookAtCamera>();
+				if (lookAtCamera)
 				{
-					lookAtCameraZleft.zPlusRotation = z;
+					lookAtCamera.zPlusRotation = z;
 				}
 
 				//Apply the snap points to the object
