@@ -49,13 +49,13 @@ namespace HutongGames.PlayMaker.Actions
 			originalPoses[go] = new KeyValuePair<Vector3, Quaternion>(go.transform.position, go.transform.rotation);
 
 			//calculate target position
-			Vector3 camPos = Camera.main.transform.forward;
+			Vector3 camForward = Camera.main.transform.forward;
 			// Zeroing y before normalizing keeps the object level with the camera whatever its
 			// pitch. A forward of (0, -0.6, 0.8) becomes (0, 0, 1), so a distance of 2 lands 2
 			// units straight ahead.
-			camPos.y = 0.0f;
-			camPos.Normalize();
-			Vector3 targetPosition = Camera.main.transform.position + camPos * distance.Value;
+			camForward.y = 0.0f;
+			camForward.Normalize();
+			Vector3 targetPosition = Camera.main.transform.position + camForward * distance.Value;
 			
 			//move
 			Hashtable args = new Hashtable();
@@ -65,7 +65,7 @@ namespace HutongGames.PlayMaker.Actions
 			iTween.MoveTo(go, args);
 			
 			//rotate
-			Quaternion lookRotation = Quaternion.LookRotation(-camPos, Vector3.up);
+			Quaternion lookRotation = Quaternion.LookRotation(-camForward, Vector3.up);
 			lookRotation = lookRotation * Quaternion.Euler(rotateTo.Value);
 			// The rotation snaps at once while the position tweens over half a second.
 			go.transform.rotation = lookRotation;
