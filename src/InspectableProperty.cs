@@ -77,18 +77,18 @@ public class InspectableProperty : FocusableProperty
 		
 		private void Rotate ()
 		{
-				Vector3 ctrlOrientationDiff = GvrController.Orientation.eulerAngles;
+				Vector3 controllerRotVector = GvrController.Orientation.eulerAngles;
 				
 				if (captureFirstFrameRotation) {
 						captureFirstFrameRotation = false;
-						previousControllerRotVector = ctrlOrientationDiff;
+						previousControllerRotVector = controllerRotVector;
 				}
 				
 				// Only the yaw delta is used. A wrap from 359 to 0 gives a jump of about -359
 				// degrees for one frame.
-				Vector3 orientationDiff = ctrlOrientationDiff - previousControllerRotVector;
+				Vector3 orientationDiff = controllerRotVector - previousControllerRotVector;
 		
-				previousControllerRotVector = ctrlOrientationDiff;
+				previousControllerRotVector = controllerRotVector;
 		
 				Vector3 axisOfRotation = Vector3.up;
 				switch (localAxisOfRotation) {
