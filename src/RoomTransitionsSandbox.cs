@@ -33,7 +33,7 @@ public class RoomTransitionsSandbox : MonoBehaviour
 
         // The room grows on one side only, so its centre moves by half the growth; e.g. a floor
         // drop of 7 adds 7 to height and lowers the centre by 3.5.
-        Vector3 newRoomPositionDelta = WWaudioRoom.gameObject.transform.position;
+        Vector3 newRoomPosition = WWaudioRoom.gameObject.transform.position;
 
         switch (interactionIndex)
         {
@@ -44,8 +44,8 @@ public class RoomTransitionsSandbox : MonoBehaviour
 
                     // Size grows by the absolute move while the centre follows the signed move.
                     WWaudioRoom.size.y += Mathf.Abs(floorTransition);
-                    newRoomPositionDelta.y += floorTransition / 2;
-                    WWaudioRoom.gameObject.transform.position = newRoomPositionDelta;
+                    newRoomPosition.y += floorTransition / 2;
+                    WWaudioRoom.gameObject.transform.position = newRoomPosition;
                     WWaudioRoom.floor = WwiseGvrAudioRoom.SurfaceMaterial.Transparent;
                 }
 
@@ -57,8 +57,8 @@ public class RoomTransitionsSandbox : MonoBehaviour
                     iTween.MoveAdd(rightWall, new Vector3(0, rightWallLittleTransition, 0), 4f);
 
                     WWaudioRoom.size.x += Mathf.Abs(rightWallLittleTransition);
-                    newRoomPositionDelta.x += rightWallLittleTransition / 2;
-                    WWaudioRoom.gameObject.transform.position = newRoomPositionDelta;
+                    newRoomPosition.x += rightWallLittleTransition / 2;
+                    WWaudioRoom.gameObject.transform.position = newRoomPosition;
                 }
 
                 break;
@@ -73,8 +73,8 @@ public class RoomTransitionsSandbox : MonoBehaviour
                     iTween.MoveAdd(rightWall, new Vector3(0, rightWallLastTransition, 0), 4f);
                     rightWall.SetActive(false);
                     WWaudioRoom.size.x += Mathf.Abs(rightWallLastTransition);
-                    newRoomPositionDelta.x += rightWallLastTransition / 2;
-                    WWaudioRoom.gameObject.transform.position = newRoomPositionDelta;
+                    newRoomPosition.x += rightWallLastTransition / 2;
+                    WWaudioRoom.gameObject.transform.position = newRoomPosition;
                     WWaudioRoom.rightWall = WwiseGvrAudioRoom.SurfaceMaterial.Transparent;
                 }
 
@@ -86,8 +86,8 @@ public class RoomTransitionsSandbox : MonoBehaviour
                     iTween.MoveAdd(backWall, new Vector3(0, 0, backWallTransition), 4f);
 
                     WWaudioRoom.size.z += Mathf.Abs(backWallTransition);
-                    newRoomPositionDelta.z += backWallTransition / 2;
-                    WWaudioRoom.gameObject.transform.position = newRoomPositionDelta;
+                    newRoomPosition.z += backWallTransition / 2;
+                    WWaudioRoom.gameObject.transform.position = newRoomPosition;
                     WWaudioRoom.backWall = WwiseGvrAudioRoom.SurfaceMaterial.Transparent;
                 }
 
