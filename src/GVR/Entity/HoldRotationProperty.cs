@@ -178,10 +178,10 @@ namespace GVR.Entity {
 								finalAngle = initialAngle;
 						}
 
-						float modif = GetPointerIndex (finalAngle);
+						float snapAngle = GetPointerIndex (finalAngle);
 						
 						if (snapOnSegments) {
-								gameObject.transform.localEulerAngles = new Vector3 (gameObject.transform.localEulerAngles.x, gameObject.transform.localEulerAngles.y, modif);
+								gameObject.transform.localEulerAngles = new Vector3 (gameObject.transform.localEulerAngles.x, gameObject.transform.localEulerAngles.y, snapAngle);
 						} else {
 								gameObject.transform.localEulerAngles = new Vector3 (gameObject.transform.localEulerAngles.x, gameObject.transform.localEulerAngles.y, finalAngle);
 						}
