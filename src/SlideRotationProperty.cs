@@ -177,7 +177,7 @@ public class SlideRotationProperty : FocusableProperty
 						
 								// Rounds to the nearest zone; for example, a snap of 22 with a
 								// size of 15 gives zone 1.
-								int currentZone = Mathf.RoundToInt (currentSnap / (float)snapDivisionSizes);
+								int currentZone = Mathf.RoundToInt (currentSnap / snapDivisionSizes);
 								
 								if (currentZone <= totalOfDivisions && currentZone >= 0 && currentSnap >= 0 && currentSnap != previousSnap) {
 										previousSnap = currentSnap;
