@@ -24,8 +24,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			// When no object named PickupAnchor exists, the target is neither reparented nor
 			// moved.
-			GameObject pickupAnchor = GameObject.Find("PickupAnchor");
-			return pickupAnchor;
+			return GameObject.Find("PickupAnchor");
 		}
 		
 		void MoveTo(GameObject newParent)
