@@ -120,7 +120,7 @@ public class StoryCampaignPanel : BasePanel
 	{
 		// This uses a level selection value and LevelIndex.level_0 that differ from the button 1
 		// handler. The button is shown only in the editor or in debug builds.
-		LevelParams levelParams = new LevelParams((LevelSelection)4, -1, DifficultyType.Easy, DifficultyType.Easy, DifficultyType.Easy);
+		LevelParams levelParams = new LevelParams(LevelSelection.Sandbox, -1, DifficultyType.Easy, DifficultyType.Easy, DifficultyType.Easy);
 
 		GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
 		if (curState != null)
@@ -149,7 +149,7 @@ public class StoryCampaignPanel : BasePanel
 	/// </summary>
 	public void OnButton1Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)2, -1, DifficultyType.Easy, DifficultyType.Easy, DifficultyType.Easy);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.PoliceState, -1, DifficultyType.Easy, DifficultyType.Easy, DifficultyType.Easy);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -165,7 +165,7 @@ public class StoryCampaignPanel : BasePanel
 	
 	public void OnButton2Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)1, -1, DifficultyType.Easy, DifficultyType.Easy, DifficultyType.Easy);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.ChildrensDrawing, -1, DifficultyType.Easy, DifficultyType.Easy, DifficultyType.Easy);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -181,7 +181,7 @@ public class StoryCampaignPanel : BasePanel
 	
 	public void OnButton3Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)3, -1, DifficultyType.Easy, DifficultyType.Easy, DifficultyType.Medium);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.DestroyedBuilding, -1, DifficultyType.Easy, DifficultyType.Easy, DifficultyType.Medium);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -197,7 +197,7 @@ public class StoryCampaignPanel : BasePanel
 	
 	public void OnButton4Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)0, -1, DifficultyType.Easy, DifficultyType.Medium, DifficultyType.Medium);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.AdvertisingComplex, -1, DifficultyType.Easy, DifficultyType.Medium, DifficultyType.Medium);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -213,7 +213,7 @@ public class StoryCampaignPanel : BasePanel
 
 	public void OnButton5Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)2, -1, DifficultyType.Medium, DifficultyType.Medium, DifficultyType.Medium);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.PoliceState, -1, DifficultyType.Medium, DifficultyType.Medium, DifficultyType.Medium);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -229,7 +229,7 @@ public class StoryCampaignPanel : BasePanel
 
 	public void OnButton6Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)0, -1, DifficultyType.Medium, DifficultyType.Hard, DifficultyType.Hard);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.AdvertisingComplex, -1, DifficultyType.Medium, DifficultyType.Hard, DifficultyType.Hard);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -245,7 +245,7 @@ public class StoryCampaignPanel : BasePanel
 
 	public void OnButton7Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)3, -1, DifficultyType.Medium, DifficultyType.Medium, DifficultyType.Hard);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.DestroyedBuilding, -1, DifficultyType.Medium, DifficultyType.Medium, DifficultyType.Hard);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -261,7 +261,7 @@ public class StoryCampaignPanel : BasePanel
 
 	public void OnButton8Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)1, -1, DifficultyType.Medium, DifficultyType.Medium, DifficultyType.Medium);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.ChildrensDrawing, -1, DifficultyType.Medium, DifficultyType.Medium, DifficultyType.Medium);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -277,7 +277,7 @@ public class StoryCampaignPanel : BasePanel
 
 	public void OnButton9Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)2, -1, DifficultyType.Hard, DifficultyType.Hard, DifficultyType.Hard);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.PoliceState, -1, DifficultyType.Hard, DifficultyType.Hard, DifficultyType.Hard);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -293,7 +293,7 @@ public class StoryCampaignPanel : BasePanel
 
 	public void OnButton10Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)1, -1, DifficultyType.Medium, DifficultyType.Medium, DifficultyType.Medium);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.ChildrensDrawing, -1, DifficultyType.Medium, DifficultyType.Medium, DifficultyType.Medium);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -309,7 +309,7 @@ public class StoryCampaignPanel : BasePanel
 
 	public void OnButton11Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)3, -1, DifficultyType.Hard, DifficultyType.Hard, DifficultyType.Hard);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.DestroyedBuilding, -1, DifficultyType.Hard, DifficultyType.Hard, DifficultyType.Hard);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)
@@ -325,7 +325,7 @@ public class StoryCampaignPanel : BasePanel
 
 	public void OnButton12Click()
 	{
-		LevelParams levelParams = new LevelParams(/*smallest*/ (LevelSelection)0, -1, DifficultyType.Hard, DifficultyType.Hard, DifficultyType.Hard);
+		LevelParams levelParams = new LevelParams(/*smallest*/ LevelSelection.AdvertisingComplex, -1, DifficultyType.Hard, DifficultyType.Hard, DifficultyType.Hard);
 		
         GameState.LockedInStates.StoryCampaignState curState = GameFlowManager.Instance.GetCurrentStateAs<GameState.LockedInStates.StoryCampaignState>();
         if (curState != null)

@@ -52,7 +52,7 @@ namespace GameState.LockedInStates
             // this client's scene has loaded.
             RaiseEventOptions raiseEventOptions = RaiseEventOptions.Default;
             raiseEventOptions.Receivers = ReceiverGroup.All;
-            PhotonNetwork.RaiseEvent(199, null, true, raiseEventOptions);
+            PhotonNetwork.RaiseEvent(GameManager.PlayerLoadedLevelEvent, null, true, raiseEventOptions);
         }
 
         protected override void GameManager_OnGameSessionSuccess(float elapsedTime)
