@@ -57,7 +57,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
                         // The prefab must sit at Resources/Managers/<type name> and carry a T
                         // component. Otherwise Instantiate or GetComponent yields null.
                         var prefab = Resources.Load<GameObject>(singletonString);
-                        var singleton = Object.Instantiate<GameObject>(prefab) as GameObject;
+                        var singleton = Object.Instantiate<GameObject>(prefab);
 
                         singleton.name = "(singleton) " + typeof(T).ToString();
                         _instance = singleton.GetComponent<T>();

@@ -118,7 +118,7 @@ public class Timer : MonoBehaviour
         if (hasStarted && !isTimerPaused && !isTimerPausedFSM)
         {
             if (GameManager.Instance.IsMultiplayerSession)
-                elapsedTime = (double)PhotonNetwork.time - startTime;
+                elapsedTime = PhotonNetwork.time - startTime;
             else
                 elapsedTime += Time.deltaTime;
             
