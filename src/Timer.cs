@@ -124,10 +124,10 @@ public class Timer : MonoBehaviour
             
         }
 
-        double remaningTime = timeToCountdown - elapsedTime;
+        double remainingTime = timeToCountdown - elapsedTime;
 
         // StopTimer clears hasStarted, so this fires only once per run.
-        if (remaningTime <= 0 && hasStarted)
+        if (remainingTime <= 0 && hasStarted)
         {
             StopTimer();
             if(!GameManager.Instance.IsMultiplayerSession)
@@ -161,12 +161,12 @@ public class Timer : MonoBehaviour
 	{
         if (hasStarted)
         {
-            double remaningTime = GetRemainingTime();
-            if (remaningTime < 60*5 && !hasHeard5MinuteMark)
+            double remainingTime = GetRemainingTime();
+            if (remainingTime < 60*5 && !hasHeard5MinuteMark)
             {
                 hasHeard5MinuteMark = true;
             }
-            if (remaningTime < 60 && !hasHeard1MinuteMark)
+            if (remainingTime < 60 && !hasHeard1MinuteMark)
             {
                 hasHeard1MinuteMark = true;
             }

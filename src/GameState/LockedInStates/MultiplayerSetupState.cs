@@ -22,7 +22,7 @@ namespace GameState.LockedInStates
             Singleton<SoundManager>.Instance.Initialize();
 
             Singleton<NetworkManager>.Instance.OnConnectionReady += NetworkManager_OnConnectionReady;
-            Singleton<NetworkManager>.Instance.OnDisconnect += NetowrkManager_OnDisconnect;
+            Singleton<NetworkManager>.Instance.OnDisconnect += NetworkManager_OnDisconnect;
 
             // When already connected, the ready handler is called directly because the event will
             // not fire again.
@@ -39,7 +39,7 @@ namespace GameState.LockedInStates
         public override void Exit()
         {
             Singleton<NetworkManager>.Instance.OnConnectionReady -= NetworkManager_OnConnectionReady;
-            Singleton<NetworkManager>.Instance.OnDisconnect -= NetowrkManager_OnDisconnect;
+            Singleton<NetworkManager>.Instance.OnDisconnect -= NetworkManager_OnDisconnect;
             if (waitForRooms != null)
             {
                 MachineContainer.StopCoroutine(waitForRooms);
@@ -49,7 +49,7 @@ namespace GameState.LockedInStates
         /// <summary>
         /// A disconnect during setup always ends at the main menu, after a two-second popup.
         /// </summary>
-        private void NetowrkManager_OnDisconnect()
+        private void NetworkManager_OnDisconnect()
         {
             Singleton<GameFlowManager>.Instance.ShowPopUp("The game was disconnected from the server", 2.0f, () =>
             {
