@@ -42,24 +42,24 @@ public class LevelParams {
 		/// </summary>
 		public LevelParams	(ExitGames.Client.Photon.Hashtable ht)
 		{			
-				object levelIndex;
-				ht.TryGetValue ("Level", out levelIndex);
+				object value;
+				ht.TryGetValue ("Level", out value);
 				// The level is read back as a byte, and TryGetValue misses leave null, so an
 				// absent key throws on the cast.
-				selectedLevel = (LevelSelection)((byte)levelIndex);				
+				selectedLevel = (LevelSelection)((byte)value);				
 
-				ht.TryGetValue ("RandomSeed", out levelIndex);
-				randomSeed = (int)levelIndex;
+				ht.TryGetValue ("RandomSeed", out value);
+				randomSeed = (int)value;
 
-				ht.TryGetValue ("CreatorId", out levelIndex);
-				creatorUserId = (int)levelIndex;
+				ht.TryGetValue ("CreatorId", out value);
+				creatorUserId = (int)value;
 
-				ht.TryGetValue ("Difficulty1", out levelIndex);
-				difficultyPuzzle1 = (DifficultyType)(int)levelIndex;
-				ht.TryGetValue ("Difficulty2", out levelIndex);
-				difficultyPuzzle2 = (DifficultyType)(int)levelIndex;
-				ht.TryGetValue ("Difficulty3", out levelIndex);
-				difficultyPuzzle3 = (DifficultyType)(int)levelIndex;
+				ht.TryGetValue ("Difficulty1", out value);
+				difficultyPuzzle1 = (DifficultyType)(int)value;
+				ht.TryGetValue ("Difficulty2", out value);
+				difficultyPuzzle2 = (DifficultyType)(int)value;
+				ht.TryGetValue ("Difficulty3", out value);
+				difficultyPuzzle3 = (DifficultyType)(int)value;
 		}
 
 		public int GameSeed {
@@ -73,14 +73,14 @@ public class LevelParams {
 
 		public ExitGames.Client.Photon.Hashtable getHashTable ()
 		{
-				ExitGames.Client.Photon.Hashtable hash1 = new ExitGames.Client.Photon.Hashtable ();
+				ExitGames.Client.Photon.Hashtable hashTable = new ExitGames.Client.Photon.Hashtable ();
 				// Keys must match the hashtable constructor above.
-				hash1.Add ("Level", selectedLevel);								
-				hash1.Add ("RandomSeed", randomSeed);
-				hash1.Add ("CreatorId", creatorUserId);
-				hash1.Add ("Difficulty1", (int)difficultyPuzzle1);
-				hash1.Add ("Difficulty2", (int)difficultyPuzzle2);
-				hash1.Add ("Difficulty3", (int)difficultyPuzzle3);
-				return hash1;
+				hashTable.Add ("Level", selectedLevel);								
+				hashTable.Add ("RandomSeed", randomSeed);
+				hashTable.Add ("CreatorId", creatorUserId);
+				hashTable.Add ("Difficulty1", (int)difficultyPuzzle1);
+				hashTable.Add ("Difficulty2", (int)difficultyPuzzle2);
+				hashTable.Add ("Difficulty3", (int)difficultyPuzzle3);
+				return hashTable;
 		}
 }
