@@ -19,11 +19,11 @@ public class Startup : MonoBehaviour {
 		if (IsInitialized)
 			return;
 		IsInitialized = true;
-		string PName = Preferences.PlayerName;
+		string playerName = Preferences.PlayerName;
 		// The match ignores case, so names such as "Player", "PLAYER" or "myplayer7" all count as
 		// default names.
-		if (PName.ToLower().Contains("player")) {
-			Preferences.PlayerName = PName;
+		if (playerName.ToLower().Contains("player")) {
+			Preferences.PlayerName = playerName;
 			PlayerPrefs.Save();
 			// Only Windows builds and the Windows editor get a numbered name. Other platforms keep
 			// the name as it is.
