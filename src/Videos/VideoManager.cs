@@ -23,15 +23,15 @@ namespace Videos
             // Load data only the 1st time
             if(Success_videos.Count == 0|| Failure_videos.Count == 0)
             {
-                TextAsset temp = Resources.Load("Config/LockedInVideos.config") as TextAsset;
-                XmlSerializer serializedXML = new XmlSerializer(typeof(VideoArray));
+                TextAsset configAsset = Resources.Load("Config/LockedInVideos.config") as TextAsset;
+                XmlSerializer serializer = new XmlSerializer(typeof(VideoArray));
 
                 UTF8Encoding encoding = new UTF8Encoding();
-                // A missing config asset leaves temp null and throws here.
-                byte[] encoded = encoding.GetBytes(temp.text);
+                // A missing config asset leaves configAsset null and throws here.
+                byte[] encoded = encoding.GetBytes(configAsset.text);
                 MemoryStream stream = new MemoryStream(encoded);
 
-                VideoArray videoData = (VideoArray)serializedXML.Deserialize(stream);
+                VideoArray videoData = (VideoArray)serializer.Deserialize(stream);
 
                 Success_videos = videoData.SuccessVideos;
                 Failure_videos = videoData.FailureVideos;
@@ -59,7 +59,7 @@ namespace Videos
         {
             int index = 0;
             int numberOfVideos = videos.Count;
-            LockedInVideo[] temp = new LockedInVideo[numberOfVideos];
+            LockedInVideo[] sorted = new LockedInVideo[numberOfVideos];
 
             // Put them in the correct spots
             for (int i = 0; i < numberOfVideos; i++)
@@ -67,13 +67,13 @@ namespace Videos
                 // Order is 1-based: Order 3 lands in slot 2. Order 0 or below throws. A duplicate
                 // overwrites the earlier entry, and gaps leave null entries in the list.
                 index = videos[i].Order - 1;
-                if(index < temp.Length)
-                    temp[index] = videos[i];   
+                if(index < sorted.Length)
+                    sorted[index] = videos[i];   
             }
                 
             // Replace old list
             for (int i = 0; i < numberOfVideos; i++)
-                videos[i] = temp[i];
+                videos[i] = sorted[i];
         }
 
     }
