@@ -49,8 +49,8 @@ namespace GameState.LockedInStates
             {
                 Singleton<NetworkManager>.Instance.SetOtherPlayerData();
 
-                JoinedMatchPanel panel = Singleton<UIManager>.Instance.SwitchToState(UIManager.UIState.JoinedMatch) as JoinedMatchPanel;
-                panel.UpdateMatchName(PhotonNetwork.room.name);
+                JoinedMatchPanel joinedPanel = Singleton<UIManager>.Instance.SwitchToState(UIManager.UIState.JoinedMatch) as JoinedMatchPanel;
+                joinedPanel.UpdateMatchName(PhotonNetwork.room.name);
             }
 
             // Only a full room starts the session, so the host waits here until the partner's join
@@ -72,7 +72,7 @@ namespace GameState.LockedInStates
                 }
             }
         }
-        private void NetworkManager_OnPlayerDisconnected(PhotonPlayer obj)
+        private void NetworkManager_OnPlayerDisconnected(PhotonPlayer player)
         {
             // Only the host reacts to a disconnect. It cancels the match and returns to the main
             // menu after a two-second popup.

@@ -54,12 +54,12 @@ namespace GameState.LockedInStates
             {
                 Singleton<NetworkManager>.Instance.SetOtherPlayerData();
 
-                JoinedMatchPanel panel = Singleton<UIManager>.Instance.SwitchToState(UIManager.UIState.JoinedMatch) as JoinedMatchPanel;
-                panel.UpdateMatchName(PhotonNetwork.room.name);
+                JoinedMatchPanel joinedPanel = Singleton<UIManager>.Instance.SwitchToState(UIManager.UIState.JoinedMatch) as JoinedMatchPanel;
+                joinedPanel.UpdateMatchName(PhotonNetwork.room.name);
             }
         }
 
-        private void NetworkManager_OnPlayerDisconnected(PhotonPlayer obj)
+        private void NetworkManager_OnPlayerDisconnected(PhotonPlayer player)
         {
             panel.UpdateOnlinePlayers(PhotonNetwork.room.playerCount, PhotonNetwork.room.maxPlayers);
         }

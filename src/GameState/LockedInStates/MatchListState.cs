@@ -56,8 +56,8 @@ namespace GameState.LockedInStates
             {
                 Singleton<NetworkManager>.Instance.SetOtherPlayerData();
 
-                JoinedMatchPanel panel = Singleton<UIManager>.Instance.SwitchToState(UIManager.UIState.JoinedMatch) as JoinedMatchPanel;
-                panel.UpdateMatchName(PhotonNetwork.room.name);
+                JoinedMatchPanel joinedPanel = Singleton<UIManager>.Instance.SwitchToState(UIManager.UIState.JoinedMatch) as JoinedMatchPanel;
+                joinedPanel.UpdateMatchName(PhotonNetwork.room.name);
             }
             else
             {
