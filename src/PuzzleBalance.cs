@@ -1306,23 +1306,23 @@ public class PuzzleBalance : Puzzle
     /// <summary>
     /// Mirror of AddWeight; removal is relayed from either side regardless of who owns the weight.
     /// </summary>
-    public void RemoveWeight(WeightContainer newWeight, bool fromOpponent)
+    public void RemoveWeight(WeightContainer removedWeight, bool fromOpponent)
     {
         if (!puzzleCompleted)
         {
-            if (newWeight.scaleName.Length == 0)
+            if (removedWeight.scaleName.Length == 0)
                 return;
 
-            if (newWeight.scaleName.Equals(scaleLeft.name))
+            if (removedWeight.scaleName.Equals(scaleLeft.name))
             {
-                weightOnLeft -= newWeight.WeightValue;
+                weightOnLeft -= removedWeight.WeightValue;
             }
             else
             {
-                weightOnRight -= newWeight.WeightValue;
+                weightOnRight -= removedWeight.WeightValue;
             }
 
-            weightsOnBalance.Remove(newWeight);
+            weightsOnBalance.Remove(removedWeight);
 
 
             UpdateBalanceScales();
@@ -1333,11 +1333,11 @@ public class PuzzleBalance : Puzzle
                 {
                     // "null" as the target name makes the receiver find no object and treat the
                     // message as a removal. A real target object named "null" would break this.
-                    fsmData = newWeight.gameObject.name + "=null=" + newWeight.scaleName;
+                    fsmData = removedWeight.gameObject.name + "=null=" + removedWeight.scaleName;
                 }
                 else
                 {
-                    fsmData = newWeight.gameObject.name + "=null=" + newWeight.scaleName;
+                    fsmData = removedWeight.gameObject.name + "=null=" + removedWeight.scaleName;
                 }
                 pFSM.SendEvent("OnScaleWeightChanged");
             }
