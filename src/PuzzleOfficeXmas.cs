@@ -351,43 +351,43 @@ public class PuzzleOfficeXmas : Puzzle
 
         List<XmasSlide> finalSlides = new List<XmasSlide>();
         
-        List<XmasSlide> slideDone = null;
+        List<XmasSlide> difficultySlides = null;
         switch(selectedDifficultySettings.Difficulty)
         {
         case DifficultyType.Easy:
-            slideDone = projectorScreenHelper.easySlides;
+            difficultySlides = projectorScreenHelper.easySlides;
             break;
         case DifficultyType.Medium:
-            slideDone = projectorScreenHelper.mediumSlides;
+            difficultySlides = projectorScreenHelper.mediumSlides;
             break;
         case DifficultyType.Hard:
-            slideDone = projectorScreenHelper.hardSlides;
+            difficultySlides = projectorScreenHelper.hardSlides;
             break;
         default:
             Logger.LogErrorFormat("Unknown difficulty: {0}", selectedDifficultySettings.Difficulty);
-            slideDone = projectorScreenHelper.easySlides;
+            difficultySlides = projectorScreenHelper.easySlides;
             break;
         }
 
-        List<XmasSlide> partyDone = slideDone.Where(s => s.isPartySlide).ToList();
-        List<XmasSlide> fractionDone = slideDone.Where(s => !s.isPartySlide).ToList();
+        List<XmasSlide> partySlides = difficultySlides.Where(s => s.isPartySlide).ToList();
+        List<XmasSlide> fractionSlides = difficultySlides.Where(s => !s.isPartySlide).ToList();
 
         // Splits nbSlides by party share, e.g. 10 slides at 0.5 gives 5 party and 5 fraction
         // slides.
         int partyNumbers = Mathf.RoundToInt(selectedDifficultySettings.nbSlides * selectedDifficultySettings.percentageOfPartySlides);
         int fractionNumbers = Mathf.RoundToInt(selectedDifficultySettings.nbSlides * (1.0f - selectedDifficultySettings.percentageOfPartySlides));
 
-        LifelineLibrary.ShuffleArray(partyDone);
-        LifelineLibrary.ShuffleArray(fractionDone);
+        LifelineLibrary.ShuffleArray(partySlides);
+        LifelineLibrary.ShuffleArray(fractionSlides);
 
-        if(partyDone.Count >= partyNumbers)
+        if(partySlides.Count >= partyNumbers)
         {
-            partyDone.RemoveRange(partyNumbers, partyDone.Count - partyNumbers);
+            partySlides.RemoveRange(partyNumbers, partySlides.Count - partyNumbers);
         }
 
-        if(fractionDone.Count >= fractionNumbers)
+        if(fractionSlides.Count >= fractionNumbers)
         {
-            fractionDone.RemoveRange(fractionNumbers, fractionDone.Count - fractionNumbers);
+            fractionSlides.RemoveRange(fractionNumbers, fractionSlides.Count - fractionNumbers);
         }
 
         List<XmasSlide> setupSlides = new List<XmasSlide>();
@@ -397,38 +397,38 @@ public class PuzzleOfficeXmas : Puzzle
         // slides as solutions.
         if(selectedDifficultySettings.Difficulty == DifficultyType.Easy)
         {
-            setupSlides = new List<XmasSlide>(fractionDone);
+            setupSlides = new List<XmasSlide>(fractionSlides);
             // RemoveRange requires at least nbSolutions slides in the chosen pool, or it throws.
             setupSlides.RemoveRange(nbSolutions, setupSlides.Count - nbSolutions);
 
-            fractionDone.RemoveRange(0, nbSolutions);
+            fractionSlides.RemoveRange(0, nbSolutions);
         }
 
         if(selectedDifficultySettings.Difficulty == DifficultyType.Medium)
         {
-            setupSlides = new List<XmasSlide>(partyDone);
+            setupSlides = new List<XmasSlide>(partySlides);
             setupSlides.RemoveRange(nbSolutions, setupSlides.Count - nbSolutions);
 
-            partyDone.RemoveRange(0, nbSolutions);
+            partySlides.RemoveRange(0, nbSolutions);
         }
 
         if(selectedDifficultySettings.Difficulty == DifficultyType.Hard)
         {
             setupSlides = new List<XmasSlide>(nbSolutions);
-            RandomDivider(ref fractionDone, ref partyDone, nbSolutions, ref setupSlides);
+            RandomDivider(ref fractionSlides, ref partySlides, nbSolutions, ref setupSlides);
         }
 
         // Filler fills the rest of the deck, e.g. 10 slides minus 5 solutions gives 5 fillers.
         int fillerCount = selectedDifficultySettings.nbSlides - nbSolutions;
         if(selectedDifficultySettings.Difficulty == DifficultyType.Easy)
         {
-            fillerSlides = new List<XmasSlide>(partyDone);
+            fillerSlides = new List<XmasSlide>(partySlides);
             fillerSlides.RemoveRange(fillerCount, fillerSlides.Count - fillerCount);
         }
         else
         {
             fillerSlides = new List<XmasSlide>(fillerCount);
-            RandomDivider(ref fractionDone, ref partyDone, fillerCount, ref fillerSlides);
+            RandomDivider(ref fractionSlides, ref partySlides, fillerCount, ref fillerSlides);
         }
 
         for(int i=0; i<setupSlides.Count; i++)
