@@ -59,92 +59,92 @@ public class StatisticsPanel : SpherePanel {
     /// </summary>
     private uint VO_Selection()
     {
-        uint freqEventID = AK.EVENTS.PLAY_VO_VID_60;
+        uint eventID = AK.EVENTS.PLAY_VO_VID_60;
 
         switch (VideoManager.GetVideoData(isStory, StatVideoIndex).VideoHash)
         {
             case "001":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "002":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "003":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "004":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "005":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "006":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "007":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "008":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "009":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "010":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "011":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "012":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "013":
-                freqEventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
+                eventID = AK.EVENTS.PLAY_VO_GLITCH_RDM;
                 break;
             case "101":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_07;
+                eventID = AK.EVENTS.PLAY_VO_VID_07;
                 break;
             case "102":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_08;
+                eventID = AK.EVENTS.PLAY_VO_VID_08;
                 break;
             case "103":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_03;
+                eventID = AK.EVENTS.PLAY_VO_VID_03;
                 break;
             case "104":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_10;
+                eventID = AK.EVENTS.PLAY_VO_VID_10;
                 break;
             case "105":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_02;
+                eventID = AK.EVENTS.PLAY_VO_VID_02;
                 break;
             case "106":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_07;
+                eventID = AK.EVENTS.PLAY_VO_VID_07;
                 break;
             case "107":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_08;
+                eventID = AK.EVENTS.PLAY_VO_VID_08;
                 break;
             case "108":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_01;
+                eventID = AK.EVENTS.PLAY_VO_VID_01;
                 break;
             case "109":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_08;
+                eventID = AK.EVENTS.PLAY_VO_VID_08;
                 break;
             case "110":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_09;
+                eventID = AK.EVENTS.PLAY_VO_VID_09;
                 break;
             case "111":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_10;
+                eventID = AK.EVENTS.PLAY_VO_VID_10;
                 break;
             case "112":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_04;
+                eventID = AK.EVENTS.PLAY_VO_VID_04;
                 break;
             case "113":
-                freqEventID = AK.EVENTS.PLAY_VO_VID_60;
+                eventID = AK.EVENTS.PLAY_VO_VID_60;
                 break;
 
         }
 
-        return freqEventID;
+        return eventID;
     }
 
 }
