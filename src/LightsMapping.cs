@@ -10,15 +10,3 @@ public class LightsMapping : ScriptableObject
 {
     public int[] Mapping = new int[6];
 }
-
-/// <summary>
-/// Lights difficulty: switch count and the mappings it may choose from.
-/// </summary>
-[CreateAssetMenu(menuName = "Puzzle Difficulties/Lights")]
-public class PuzzleLightsDifficultySettings : PuzzleDifficultySettings
-{
-    [Tooltip("Supported values are 6 and maybe 4 at some point :P")]
-    public int nbSwitchesAndLights = 6;
-    [Tooltip("All the mappings supported by this difficulty")]
-    public List<LightsMapping> Mappings = new List<LightsMapping>();
-}
